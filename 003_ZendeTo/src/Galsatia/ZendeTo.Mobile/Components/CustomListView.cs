@@ -1,0 +1,12 @@
+namespace ZendeTo
+{
+    public class CustomListView
+    {
+        public CustomListView()
+        {
+        }
+
+        public void Display()
+        { }
+    }
+}

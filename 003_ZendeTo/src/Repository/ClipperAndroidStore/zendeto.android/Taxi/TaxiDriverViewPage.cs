@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Maps;
+
+namespace ZendeTo
+{
+	public class TaxiDriverViewPage : BaseDriverViewPage
+	{
+		public TaxiDriverViewPage() : base(4, CallType.Taxi_Private, CallType.Taxi_RideShare, Trx.Taxi_Private, Trx.Taxi_RideShare)
+		{
+		}
+	}
+}

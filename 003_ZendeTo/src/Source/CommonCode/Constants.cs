@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace ZendeTo
+{
+	public class Constants
+	{
+		public const int MenuPadding = 20;
+	}
+}

@@ -1,0 +1,103 @@
+using System;
+using TowMe;
+using Xamarin.Forms;
+using static TowMe.Enums;
+
+using Xamarin.Forms.Maps;
+
+using TowMe.Controls;
+
+namespace ZendeTo
+{
+  public class RequestSepticConfirmPage : BaseRequestConfirmPage
+  {
+    SepticOrder activeOrder;
+
+    public RequestSepticConfirmPage()
+    {
+      activeOrder = GenericOrder.ModifyingOrder ? SepticOrder.ActiveModifyOrderEntry : SepticOrder.ActiveOrderEntry;
+
+      title = Translation.GetText(Trx.Order_ConfirmSepticRequest);
+
+      var grid = new Grid{
+        HorizontalOptions = LayoutOptions.Center,
+      };
+
+      var sizeFrame = new Frame
+      {
+        BackgroundColor = Color.Blue,
+        Content = new StackLayout
+        {
+          VerticalOptions = LayoutOptions.FillAndExpand,
+          Children = {   
+            new Label(){
+              Text = Translation.GetText(Trx.General_Size) + ":", 
+              TextColor = Color.Aqua,                            
+              FontAttributes = FontAttributes.Bold,
+              FontSize = DeviceDependent.FontSize(20),           
+              VerticalOptions = LayoutOptions.Start,
+              HorizontalOptions = LayoutOptions.Center
+            },
+            new Image{
+              Source = activeOrder.GetSizePicture()            
+            },
+            new Label{
+              Text = activeOrder.GetSizeLabel(),
+              TextColor = Color.White,     
+              VerticalOptions = LayoutOptions.FillAndExpand,
+              HorizontalOptions = LayoutOptions.Center,
+              VerticalTextAlignment = TextAlignment.Center              
+            }
+          }
+        }
+      };
+      var weightTap = new TapGestureRecognizer{ 
+        Command = new Command(() =>  MainLink.GotoPage("RequestSepticPictureSizePage") )
+      };
+
+      sizeFrame.GestureRecognizers.Add(weightTap);
+      grid.Children.Add (sizeFrame, 0, 0);
+
+      var paymentFrame = GetPaymentFrame(activeOrder, "RequestSepticPaymentPage", false);
+
+      var sl = new StackLayout{ Children = { 
+          GetLocationFrame(activeOrder.Loc,"RequestSepticLocationPage"),
+          grid, 
+          paymentFrame
+        }
+      };
+
+      ShowContent(sl);
+    }
+
+    public override void BackClicked(object obj)
+    {      
+      MainLink.GotoPage ("RequestSepticPaymentPage");
+    }
+
+    public override void NextClicked(object obj)
+    {         
+      Device.BeginInvokeOnMainThread (async () =>
+      {
+        await BaseApp.BlockInterface();
+        var respOk = await activeOrder.SubmitOrderAsync ();
+        await BaseApp.UnblockInterface ();
+
+        if (respOk)
+        {
+          activeOrder.OrderDate = DateTime.Now;
+          GenericOrder.All.Add (activeOrder);
+          Console.WriteLine ("Going to main page");
+          SepticOrder.ResetActiveOrder ();
+          BaseApp.GotoMainPage ();
+        }
+        else
+        {
+          await DisplayErrorAlert (Trx.Error_UnableToCompleteRequest);
+        }
+      });
+
+    }
+   
+  }
+}

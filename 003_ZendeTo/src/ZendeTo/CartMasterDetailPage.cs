@@ -1,0 +1,27 @@
+using Xamarin.Forms;
+
+namespace ZendeTo
+{
+    public class CartMasterDetailPage : MasterDetailPage
+    {
+        public ToolbarItem Cart;
+
+        public CartMasterDetailPage ()
+        {
+            Cart = new ToolbarItem
+            {
+                Icon = "icons8sellstockfilled50.png",
+                Command = new Command(pageTo),
+            };
+            BackgroundColor = Color.Black;
+            ToolbarItems.Add(Cart);
+            IsGestureEnabled = false;
+        }
+
+        public void pageTo()
+        {
+            BaseApp.MasterDetailPage.Detail = new BaseNavigationPage(new ShoppingCartPage());
+            BaseApp.MasterDetailPage.IsPresented = false;
+        }
+    }
+}

@@ -42,7 +42,7 @@ namespace ZendeTo {
 				
 				if (json.getInt("msg_no", 0) == 200) {
 					await DisplayAlert("Success", "Request has been submitted", "OK");
-					_ = ClosePage();
+					ClosePage();
 				}
 				else {
 					await DisplayAlert("Error", "Unable to send request. Try again later.", "OK");
@@ -71,7 +71,7 @@ namespace ZendeTo {
 		void SendRequest(object obj) {
 			var paramStr = "&alertId="+AlertId;
 			helpText = HelpDesc.Text;
-			BaseApp.ApiCall("AlertResponseText", "&desc=" + APICall.UrlEncode(helpText) + paramStr, doSign: true, true, this).DoNotAwait();
+			BaseApp.ApiCall("AlertResponseText", "&desc=" + APICall.UrlEncode(helpText) + paramStr, true, true, this).DoNotAwait();
 			
 		}
 	}

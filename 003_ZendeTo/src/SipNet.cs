@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Independentsoft.Sip;
 using Independentsoft.Sip.Methods;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZendeTo.SipNet))]
+
 namespace ZendeTo
 {
     public class SipNet : ISIPPhone
@@ -74,6 +76,7 @@ namespace ZendeTo
 		
         public SipNet()
 		{
+			SharedInstance = this;
 		}
 
         public void answer()
@@ -160,6 +163,113 @@ namespace ZendeTo
 		{
 			Logger.Log(LogLevel.Info, "SipNet: Need to implement RejectCall");
         }
+
+		public static SipNet SharedInstance;
+		private SIPTransportType transport = SIPTransportType.UDP;
+		private Action<bool> permissionResponse;
+		private bool audioActive = false;
+
+		public int sipPort
+		{
+			set { port = value; }
+		}
+
+		public void SetTransport(SIPTransportType type)
+		{
+			transport = type;
+			Logger.Log(LogLevel.Info, "SipNet: transport " + type);
+		}
+
+		public void RequestPermission(Action<bool> Response)
+		{
+			if (ZendeTo.Droid.Permissions.PermissionGranted(PermissionCategories.SIP))
+			{
+				Response(true);
+				return;
+			}
+			permissionResponse = Response;
+			ZendeTo.Droid.Permissions.RequestPermissions(PermissionCategories.SIP);
+		}
+
+		// The answer to Permissions.RequestPermissions(SIP), which asks with the CameraAndPhotos request code.
+		public void OnRequestPermissionsResult(int requestCode, string[] permissions, global::Android.Content.PM.Permission[] grantResults)
+		{
+			if (permissionResponse == null || requestCode != (int)PermissionCategories.CameraAndPhotos)
+				return;
+			bool granted = grantResults.Length > 0;
+			foreach (var grant in grantResults)
+			{
+				if (grant != global::Android.Content.PM.Permission.Granted)
+					granted = false;
+			}
+			Logger.Log(LogLevel.Info, "SipNet: SIP permissions " + (granted ? "granted" : "not granted"));
+			var response = permissionResponse;
+			permissionResponse = null;
+			response(granted);
+		}
+
+		public void OnActivityResult(int requestCode, global::Android.App.Result resultCode, global::Android.Content.Intent data)
+		{
+			Logger.Log(LogLevel.Info, "SipNet: activity result " + requestCode + ", " + resultCode);
+		}
+
+		public void ReportBackgroundIncomingCall(string title)
+		{
+			BaseActiveCall activeCall = BaseCallManager.FindCall(uuid);
+			if (activeCall != null)
+				Xamarin.Forms.DependencyService.Get<ICallKit>().ReportIncomingCall(title, activeCall);
+			else
+				Logger.Log(LogLevel.Info, "SipNet: no call to report for " + title);
+		}
+
+		public void StartAudio()
+		{
+			audioActive = true;
+			Logger.Log(LogLevel.Info, "SipNet: call audio started");
+		}
+
+		public void StopAudio()
+		{
+			audioActive = false;
+			Logger.Log(LogLevel.Info, "SipNet: call audio stopped");
+		}
+
+		public bool StartCall(BaseActiveCall call, List<NameValueItem> headers)
+		{
+			uuid = call.UUID;
+			return this.call(call.Contact, headers);
+		}
+
+		public bool HangupCall(BaseActiveCall call)
+		{
+			hangup();
+			return true;
+		}
+
+		public bool AnswerCall(BaseActiveCall call)
+		{
+			uuid = call.UUID;
+			answer();
+			return true;
+		}
+
+		public bool RejectCall(BaseActiveCall call)
+		{
+			rejectCall();
+			return true;
+		}
+
+		public bool HoldCall(BaseActiveCall call, bool hold)
+		{
+			Logger.Log(LogLevel.Info, "SipNet: hold is not supported, call " + call.UUID);
+			return false;
+		}
+
+		public bool MuteCall(BaseActiveCall call, bool mute)
+		{
+			this.mute(mute);
+			return true;
+		}
 
 		private static void OnReceiveRequest(object sender, RequestEventArgs e)
 		{

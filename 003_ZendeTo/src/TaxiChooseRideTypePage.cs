@@ -118,7 +118,7 @@ namespace ZendeTo
 
 		public void NextClicked(object obj)
 		{
-			if (activeOrder.rideType == RideType.Unknown)
+			if (activeOrder.rideType == RideType.None)
 			{
 				this.DisplayErrorAlert(Trx.Taxi_SelectRideType).DoNotAwait();
 				return;
@@ -129,7 +129,7 @@ namespace ZendeTo
 
 		public void SelectButton(int btn)
 		{
-			if (activeOrder.rideType != RideType.Unknown)
+			if (activeOrder.rideType != RideType.None)
 			{
 				UnHighlightSelection();
 			}

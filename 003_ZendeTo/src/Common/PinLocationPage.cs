@@ -1,10 +1,8 @@
 using System;
-using MyRide.Services.Location;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using System.Globalization;
-using QRCode;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 

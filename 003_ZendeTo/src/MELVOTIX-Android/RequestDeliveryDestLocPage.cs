@@ -66,7 +66,7 @@ namespace ZendeTo
 
                 Task.Run(async () =>
                 {
-                    JsonObj json = await APICall.CallAndWaitAsync("IsLocationCovered", "&type=" + 2 + activeDeliveryOrder.Loc.GetUrlParams());
+                    JsonObj json = await APICall.CallAndWaitAsync("IsLocationCovered", "&type=" + 2 + activeDeliveryOrder.Loc.GetUrlParams(""));
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         if (json.getInt("msg_no", 0) == 200 && !json.getBoolean("covered", true))
@@ -89,7 +89,7 @@ namespace ZendeTo
     public class RequestDeliverySizePage : BaseRequestButtonListPage
     {
         DeliveryOrder activeDeliveryOrder;
-        public RequestDeliverySizePage() : base(Trx.Delivery_WhatPackageSize, "icons8size30.png")
+        public RequestDeliverySizePage() : base(Trx.Delivery_WhatPackageSize, "icons8size30.png", 4)
         {
             activeDeliveryOrder = GenericOrder.ModifyingOrder ? DeliveryOrder.ActiveModifyOrderEntry : DeliveryOrder.ActiveOrderEntry;
             activeOrderEntry = activeDeliveryOrder;

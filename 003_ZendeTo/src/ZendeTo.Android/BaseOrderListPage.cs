@@ -128,7 +128,7 @@ namespace ZendeTo
                 {
                     sf += "&minDate=" + ListFilter.MinDate.URLDBTime();
                 }
-                if (ListFilter.Status != OrderStatus.Unknown)
+                if (ListFilter.Status != OrderStatus.Blank)
                 {
                     sf += "&status=" + (int)ListFilter.Status;
                 }

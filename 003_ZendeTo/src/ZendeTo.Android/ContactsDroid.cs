@@ -14,6 +14,8 @@ using ZendeTo;
 using Xamarin.Forms;
 using Xamarin.FormsBook.Platform.Android;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZendeTo.Droid.Contacts))]
+
 namespace ZendeTo.Droid
 {
     public class Contacts : IContacts
@@ -185,9 +187,9 @@ namespace ZendeTo.Droid
                     return  ContactPhoneEntryType.Car;
                 case PhoneDataKind.CompanyMain:
                     return  ContactPhoneEntryType.CompanyMain;
-                case PhoneDataKind.HomeFax:
+                case PhoneDataKind.FaxHome:
                     return  ContactPhoneEntryType.HomeFax;
-                case PhoneDataKind.WorkFax:
+                case PhoneDataKind.FaxWork:
                     return  ContactPhoneEntryType.WorkFax;
                 case PhoneDataKind.Home:
                     return  ContactPhoneEntryType.Home;
@@ -238,9 +240,9 @@ namespace ZendeTo.Droid
                 case ContactPhoneEntryType.CompanyMain:
                     return PhoneDataKind.CompanyMain;
                 case ContactPhoneEntryType.HomeFax:
-                    return PhoneDataKind.HomeFax;
+                    return PhoneDataKind.FaxHome;
                 case ContactPhoneEntryType.WorkFax:
-                    return PhoneDataKind.WorkFax;
+                    return PhoneDataKind.FaxWork;
                 case ContactPhoneEntryType.Home:
                     return PhoneDataKind.Home;
                 case ContactPhoneEntryType.Isdn:

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZendeTo.Droid.FileSaveAndLoad))]
+
 namespace ZendeTo.Droid
 {
     public class FileSaveAndLoad : IFileSaveAndLoad

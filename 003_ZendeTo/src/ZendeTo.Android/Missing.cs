@@ -334,6 +334,13 @@ namespace ZendeTo
 		Tow_SelectPickupLoc = 212,
 		Tow_TowRequest = 205,
 		Blank = 0,
+		transfer = 394,
+		cash_in = 395,
+		General_Collected = 396,
+		General_ConfirmAndPay = 397,
+		Apology = 398,
+		Shop_AddToCart = 399,
+		Shop_CartEmpty = 400,
 	}
 	public enum UserAccountType
 	{

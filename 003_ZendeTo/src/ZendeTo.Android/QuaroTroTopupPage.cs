@@ -6,6 +6,7 @@ using Xamarin.Forms.Xaml;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using ZendeTo.Mobile;
 namespace ZendeTo
 { 
 	public class QuaroTroTopupPage : BaseTopupPage
@@ -29,8 +30,8 @@ namespace ZendeTo
         private Grid DialPadGrid;
         private StackLayout PhoneNumberDisplay;
         private StackLayout BackNextStack;
-        private TalriZo ProviderListView;
-        private TalriZo ProductListView;
+        private VFListView ProviderListView;
+        private VFListView ProductListView;
         private ContentView MainDisplayArea;
 
         static bool CreditCardCharged = false;
@@ -466,7 +467,7 @@ namespace ZendeTo
 
                 productsForProvider.Sort((Product x, Product y) => { return x.Name.CompareTo(y.Name); });
 
-                ProductListView = new TalriZo
+                ProductListView = new VFListView
                 {
                     ItemsSource = productsForProvider,
                     SelectionMode = ListViewSelectionMode.Single,
@@ -603,7 +604,7 @@ namespace ZendeTo
 
                 productsForProvider.Sort((Provider x, Provider y) => { return x.Name.CompareTo(y.Name); });
 
-                ProviderListView = new TalriZo(ListViewCachingStrategy.RecycleElement, false)
+                ProviderListView = new VFListView(ListViewCachingStrategy.RecycleElement, false)
                 {
                     ItemsSource = productsForProvider,
                     SelectionMode = ListViewSelectionMode.Single,
@@ -796,11 +797,11 @@ namespace ZendeTo
                 {
                     message = message + " " + Translation.GetText(Trx.Payment_CreditCardCharged);
                 }
-                await DisplaySuccessMessageAsync(message);
+                await DisplaySuccessMessageAsync(message, false);
                 Logger.Log(LogLevel.Info, "Resetting Pages");
                 ResetEntries();
                 ShowStepPage();
-                BaseApp.ApiCall("info").DoNotAwait(); // update balance. Since this is a standard API call, we don't have to wait to get info and do it now. 
+                BaseApp.ApiCall("info", "", false, userAccountType == UserAccountType.User).DoNotAwait(); // update balance. Since this is a standard API call, we don't have to wait to get info and do it now. 
             }
             else
             {
@@ -810,7 +811,7 @@ namespace ZendeTo
                     message = message + " " + Translation.GetText(Trx.Topup_CCChargedUseOrTransfer);
                 }
 
-                await DisplayErrorMessageAsync(message);
+                await DisplayErrorMessageAsync(message, false);
             }
         }
 

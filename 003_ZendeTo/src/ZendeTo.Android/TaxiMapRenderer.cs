@@ -16,6 +16,8 @@ using Xamarin.Forms.Maps;
 using Xamarin.Forms.Maps.Android;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ZendeTo.TaxiMap), typeof(ZendeTo.Droid.TaxiMapRenderer))]
+
 namespace ZendeTo.Droid
 {
     public class TaxiMapRenderer : MapRenderer, GoogleMap.IOnMarkerClickListener
@@ -295,7 +297,7 @@ namespace ZendeTo.Droid
             return marker;
         }
 
-        public View GetInfoWindow(Marker marker)
+        public Android.Views.View GetInfoWindow(Marker marker)
         {
             return null;
         }

@@ -98,7 +98,7 @@ namespace ZendeTo
                 Children = 
                 {
                     { new Button { Text=Translation.GetText(alert == null ? Trx.General_Cancel : Trx.General_Decline), BackgroundColor=Color.Red, TextColor=Color.White, Command=new Command(async ()=>{ if(alert==null) ClosePage(); else { JsonObj resp = await APICall.CallAndWaitAsync("AlertResponse", "&Response=401&alertId=" + Alert.Id); Device.BeginInvokeOnMainThread( async() => { if( resp.getInt("msg_no",0) == 200 ) { await BaseApp.UnblockInterface(); ClosePage(); } else await DisplayErrorAlert(Trx.Error_UnableToCompleteRequest); });} }) }, 0, 0 },
-                    { new Button { Text=Translation.GetText(alert == null ? Trx.Services_Save : Trx.General_Accept), BackgroundColor=Color.Green, TextColor=Color.White, Command=new Command(SaveUser) }, 1, 0 }
+                    { new Button { Text=Translation.GetText(alert == null ? Trx.General_Save : Trx.General_Accept), BackgroundColor=Color.Green, TextColor=Color.White, Command=new Command(SaveUser) }, 1, 0 }
                 }
             };
 

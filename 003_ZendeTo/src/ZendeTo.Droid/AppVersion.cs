@@ -13,6 +13,8 @@ using Xamarin.Forms;
 #endregion
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZendeTo.Droid.AppVersion))]
+
 namespace ZendeTo.Droid
 {
     public class AppVersion : IAppVersion

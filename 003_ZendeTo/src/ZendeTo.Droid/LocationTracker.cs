@@ -16,6 +16,8 @@ using Android.OS;
 #endregion
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZendeTo.Droid.LocationTracker))]
+
 namespace ZendeTo.Droid
 {
     public class LocationTracker : LocationCallback, ILocationTracker {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using VFUtils;
 using System.Collections.Generic;
 
 namespace ZendeTo

@@ -21,7 +21,7 @@ namespace ZendeTo
             set
             {
                 _menuType = value;
-                if (_menuType == MenuType.Menu)
+                if (_menuType == MenuType.MainMenu)
                     TerminationMethod = PageTerminationMethod.GotoMainPage;
                 else
                     TerminationMethod = PageTerminationMethod.ModalPop;
@@ -77,7 +77,7 @@ namespace ZendeTo
                 Margin = new Thickness(10, topMargin, 10, 0),
             };
 
-            if (menuType == MenuType.Menu)
+            if (menuType == MenuType.MainMenu)
             {
                 var menuIcon = new Image
                 {
@@ -194,7 +194,7 @@ namespace ZendeTo
 
         private void ShowHideCart()
         {
-            Cart.IsVisible = cartDisplay == CartDisplayType.AlwaysShow || (cartDisplay == CartDisplayType.HideIfNoItems && ShoppingCart.TotalItemCount() > 0);
+            Cart.IsVisible = cartDisplay == CartDisplayType.Show || (cartDisplay == CartDisplayType.HideIfNoItems && ShoppingCart.TotalItemCount() > 0);
         }
 
         public virtual void InitializeItems()

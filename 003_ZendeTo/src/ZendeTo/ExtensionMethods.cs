@@ -1,17 +1,13 @@
 using System;
-using VVMMessages;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Plugin.Permissions.Abstractions;
 using Xamarin.Forms;
 using System.Diagnostics;
 using Newtonsoft.Json;
-using ZendeTo.Store;
 using Xamarin.Forms.Maps;
 using Syncfusion.SfBusyIndicator.XForms;
 using System.Collections.ObjectModel;
-using VFUtils;
-using Rg.Plugins.Popup.Sample.XF;
 using System.Collections.Generic;
 
 namespace ZendeTo

@@ -65,7 +65,7 @@ namespace ZendeTo
             return min + ":" + ss.Substring(1, 2);
         }
 
-        public static string SanitizePhone(this string phone, string countryCode)
+        public static string SanitizePhone(this string phone, string countryCode = "")
         {
             if (phone == null) return "";
             if (countryCode == "") countryCode = PhoneNumber.DefaultCountryCode;

@@ -663,6 +663,18 @@ namespace ZendeTo
 					return "Amount exceeds available balance.";
 				case Trx.Topup_AvailableBalance :
 					return "Available Balance";
+				case Trx.transfer :
+					return "Transfer";
+				case Trx.cash_in :
+					return "Cash In";
+				case Trx.General_Collected :
+					return "Collected";
+				case Trx.General_ConfirmAndPay :
+					return "Confirm and Pay";
+				case Trx.Shop_AddToCart :
+					return "Add to Cart";
+				case Trx.Shop_CartEmpty :
+					return "Your cart is empty";
 
 				default: return "???";
 			}
@@ -1274,6 +1286,18 @@ namespace ZendeTo
 					return "Commande partagée";
 				case Trx.AppActivation_AreaNotCovered :
 					return "L'application n'est pas disponible dans vos régions pour le moment. Veuillez vérifier à nouveau plus tard";
+				case Trx.transfer :
+					return "Transfert";
+				case Trx.cash_in :
+					return "Encaissement";
+				case Trx.General_Collected :
+					return "Récupéré";
+				case Trx.General_ConfirmAndPay :
+					return "Confirmer et payer";
+				case Trx.Shop_AddToCart :
+					return "Ajouter au panier";
+				case Trx.Shop_CartEmpty :
+					return "Votre panier est vide";
 
 				default: return "*" + GetEnglishText(trx);
 			}

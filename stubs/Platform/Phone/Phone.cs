@@ -82,6 +82,8 @@ namespace Platform
         public string Cancel;
         /// <summary>An action sheet (buttons only) rather than an alert or system dialog.</summary>
         public bool IsActionSheet;
+        /// <summary>The value typed with `answer text | value` (a prompt).</summary>
+        public string Value;
         public TaskCompletionSource<string> Answer = new TaskCompletionSource<string>();
     }
 

@@ -31,7 +31,7 @@ namespace ZendeTo
 		{
 			promotion = promo;
 
-			menuType = CustomContentDetailPage.MenuType.Back;
+			menuType = MenuType.Back;
 			TerminationMethod = PageTerminationMethod.ModalPop;
 			TopMenuButtons.Add(new Button { Text = "  Save  ", BackgroundColor = Color.Blue, TextColor = Color.White, Command = new Command(Save) });
 
@@ -58,7 +58,7 @@ namespace ZendeTo
 			PickerCell DeliveryAutoTypePickerCell = new PickerCell { Label = Translation.GetText(Trx.General_Size), Picker = DeliveryAutoTypePicker };
 			OrderTypePicker.SelectedIndexChanged += (sender, e) =>
 			{
-				if (OrderTypePicker.SelectedItem.orderType == OrderType.Delivery)
+				if (((OrderTypePickerItem)OrderTypePicker.SelectedItem).orderType == OrderType.Delivery)
 				{
 					GeneralSection.Add(DeliveryAutoTypePickerCell);
 				}
@@ -257,7 +257,7 @@ namespace ZendeTo
 				}
 				else
 				{
-					promotion.Param1 = DeliveryAutoTypePicker.SelectedItem.Size;
+					promotion.Param1 = ((DeliveryAutoType)DeliveryAutoTypePicker.SelectedItem).Size;
 				}
 				promotion.Fee = fee;
 				promotion.FeePercent = feep/100;
@@ -265,13 +265,13 @@ namespace ZendeTo
 				promotion.DiscountPercent = disp/100;
 				promotion.FeeName = FeeNameCell.Text;
 				promotion.Name = NameCell.Text;
-				promotion.orderType = OrderTypePicker.SelectedItem.orderType;
+				promotion.orderType = ((OrderTypePickerItem)OrderTypePicker.SelectedItem).orderType;
 
 				await BaseApp.BlockInterface();
 
 				string sparam = "&nAdd=" + AddTime.Count + "&nDelete=" + DeleteTime.Count;
 				sparam += "&id=" + promotion.Id + "&name=" + APICall.UrlEncode(NameCell.Text);
-				sparam += "&orderType=" + (int)OrderTypePicker.SelectedItem.orderType;
+				sparam += "&orderType=" + (int)((OrderTypePickerItem)OrderTypePicker.SelectedItem).orderType;
 				sparam += "&param1=" + promotion.Param1;
 				sparam += "&discountPercent=" + (disp / 100);
 				sparam += "&discount=" + APICall.UrlEncode(DiscountCell.Text);

@@ -7,7 +7,9 @@ using Xamarin.Forms;
 #endregion
 
 
-namespace ZendeTo.Android
+[assembly: Xamarin.Forms.Dependency(typeof(ZendeTo.Droid.KeyboardNotifications))]
+
+namespace ZendeTo.Droid
 {
     public class KeyboardNotifications : IKeyboardNotifications
     {

@@ -262,7 +262,7 @@ namespace ZendeTo
                 {
                     var iz = (int) i;
                     if (iz != mainImage)
-                        imagesv.Children.Add(new RemoteImage(iz, 800, 1600, false, subFolder: "Order"));
+                        imagesv.Children.Add(new RemoteImage(iz, 800, 1600, false, "Order"));
                 }
 
                 v.Children.Add(imagesv);
@@ -763,9 +763,9 @@ namespace ZendeTo
                     await BaseApp.BlockInterface();
                     await Task.Run(async () =>
                     {
-                        var remoteParty = action == contactCustomer ? ConversationParty.Customer : (action == contactDriver ? ConversationParty.Driver : ConversationParty.CS);
-                        var party = ListType == OrderListType.Admin ? ConversationParty.CS : (ListType == OrderListType.Driver ? ConversationParty.Driver : ConversationParty.Customer);
-                        var json = await APICall.CallAndWaitAsync("GetChats", $"&refType={(int)ConversationReferenceType.Order}&idReference={GOrder.Id}&party={(int)party}&remoteparty={(int)remoteParty}");
+                        var remoteParty = action == contactCustomer ? ConversationParty.Customer : (action == contactDriver ? ConversationParty.Driver : ConversationParty.Admin);
+                        var party = ListType == OrderListType.Admin ? ConversationParty.Admin : (ListType == OrderListType.Driver ? ConversationParty.Driver : ConversationParty.Customer);
+                        var json = await APICall.CallAndWaitAsync("GetChats", $"&refType={(int)ReferenceType.Order}&idReference={GOrder.Id}&party={(int)party}&remoteparty={(int)remoteParty}");
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             await BaseApp.UnblockInterface();

@@ -23,7 +23,7 @@ namespace ZendeTo
                 {
                     Promotion promo = new Promotion();
                     Promos.Add(promo);
-                    DoNotAwait(BaseApp.ShowModalPage(new PromotionDetailPage(promo)));
+                    OtherExtensions.DoNotAwait(BaseApp.ShowModalPage(new PromotionDetailPage(promo)));
                 }),
             });
 
@@ -66,7 +66,7 @@ namespace ZendeTo
                         };
                         promoListView.ItemTapped += (object sender, ItemTappedEventArgs e) =>
                         {
-                            DoNotAwait(BaseApp.ShowModalPage(new PromotionDetailPage((Promotion)e.Item)));
+                            OtherExtensions.DoNotAwait(BaseApp.ShowModalPage(new PromotionDetailPage((Promotion)e.Item)));
                         };
                         Content = new StackLayout
                         {
@@ -79,7 +79,7 @@ namespace ZendeTo
                     }
                     else
                     {
-                        DoNotAwait(DisplayErrorAlert(Trx.Error_UnableToCompleteRequest));
+                        OtherExtensions.DoNotAwait(DisplayErrorAlert(Trx.Error_UnableToCompleteRequest));
                     }
                 });
             });

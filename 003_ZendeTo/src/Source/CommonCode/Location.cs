@@ -132,6 +132,7 @@ namespace ZendeTo
             if (id > 0)
                 prms += "&locid=" + id;
             JsonObj json = await APICall.CallAndWaitAsync("SaveLocation", prms, true);
+            if (id == 0) id = json.getInt("id", 0);
             return (json.getInt("msg_no", 0) == 200);
         }
 

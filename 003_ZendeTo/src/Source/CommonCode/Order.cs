@@ -76,7 +76,7 @@ namespace ZendeTo
             foreach (JsonObj itemJson in items)
             {
                 int id = itemJson.getInt("id", 0);
-                StoreItem item = StoreGroup.GetItem(id);
+                StoreItem item = StoreGroup.GetItem(id, null);
                 if (item == null)
                 {
                     item = new StoreItem(id);

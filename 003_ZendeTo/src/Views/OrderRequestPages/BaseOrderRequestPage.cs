@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using static TowMe.Enums;
 
 
 namespace ZendeTo

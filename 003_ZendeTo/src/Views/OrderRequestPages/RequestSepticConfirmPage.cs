@@ -1,11 +1,8 @@
 using System;
-using TowMe;
 using Xamarin.Forms;
-using static TowMe.Enums;
 
 using Xamarin.Forms.Maps;
 
-using TowMe.Controls;
 
 namespace ZendeTo
 {

@@ -1,6 +1,4 @@
 using Xamarin.Forms;
-using TowMe;
-using static TowMe.Enums;
 
 
 

@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using static TowMe.Enums;
 using Syncfusion.XForms.PopupLayout;
 using ZendeTo;
 

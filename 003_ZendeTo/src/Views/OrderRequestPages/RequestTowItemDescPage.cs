@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using static TowMe.Enums;
 using Syncfusion.XForms.PopupLayout;
 using ZendeTo;
 

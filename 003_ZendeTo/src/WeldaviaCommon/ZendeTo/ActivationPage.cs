@@ -32,7 +32,7 @@ namespace ZendeTo
 			Logger.Log(LogLevel.Info, "Create: " + (SelectedCountry == null ? "Selected country is null" : "Selected country is " + SelectedCountry.ToString()) + ", Phone:" + PhoneNum);
 			Translation.SelectedLanguage = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName.ToUpper() == "FR" ||
 				DependencyService.Get<IAppVersion>().DeviceLocaleCountry.ToUpper() == "SN"
-			? Language.French : Language.English;
+			? Language.Francais : Language.English;
 		}
 		private void SendActivationCodeResponse(JsonObj result)
 		{

@@ -4,6 +4,9 @@ using Android.Graphics;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Maps;
+using Xamarin.Forms.Maps.Android;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ZendeTo.SearchLocationMap), typeof(ZendeTo.Droid.SearchLocationMapRenderer))]
 
 namespace ZendeTo.Droid
 {

@@ -3,7 +3,8 @@ namespace ZendeTo
     public enum APIAuthMethod
     {
         Username = 0,
-        Phone = 1
+        Phone = 1,
+        SignatureUsername = 2
     }
 
     public enum AccountLevelFlag
@@ -37,7 +38,8 @@ namespace ZendeTo
         GarvelioDialer = 3,
         SeldeMexMobileCompanion = 4,
         QuaroTroAgent = 5,
-        BE = 6
+        BE = 6,
+        Biz = 7
     }
 
     public enum BottomNavigationStyle
@@ -56,6 +58,16 @@ namespace ZendeTo
         Taxi = 5,
         CS = 6,
         ChatUser = 7
+    }
+
+    public enum CallType
+    {
+        Taxi_Private = 1,
+        Taxi_RideShare = 2,
+        Taxi = 3,
+        Delivery = 4,
+        Call = 5,
+        Support = 6
     }
 
     public enum CallTerminationCause
@@ -103,18 +115,12 @@ namespace ZendeTo
         Assistant = 21
     }
 
-    public enum ConversationParty
-    {
-        Customer = 1,
-        Driver = 2,
-        Admin = 3
-    }
-
     public enum CurrencySymbolPosition
     {
         Default = 0,
         Start = 1,
-        End = 2
+        End = 2,
+        PostfixWithSpace = 3
     }
 
     public enum DataFileType
@@ -156,7 +162,9 @@ namespace ZendeTo
     public enum DialButtonStyle
     {
         LightBackground = 0,
-        DarkBackground = 1
+        DarkBackground = 1,
+        Custom = 2,
+        ClipperHeader = 3
     }
 
     public enum DialPadButtonType
@@ -198,6 +206,12 @@ namespace ZendeTo
         TowDriver = 6
     }
 
+    public enum Item_Type
+    {
+        item = 1,
+        group = 2
+    }
+
     public enum Language
     {
         English = 1,
@@ -232,14 +246,19 @@ namespace ZendeTo
         MainMenu = 0,
         Back = 1,
         None = 2,
-        CustomNavigation = 3
+        CustomNavigation = 3,
+        Master = 4,
+        Alert = 5
     }
 
     public enum NextButtonType
     {
         Next = 0,
         Process = 1,
-        Share = 2
+        Share = 2,
+        Done = 3,
+        MenuAction = 4,
+        Pay = 5
     }
 
     public enum NotifcationState

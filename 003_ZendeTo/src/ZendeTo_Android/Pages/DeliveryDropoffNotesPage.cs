@@ -100,7 +100,7 @@ namespace ZendeTo
                 {
                     RateView rateView = new RateView(
                         title: Translation.GetText(Trx.General_HowWasService),
-                        onRated: (rating) =>
+                        accepted: (rating) =>
                         {
                             Logger.Log(LogLevel.Info,"Rating=" + rating );
 
@@ -110,7 +110,7 @@ namespace ZendeTo
 
                             ClosePage("", null, true);
                         },
-                        onCancelled: () =>
+                        cancelled: () =>
                         {
                             Logger.Log(LogLevel.Info, "Cancelled");
                             int terminationIndex = activeDeliveryOrder.PaymentLocationIsDeliveryLocation() ? 4 : 3;

@@ -18,7 +18,7 @@ namespace ZendeTo
             if (admin)
             {
                 Logger.Log(LogLevel.Info, "Ref Type=" + conv.tempRefType + ", Ref Id=" + conv.tempIdRef);
-                if (conv.tempRefType == (int)ConversationReferenceType.Order && source != SourcePageType.OrderDetail)
+                if (conv.tempRefType == (int)ReferenceType.Order && source != SourcePageType.OrderDetail)
                 {
                     Logger.Log(LogLevel.Info, "Adding Order Button");
                     TopMenuButtons.Add(new Button

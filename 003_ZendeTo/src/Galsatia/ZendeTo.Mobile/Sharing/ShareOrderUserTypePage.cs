@@ -39,7 +39,7 @@ namespace ZendeTo
         {
             Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
             {
-                if(ShareOrderPage.UserType == ShareUserType.NotDefined)
+                if(ShareOrderPage.UserType == ShareUserType.None)
                 {
                     await DisplayErrorAlert(Trx.Order_ShareOrderUserType);
                     return;

@@ -5,6 +5,8 @@ using Android.OS;
 
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZendeTo.Droid.AudioService))]
+
 namespace ZendeTo.Droid
 {
     public class AudioService : IAudioService

@@ -15,6 +15,8 @@ using ZendeTo.Droid;
 
 using static Android.Telecom.Connection;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZendeTo.Droid.CallKit))]
+
 namespace ZendeTo.Droid
 {
     public class CallKit:ICallKit

@@ -11,6 +11,7 @@ using Plugin.Permissions;
 using Android.Support.V4.App;
 using Android.Support.V4.Content;
 using Plugin.CurrentActivity;
+using SIPPhone = ZendeTo.SipNet;
 
 namespace ZendeTo.Droid
 {

@@ -16,6 +16,8 @@ using Java.Util;
 using Org.Json;
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZendeTo.Droid.Notifications))]
+
 namespace ZendeTo.Droid
 {
     public class Notifications : INotification

@@ -15,6 +15,8 @@ using Newtonsoft.Json;
 
 namespace ZendeTo.Droid
 {
+    [Service]
+    [IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
     public class VFFirebaseMessageService : FirebaseMessagingService
     {
         private const string TAG = "VFFirebaseMsgService";

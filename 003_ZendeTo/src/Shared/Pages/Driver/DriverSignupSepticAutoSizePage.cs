@@ -23,7 +23,7 @@ namespace ZendeTo
 
             if (iAutoClass == 0)
             {
-                DoNotAwait(DisplayErrorAlert(Trx.Signup_WhatAutoClass));
+                OtherExtensions.DoNotAwait(DisplayErrorAlert(Trx.Signup_WhatAutoClass));
                 return;
             }
 

@@ -118,20 +118,20 @@ namespace ZendeTo
             Grid btm = new Grid
             {
                 Children = {
-                    new Button {
+                    { new Button {
                         Text = "  " + Translation.GetText(Trx.General_Select) + "  ",
                         BackgroundColor = Color.Green,
                     TextColor = Color.White,
                     Margin = new Thickness(hMargin),
                     Command = new Command(DoneClicked),
-                    }, 0, 0,
-                    new Button {
+                    }, 0, 0 },
+                    { new Button {
                         Text = "  " + Translation.GetText(Trx.General_Cancel) + "  ",
                         BackgroundColor = Color.Red,
                     TextColor = Color.White,
                     Margin = new Thickness(hMargin),
                     Command = new Command(CancelClicked),
-                    }, 1, 0,
+                    }, 1, 0 },
                 }
             };
 

@@ -138,7 +138,7 @@ namespace ZendeTo
 
 		public void GreenClicked(Object obj)
 		{
-			if (state == NotifcationState.Show)
+			if (state == NotifcationState.Initial)
 			{
 				Logger.Log(LogLevel.Info, "Green Clicked, Answering Call");
 
@@ -157,11 +157,11 @@ namespace ZendeTo
 		{
 			if (state == NotifcationState.Answered)
 			{
-                _ = BaseCallManager.EndCall(ActiveCall, false);
+                BaseCallManager.EndCall(ActiveCall, false);
 			}
 			else
 			{
-                _ = BaseCallManager.EndCall(ActiveCall, false);
+                BaseCallManager.EndCall(ActiveCall, false);
                 DependencyService.Get<IAudioService>().StopRing();
 			}
 

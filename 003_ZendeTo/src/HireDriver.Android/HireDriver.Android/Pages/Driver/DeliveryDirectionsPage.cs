@@ -72,7 +72,7 @@ namespace ZendeTo
 
 			directionsGrid.Children.Add(new Button()
 			{
-				Text = $"  {Translation.GetText(DeliveryDirection == DeliveryDirectionType.Delivery ? Trx.General_Delivered : Trx.General_Collected)}  ",
+				Text = $"  {Translation.GetText(DeliveryDirection == DeliveryDirectionType.Delivery ? Trx.Delivery_Delivered : Trx.General_Collected)}  ",
 				BackgroundColor = Color.Green,
 				TextColor = Color.White,
 				FontAttributes = FontAttributes.Bold,

@@ -6,7 +6,7 @@ namespace ZendeTo
 {
 	public class TaxiDriverViewPage : BaseDriverViewPage
 	{
-		public TaxiDriverViewPage() : base(4, CallType.Taxi_Private, CallType.Taxi_RideShare, Trx.Taxi_Private, Trx.Taxi_RideShare)
+		public TaxiDriverViewPage() : base(4, (int)CallType.Taxi_Private, (int)CallType.Taxi_RideShare, Trx.Taxi_Private, Trx.Taxi_RideShare)
 		{
 		}
 	}

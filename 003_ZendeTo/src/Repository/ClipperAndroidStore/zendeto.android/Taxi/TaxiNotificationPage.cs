@@ -7,7 +7,7 @@ namespace ZendeTo
 		public class TaxiNotificationPage : BaseMapNotificationPage
 		{
         Image requestTaxiButton = new Image { Source = "stoptaxireddisabled50.png", IsEnabled = false };
-        NotifcationState state = NotifcationState.WaitForAnswer;
+        NotifcationState state = NotifcationState.Initial;
         BaseActiveCall ActiveCall;
 
         public TaxiNotificationPage(Position targetPosition, long orderId, PageTerminationMethod terminationMethod,BaseActiveCall activeCall) :
@@ -51,7 +51,7 @@ namespace ZendeTo
 
         public override void GreenClicked(object obj)
         {
-            if (state == NotifcationState.WaitForAnswer)
+            if (state == NotifcationState.Initial)
             {
                 ActiveCall.AnswerCall(((bool successful) =>
                 {

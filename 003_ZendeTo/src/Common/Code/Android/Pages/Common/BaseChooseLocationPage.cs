@@ -230,7 +230,7 @@ namespace ZendeTo
                     {
                         waitHandle.Set();
                     };
-                    this.DoNotAwait(BaseApp.ShowModalPage(mapPage));
+                    OtherExtensions.DoNotAwait(BaseApp.ShowModalPage(mapPage));
                     await Task.Run(() => waitHandle.WaitOne());
                     Position pos = mapPage.Position;
                     if (!pos.Equals( new Position(0,0)))

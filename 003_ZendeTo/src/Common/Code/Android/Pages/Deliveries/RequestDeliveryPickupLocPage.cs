@@ -62,9 +62,9 @@ namespace ZendeTo
             Device.BeginInvokeOnMainThread(async () =>
             {
                 await BaseApp.BlockInterface();
-                this.DoNotAwait(Task.Run(async () =>
+                OtherExtensions.DoNotAwait(Task.Run(async () =>
                 {
-                    JsonObj json = await APICall.CallAndWaitAsync("IsLocationCovered", "&type=" + (int)APIType.Delivery + activeDeliveryOrder.FromLoc.GetUrlParams(""),true);
+                    JsonObj json = await APICall.CallAndWaitAsync("IsLocationCovered", "&type=" + (int)OrderType.Delivery + activeDeliveryOrder.FromLoc.GetUrlParams(""),true);
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         if(json.getInt("msg_no",0) == 200 && !json.getBoolean("covered", true))

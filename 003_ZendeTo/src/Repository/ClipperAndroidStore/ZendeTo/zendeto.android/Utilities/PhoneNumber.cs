@@ -59,7 +59,7 @@ namespace ZendeTo
 		
 		public string FormatPhone(bool whileTyping = false)
 		{
-			if (StringType == PhoneStringType.Unsanitized)
+			if (StringType == PhoneStringType.Entry)
 				return SanitizePhone().FormatPhone(whileTyping);
 			
 			return Phone.FormatPhone(whileTyping);

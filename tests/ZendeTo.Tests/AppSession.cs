@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Microsoft.AspNetCore.Builder;
+using Xunit;
+
+namespace ZendeTo.Tests
+{
+    /// <summary>The backend stand-in, in the tests' process on a free loopback port; its console lines are kept.</summary>
+    public sealed class BackendFixture : IDisposable
+    {
+        readonly WebApplication server;
+        readonly BlockingCollection<string> log = new BlockingCollection<string>();
+        public readonly string Url;
+
+        public BackendFixture()
+        {
+            server = Backend.Server.Start("http://127.0.0.1:0", line => log.Add(line));
+            Url = server.Urls.First() + "/";
+        }
+
+        /// <summary>The activation code the backend printed for a phone.</summary>
+        public string ActivationCode(string phone)
+        {
+            var pattern = new Regex("activation code for " + phone + ": (\\d+)");
+            while (log.TryTake(out string line, TimeSpan.FromSeconds(20)))
+            {
+                var m = pattern.Match(line);
+                if (m.Success) return m.Groups[1].Value;
+            }
+            throw new TimeoutException("no activation code for " + phone);
+        }
+
+        public void Dispose() => server.DisposeAsync().AsTask().Wait();
+    }
+
+    [CollectionDefinition("backend")]
+    public class BackendCollection : ICollectionFixture<BackendFixture> { }
+
+    /// <summary>One app of the program, run by the host (the phone) as a user runs it: commands in, screens out.</summary>
+    public sealed class AppSession : IDisposable
+    {
+        readonly Process process;
+        readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+        public readonly string DeviceDir;
+        public string Screen { get; private set; }
+
+        public AppSession(BackendFixture backend, string app, string deviceDir = null)
+        {
+            DeviceDir = deviceDir ?? Path.Combine(Path.GetTempPath(), "zendeto-" + Guid.NewGuid().ToString("N"));
+            var start = new ProcessStartInfo("dotnet", "Host.dll " + app)
+            {
+                WorkingDirectory = AppContext.BaseDirectory,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                StandardOutputEncoding = Encoding.UTF8,
+            };
+            start.Environment["ZENDETO_BACKEND_URL"] = backend.Url;
+            start.Environment["ZENDETO_DEVICE_DIR"] = DeviceDir;
+            process = Process.Start(start);
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+            process.ErrorDataReceived += (s, e) => { };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            Screen = ReadScreen();
+        }
+
+        /// <summary>Types a command on the screen and returns the screen printed after it.</summary>
+        public string Do(string command)
+        {
+            process.StandardInput.WriteLine(command);
+            process.StandardInput.Flush();
+            return Screen = ReadScreen();
+        }
+
+        string ReadScreen()
+        {
+            var screen = new StringBuilder();
+            while (lines.TryTake(out string line, TimeSpan.FromSeconds(60)))
+            {
+                if (line.Length == 0) return screen.ToString();
+                screen.AppendLine(line);
+            }
+            throw new TimeoutException("no screen; so far:\n" + screen);
+        }
+
+        public void Dispose()
+        {
+            try { process.StandardInput.Close(); process.WaitForExit(5000); } catch (Exception) { }
+            if (!process.HasExited) process.Kill(true);
+            process.Dispose();
+        }
+    }
+}

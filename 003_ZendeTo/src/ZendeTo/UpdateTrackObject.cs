@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace ZendeTo
 {
@@ -11,52 +12,37 @@ namespace ZendeTo
 
         public void UpdateInt(ref int field, int value)
         {
-            if (field != value)
-            {
-                field = value;
-                Updated = true;
-            }
+            Update(ref field, value);
         }
 
         public void UpdateLong(ref long field, long value)
         {
-            if (field != value)
-            {
-                field = value;
-                Updated = true;
-            }
+            Update(ref field, value);
         }
 
         public void UpdateDouble(ref double field, double value)
         {
-            if (field != value)
-            {
-                field = value;
-                Updated = true;
-            }
+            Update(ref field, value);
         }
 
         public void UpdateString(ref string field, string value)
         {
-            if (field != value)
-            {
-                field = value;
-                Updated = true;
-            }
+            Update(ref field, value);
         }
 
         public void UpdateBool(ref bool field, bool value)
         {
-            if (field != value)
-            {
-                field = value;
-                Updated = true;
-            }
+            Update(ref field, value);
         }
 
         public void UpdateDateTime(ref DateTime field, DateTime value)
         {
-            if (field != value)
+            Update(ref field, value);
+        }
+
+        void Update<T>(ref T field, T value)
+        {
+            if (!EqualityComparer<T>.Default.Equals(field, value))
             {
                 field = value;
                 Updated = true;

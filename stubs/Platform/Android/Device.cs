@@ -277,26 +277,11 @@ namespace Platform
                 Phone.Print("no service for " + intent);
                 return null;
             }
-            MainThread.Post(() =>
-            {
-                Service service;
-                bool created = false;
-                lock (services)
-                {
-                    if (!services.TryGetValue(type, out service))
-                    {
-                        service = (Service)Create(type);
-                        services[type] = service;
-                        created = true;
-                    }
-                }
-                if (created) service.OnCreate();
-                service.OnStartCommand(intent, StartCommandFlags.None, ++startId);
-            });
+            MainThread.Post(() => GetService<Service>(type).OnStartCommand(intent, StartCommandFlags.None, ++startId));
             return new ComponentName(PackageName, type.FullName);
         }
 
-        /// <summary>A service the device made itself (Firebase's), created once.</summary>
+        /// <summary>The running service of a type, created (OnCreate) the first time.</summary>
         public static T GetService<T>(Type type) where T : Service
         {
             Service service;

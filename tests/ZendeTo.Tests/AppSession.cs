@@ -48,11 +48,13 @@ namespace ZendeTo.Tests
         readonly Process process;
         readonly BlockingCollection<string> lines = new BlockingCollection<string>();
         public readonly string DeviceDir;
+        readonly bool ownDevice;
         public string Screen { get; private set; }
 
         public AppSession(BackendFixture backend, string app, string deviceDir = null)
         {
-            DeviceDir = deviceDir ?? Path.Combine(Path.GetTempPath(), "zendeto-" + Guid.NewGuid().ToString("N"));
+            ownDevice = deviceDir == null;
+            DeviceDir = deviceDir ?? NewDeviceDir();
             var start = new ProcessStartInfo("dotnet", "Host.dll " + app)
             {
                 WorkingDirectory = AppContext.BaseDirectory,
@@ -70,6 +72,9 @@ namespace ZendeTo.Tests
             process.BeginErrorReadLine();
             Screen = ReadScreen();
         }
+
+        /// <summary>A new, empty device folder.</summary>
+        public static string NewDeviceDir() => Path.Combine(Path.GetTempPath(), "zendeto-" + Guid.NewGuid().ToString("N"));
 
         /// <summary>Types a command on the screen and returns the screen printed after it.</summary>
         public string Do(string command)
@@ -95,6 +100,7 @@ namespace ZendeTo.Tests
             try { process.StandardInput.Close(); process.WaitForExit(5000); } catch (Exception) { }
             if (!process.HasExited) process.Kill(true);
             process.Dispose();
+            if (ownDevice && Directory.Exists(DeviceDir)) Directory.Delete(DeviceDir, true);
         }
     }
 }

@@ -13,10 +13,9 @@ namespace ZendeTo.Tests
         [Fact]
         public void CustomerActivatesWithTheCodeAndStartsAtTheTilesNextTime()
         {
-            string device;
-            using (var app = new AppSession(backend, "customer"))
+            string device = AppSession.NewDeviceDir();
+            using (var app = new AppSession(backend, "customer", device))
             {
-                device = app.DeviceDir;
                 Assert.Contains("== ActivationPage ==", app.Screen);
                 app.Do("type 2 771000001");
                 Assert.Contains("Enter the activation code", app.Do("tap 3"));
@@ -37,6 +36,24 @@ namespace ZendeTo.Tests
                 Assert.Contains("== TilePage ==", again.Screen);
             }
             Directory.Delete(device, true);
+        }
+
+        // The phone checks of activation: a bad number, a country the service doesn't cover
+        [Fact]
+        public void ActivationRefusesABadPhoneAndAnUncoveredCountry()
+        {
+            using (var app = new AppSession(backend, "customer"))
+            {
+                app.Do("type 2 1234");
+                Assert.Contains("The phone number is not valid.", app.Do("tap 3"));
+                app.Do("answer OK");
+
+                app.Do("pick 1 Gambia (+220)");
+                app.Do("type 2 7712345");
+                Assert.Contains("The app is not available in your areas", app.Do("tap 3"));
+                app.Do("answer OK");
+                Assert.Contains("What is your phone number?", app.Screen);
+            }
         }
     }
 }

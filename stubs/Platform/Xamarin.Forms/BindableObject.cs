@@ -236,7 +236,22 @@ namespace Xamarin.Forms
                 if (value != null) SetInheritedContext(value.BindingContext);
                 OnParentSet();
                 OnPropertyChanged("Parent");
+                if (IsOnScreen(value)) AttachRenderers();
             }
+        }
+
+        static bool IsOnScreen(Element e)
+        {
+            for (; e != null; e = e.Parent)
+                if (e is Page page && page.Attached) return true;
+            return false;
+        }
+
+        /// <summary>As on Android, an element gets its renderer when it comes on the screen, with its page or added to a shown page.</summary>
+        internal void AttachRenderers()
+        {
+            global::Platform.Phone.NativeViewFor(this);
+            foreach (var child in ChildElements.ToList()) child?.AttachRenderers();
         }
 
         protected virtual void OnParentSet() { }

@@ -110,6 +110,7 @@ namespace Xamarin.Forms
         {
             if (page == null) return;
             page.Attached = true;
+            page.AttachRenderers();
             page.SendAppearing();
             foreach (var p in page.ShownPages.ToList()) Attach(p);
         }

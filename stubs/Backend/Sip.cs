@@ -10,7 +10,8 @@
 //   Its headers are carried (X-Location, X-OrderId) and X-DestType (CallDestType), X-RefType, X-RefId are added.
 //   Unknown extension -> 404 back to the caller; callee offline -> a "voip" push wakes it and the INVITE waits in its
 //   queue, or 480 back when it has no device.
-// - Everything else with a known callId (responses, ACK, BYE, CANCEL) goes to the other side of that call.
+// - A response with a known callId goes back to `from`, who sent the request (SIP keeps the request's From in its
+//   responses); ACK, BYE and CANCEL go to the other side of that call.
 
 using System;
 using System.Collections.Generic;
@@ -108,7 +109,7 @@ namespace Backend
                 call.End = now;
                 call.Cause = call.Answered == default(DateTime) ? 7 : 1;
             }
-            SipQueue(from == call.Caller ? call.Callee : call.Caller, msg);
+            SipQueue(status > 0 ? from : from == call.Caller ? call.Callee : call.Caller, msg);
             Log("sip " + (status > 0 ? status + " " : "") + method + " " + from + " (call " + callId + ")");
             return 200;
         }

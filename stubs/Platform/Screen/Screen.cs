@@ -498,6 +498,9 @@ namespace Platform
                         {
                             if (!DateTime.TryParseExact(v.Trim(), "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var d))
                                 throw new ScreenException("date as yyyy-mm-dd");
+                            if (d < dp.MinimumDate.Date || d > dp.MaximumDate.Date)
+                                throw new ScreenException("the date dialog offers " + dp.MinimumDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
+                                    + " to " + dp.MaximumDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                             dp.Date = d;
                         }
                     }) + "DatePicker: " + dp.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + disabled);

@@ -17,7 +17,7 @@
 // - imageFromDB.php?id=&maxHeight=&maxWidth= and dataFromDB.php?id=&item= -> the uploaded bytes (content type from the
 //   stored file name, png by default), 404 when unknown.
 // - fcm/<token> (GET): JSON array of the pushes queued for that device token, removed on read; each
-//   {"from":..., "notification":{"title":..., "body":...}, "data":{"msgType":..., "idNotification":"..", ...}}
+//   {"from":..., "data":{"notificationTitle":..., "notificationBody":..., "msgType":..., "idNotification":"..", ...}}
 //   (data values are strings, as Firebase delivers them).
 // - sip/send (POST JSON {from, to, method, status, callId, headers{}, body}) and sip/<user> (GET: JSON array of such
 //   messages queued for that SIP user, removed on read). See Sip.cs.

@@ -170,13 +170,13 @@ namespace Backend
 
         public void Push(string token, string title, string body, JObject data)
         {
-            JObject strings = new JObject();
+            // A data message, as the app's messaging service reads it: the title and body ride in the data
+            JObject strings = new JObject { ["notificationTitle"] = title, ["notificationBody"] = body };
             foreach (var pair in data)
                 strings[pair.Key] = pair.Value.Type == JTokenType.String ? pair.Value : new JValue(pair.Value.ToString(Formatting.None));
             JObject msg = new JObject
             {
                 ["from"] = "backend",
-                ["notification"] = new JObject { ["title"] = title, ["body"] = body },
                 ["data"] = strings
             };
             if (!Pushes.ContainsKey(token))

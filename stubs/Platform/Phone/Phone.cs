@@ -197,6 +197,12 @@ namespace Platform
 
         /// <summary>Raised by the screen for `sleep` and `resume`; the Android platform stand-in runs the activity's lifecycle.</summary>
         public static event Action<bool> Sleeping;
-        public static void SetSleeping(bool sleeping) => Sleeping?.Invoke(sleeping);
+        /// <summary>The app is in the background: the screen shows the home screen and its shade.</summary>
+        public static bool Asleep { get; private set; }
+        public static void SetSleeping(bool sleeping)
+        {
+            Asleep = sleeping;
+            Sleeping?.Invoke(sleeping);
+        }
     }
 }

@@ -115,7 +115,8 @@ namespace Platform
             SystemDialog dialog;
             lock (Phone.Dialogs) dialog = Phone.Dialogs.LastOrDefault(d => !d.Answer.Task.IsCompleted);
             var app = Application.Current;
-            if (dialog != null) RenderDialog(dialog);
+            if (Phone.Asleep) Line(0, "== Home screen == (the app is in the background; `resume` brings it back)");
+            else if (dialog != null) RenderDialog(dialog);
             else if (Popups.Count > 0) RenderPage(Popups[Popups.Count - 1], 0, null);
             else if (app == null) Line(0, "(no application)");
             else if (app.TopPage == null) Line(0, "(blank)");
@@ -136,6 +137,8 @@ namespace Platform
             var space = command.IndexOf(' ');
             var verb = (space < 0 ? command : command.Substring(0, space)).ToLowerInvariant();
             var rest = space < 0 ? "" : command.Substring(space + 1).Trim();
+            if (Phone.Asleep && Array.IndexOf(new[] { "show", "notification", "gps", "sleep", "resume", "wait" }, verb) < 0)
+                throw new ScreenException("the app is in the background: `resume` or `notification n` brings it back");
             switch (verb)
             {
                 case "show":
@@ -367,7 +370,7 @@ namespace Platform
         }
 
         /// <summary>The page's title, else the name of its class (the screen's way to say which page is shown).</summary>
-        static string PageName(Page page) => string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title;
+        static string PageName(Page page) => string.IsNullOrEmpty(page.Title) ? page.GetType().Name.Split('`')[0] : page.Title;
 
         static void RenderToolbarItem(ToolbarItem item, int depth)
         {
@@ -595,7 +598,7 @@ namespace Platform
             {
                 var item = pair.Key;
                 var cell = pair.Value;
-                Action tap = () => { cell.SendTapped(); lv.SendItemTapped(item); };
+                Action tap = () => lv.SendItemTapped(item, cell);
                 RenderCell(cell, depth, enabled && cell.IsEnabled, tap, lv.SelectedItem != null && Equals(lv.SelectedItem, item));
             }
         }

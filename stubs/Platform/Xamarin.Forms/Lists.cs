@@ -142,10 +142,11 @@ namespace Xamarin.Forms
 
         internal override IEnumerable<Element> ChildElements => cells.Select(c => (Element)c.Value);
 
-        /// <summary>A tap on a row: selection, then ItemTapped.</summary>
-        public void SendItemTapped(object item)
+        /// <summary>A tap on a row: selection, then the cell's Tapped, then ItemTapped.</summary>
+        internal void SendItemTapped(object item, Cell cell = null)
         {
             if (SelectionMode != ListViewSelectionMode.None) SelectedItem = item;
+            cell?.SendTapped();
             ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item));
         }
     }

@@ -23,35 +23,12 @@ namespace ZendeTo
 
         public PromotionTimeView(string title, string ok, string cancel)
         {
-            Content = new Frame
-            {
-                BackgroundColor = Color.White,
-                CornerRadius = 10,
-                Margin = new Thickness(20),
-                VerticalOptions = LayoutOptions.Center,
-                Content = new StackLayout
-                {
-                    Children =
-                    {
-                        new Label { Text = title, TextColor = Color.Black, FontSize = DeviceDependent.FontSize(18), HorizontalOptions = LayoutOptions.Center },
-                        new Label { Text = Translation.GetText(Trx.General_From), TextColor = Color.Black },
-                        new StackLayout { Orientation = StackOrientation.Horizontal, Children = { StartDatePicker, StartTimeEntry } },
-                        new Label { Text = Translation.GetText(Trx.General_To), TextColor = Color.Black },
-                        new StackLayout { Orientation = StackOrientation.Horizontal, Children = { EndDatePicker, EndTimeEntry } },
-                        ErrorLabel,
-                        new StackLayout
-                        {
-                            Orientation = StackOrientation.Horizontal,
-                            HorizontalOptions = LayoutOptions.Center,
-                            Children =
-                            {
-                                new Button { Text = "  " + cancel + "  ", BackgroundColor = Color.Red, TextColor = Color.White, Command = new Command(() => CancelButtonEventHandler?.Invoke(this, EventArgs.Empty)) },
-                                new Button { Text = "  " + ok + "  ", BackgroundColor = Color.Green, TextColor = Color.White, Command = new Command(OkClicked) }
-                            }
-                        }
-                    }
-                }
-            };
+            Content = TextInputCancellableView.DialogFrame(title, ok, cancel, OkClicked, () => CancelButtonEventHandler?.Invoke(this, EventArgs.Empty),
+                new Label { Text = Translation.GetText(Trx.General_From), TextColor = Color.Black },
+                new StackLayout { Orientation = StackOrientation.Horizontal, Children = { StartDatePicker, StartTimeEntry } },
+                new Label { Text = Translation.GetText(Trx.General_To), TextColor = Color.Black },
+                new StackLayout { Orientation = StackOrientation.Horizontal, Children = { EndDatePicker, EndTimeEntry } },
+                ErrorLabel);
         }
 
         public PromotionTime Result { get; private set; }

@@ -28,30 +28,36 @@ namespace ZendeTo
         {
             InputEntry = new Entry { Placeholder = placeholder ?? "", Text = "", HorizontalOptions = LayoutOptions.FillAndExpand };
 
-            Content = new Frame
+            Content = DialogFrame(title, ok, cancel, () => OkButtonEventHandler?.Invoke(this, EventArgs.Empty),
+                () => CancelButtonEventHandler?.Invoke(this, EventArgs.Empty), InputEntry);
+        }
+
+        /// <summary>A dialog's frame: the title, the body views, then the Cancel and OK buttons.</summary>
+        internal static Frame DialogFrame(string title, string ok, string cancel, Action okClicked, Action cancelClicked, params View[] body)
+        {
+            StackLayout stack = new StackLayout
+            {
+                Children = { new Label { Text = title, TextColor = Color.Black, FontSize = DeviceDependent.FontSize(18), HorizontalOptions = LayoutOptions.Center } }
+            };
+            foreach (View view in body)
+                stack.Children.Add(view);
+            stack.Children.Add(new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.Center,
+                Children =
+                {
+                    new Button { Text = "  " + cancel + "  ", BackgroundColor = Color.Red, TextColor = Color.White, Command = new Command(cancelClicked) },
+                    new Button { Text = "  " + ok + "  ", BackgroundColor = Color.Green, TextColor = Color.White, Command = new Command(okClicked) }
+                }
+            });
+            return new Frame
             {
                 BackgroundColor = Color.White,
                 CornerRadius = 10,
                 Margin = new Thickness(20),
                 VerticalOptions = LayoutOptions.Center,
-                Content = new StackLayout
-                {
-                    Children =
-                    {
-                        new Label { Text = title, TextColor = Color.Black, FontSize = DeviceDependent.FontSize(18), HorizontalOptions = LayoutOptions.Center },
-                        InputEntry,
-                        new StackLayout
-                        {
-                            Orientation = StackOrientation.Horizontal,
-                            HorizontalOptions = LayoutOptions.Center,
-                            Children =
-                            {
-                                new Button { Text = "  " + cancel + "  ", BackgroundColor = Color.Red, TextColor = Color.White, Command = new Command(() => CancelButtonEventHandler?.Invoke(this, EventArgs.Empty)) },
-                                new Button { Text = "  " + ok + "  ", BackgroundColor = Color.Green, TextColor = Color.White, Command = new Command(() => OkButtonEventHandler?.Invoke(this, EventArgs.Empty)) }
-                            }
-                        }
-                    }
-                }
+                Content = stack
             };
         }
 

@@ -10,7 +10,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Backend
 {
-    public class Account
+    public partial class Account
     {
         public long Id;
         public string Phone = "";
@@ -36,7 +36,7 @@ namespace Backend
         public int PhoneLength;                 // digits after the prefix
     }
 
-    public class Place
+    public partial class Place
     {
         public long Id;
         public string Name = "", Address = "";
@@ -58,7 +58,7 @@ namespace Backend
         public List<long> Images = new List<long>();
     }
 
-    public class Upload
+    public partial class Upload
     {
         public long Id, Owner;
         public int Type;
@@ -67,7 +67,7 @@ namespace Backend
         public DateTime Time;
     }
 
-    public class Notification
+    public partial class Notification
     {
         public long Id, UserId, RefId;
         public int App, Type, Validity;         // Type > 0: kept pending until confirmed; Validity in seconds, 0 = no end
@@ -84,13 +84,13 @@ namespace Backend
         public int App, Type;
     }
 
-    public class Order
+    public partial class Order
     {
         public long Id, CustomerId, DriverId;
         public int Type, Status;
     }
 
-    public class Chat
+    public partial class Chat
     {
         public long Id, UserId, OtherId;        // OtherId 0: customer service (an admin)
     }

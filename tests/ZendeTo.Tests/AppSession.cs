@@ -73,6 +73,26 @@ namespace ZendeTo.Tests
             Screen = ReadScreen();
         }
 
+        /// <summary>Starts an app and activates a Senegal phone (its nine digits) with the code the backend printed.</summary>
+        public static AppSession Activated(BackendFixture backend, string app, string phone, string deviceDir = null)
+        {
+            var session = new AppSession(backend, app, deviceDir);
+            session.Do("type 2 " + phone);
+            session.Do("tap 3");
+            session.Do("type 1 " + backend.ActivationCode("221" + phone));
+            session.Do("tap 2");
+            return session;
+        }
+
+        /// <summary>Lets time pass, a second at a time, until the screen shows the text.</summary>
+        public string WaitFor(string text, int seconds = 30)
+        {
+            for (int i = 0; i < seconds && !Screen.Contains(text); i++)
+                Do("wait 1");
+            Assert.Contains(text, Screen);
+            return Screen;
+        }
+
         /// <summary>A new, empty device folder.</summary>
         public static string NewDeviceDir() => Path.Combine(Path.GetTempPath(), "zendeto-" + Guid.NewGuid().ToString("N"));
 

@@ -13,7 +13,7 @@ namespace ZendeTo
 
         public static string GetText(Trx trx)
         {
-            if (trx == Trx.Apology) return "";
+            if (trx == Trx.Apology || trx == Trx.Blank) return "";
             switch (SelectedLanguage)
             {
                 case Language.English:

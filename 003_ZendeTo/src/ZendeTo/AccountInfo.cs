@@ -54,6 +54,7 @@ namespace ZendeTo
             phone = getSavedString("phone", "");
             password = getSavedString("password", "");
             SIPTransport = (SIPTransportType)getSavedLong("SIPTransport", (long)SIPTransport);
+            requestId = getSavedLong("requestId", 0);
             MessagingCenter.Subscribe<APICall, JsonObj>(this, "APIResponseGetAppInitView", (sender, json) => { InitViewReceived(json); });
             printInfo();
         }
@@ -260,7 +261,10 @@ namespace ZendeTo
         {
             JsonObj json = await APICall.CallAndWaitAsync("GetProviders", "", true);
             if (json.getInt("msg_no", 0) != 200)
+            {
+                await BaseApp.UnblockInterface();
                 return;
+            }
             List<Provider> list = new List<Provider>();
             foreach (JsonObj p in json.getArray("providers"))
                 list.Add(new Provider(p));
@@ -272,7 +276,10 @@ namespace ZendeTo
         {
             JsonObj json = await APICall.CallAndWaitAsync("GetProducts", "", true);
             if (json.getInt("msg_no", 0) != 200)
+            {
+                await BaseApp.UnblockInterface();
                 return;
+            }
             List<Product> list = new List<Product>();
             foreach (JsonObj p in json.getArray("products"))
                 list.Add(new Product(p));

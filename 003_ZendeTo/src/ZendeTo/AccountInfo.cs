@@ -135,6 +135,7 @@ namespace ZendeTo
                 AutoSize = account.getInt("autoSize", AutoSize);
                 AutoImageId = account.getLong("autoImage", AutoImageId);
                 AccountImageId = account.getLong("acctImage", AccountImageId);
+                Translation.SelectedLanguage = (Language)account.getInt("language", (int)Translation.SelectedLanguage);
             }
 
             string sipUser = json.getString("sipUser", "");

@@ -58,16 +58,25 @@ namespace ZendeTo
                 Device.BeginInvokeOnMainThread(() => { handlers(this, pos); });
         }
 
-        /// <summary>Starts tracking, asking for the permission first when it is not granted yet.</summary>
-        static void EnsureTracking()
+        /// <summary>Starts tracking, asking for the permission first when it is not granted yet; true once it is granted.</summary>
+        static Task<bool> EnsureTracking()
         {
+            TaskCompletionSource<bool> answered = new TaskCompletionSource<bool>();
             Device.BeginInvokeOnMainThread(() =>
             {
                 if (Tracker.PermissionGranted())
+                {
                     Tracker.StartTracking();
+                    answered.TrySetResult(true);
+                }
                 else
-                    Tracker.RequestPermission((granted) => { if (granted) Tracker.StartTracking(); });
+                {
+                    bool asking = true;     // the tracker answers false at once, then the user's answer
+                    Tracker.RequestPermission((granted) => { if (granted) Tracker.StartTracking(); if (granted || !asking) answered.TrySetResult(granted); });
+                    asking = false;
+                }
             });
+            return answered.Task;
         }
 
         /// <summary>The current position; waits for the first fix (ten seconds at most) when there is none yet.</summary>
@@ -75,8 +84,8 @@ namespace ZendeTo
         {
             if (ValidPosition)
                 return CurrentPosition;
-            EnsureTracking();
-            await Task.WhenAny(FirstFix.Task, Task.Delay(10000));
+            if (await EnsureTracking())
+                await Task.WhenAny(FirstFix.Task, Task.Delay(10000));
             return CurrentPosition;
         }
 

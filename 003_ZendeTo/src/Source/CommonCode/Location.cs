@@ -191,7 +191,7 @@ namespace ZendeTo
                 Logger.Log(LogLevel.Info, "Getting current position");
                 position = await LocationTracking.GetCurrentPosition();
                 Console.WriteLine("Lat=" + position.Latitude + ", Lng=" + position.Longitude);
-                validPosition = true;
+                validPosition = LocationTracking.ValidPosition;
             }
             else if (action == Translation.GetText(Trx.Location_ChooseFromMap))
             {

@@ -11,12 +11,14 @@ namespace ZendeTo.Tests
         readonly BackendFixture backend;
         public TopupTests(BackendFixture backend) { this.backend = backend; }
 
-        /// <summary>Taps the element whose line ends with the text.</summary>
-        internal static string Tap(AppSession app, string text)
+        /// <summary>The number of the element whose line ends with the text.</summary>
+        internal static string Num(AppSession app, string text)
         {
-            string line = app.Screen.Split('\n').Select(l => l.TrimEnd()).First(l => l.StartsWith("[") && l.EndsWith(text));
-            return app.Do("tap " + Regex.Match(line, @"^\[(\d+)\]").Groups[1].Value);
+            string line = app.Screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[") && l.EndsWith(text));
+            return Regex.Match(line, @"^\[(\d+)\]").Groups[1].Value;
         }
+
+        internal static string Tap(AppSession app, string text) => app.Do("tap " + Num(app, text));
 
         static void Keys(AppSession app, string keys)
         {

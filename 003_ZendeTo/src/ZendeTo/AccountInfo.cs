@@ -54,7 +54,7 @@ namespace ZendeTo
             phone = getSavedString("phone", "");
             password = getSavedString("password", "");
             SIPTransport = (SIPTransportType)getSavedLong("SIPTransport", (long)SIPTransport);
-            requestId = getSavedLong("requestId", 0);
+            requestId = getSavedLong("requestId", DateTimeOffset.UtcNow.ToUnixTimeSeconds());    // a new device starts its ids at the clock
             MessagingCenter.Subscribe<APICall, JsonObj>(this, "APIResponseGetAppInitView", (sender, json) => { InitViewReceived(json); });
             printInfo();
         }
@@ -206,7 +206,7 @@ namespace ZendeTo
 
         public static long getNextRequestId()
         {
-            requestId = getSavedLong("requestId", 0) + 1;
+            requestId = getSavedLong("requestId", requestId) + 1;
             saveLong("requestId", requestId);
             return requestId;
         }

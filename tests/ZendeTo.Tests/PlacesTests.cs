@@ -10,18 +10,6 @@ namespace ZendeTo.Tests
         readonly BackendFixture backend;
         public PlacesTests(BackendFixture backend) { this.backend = backend; }
 
-        // Activates a customer phone once the activation page is up (a second app may start slowly)
-        static AppSession Customer(BackendFixture backend, string phone)
-        {
-            var app = new AppSession(backend, "customer");
-            app.WaitFor("Send Activation Code");
-            app.Do("type 2 " + phone);
-            app.Do("tap 3");
-            app.Do("type 1 " + backend.ActivationCode("221" + phone));
-            app.Do("tap 2");
-            return app;
-        }
-
         // Adds a place: the way to choose it, what is done there, then its name (empty: the suggested one)
         static void AddPlace(AppSession app, string how, System.Action choose, string name)
         {
@@ -89,7 +77,7 @@ namespace ZendeTo.Tests
         public void SendMyLocationReachesAFriendWhoSavesIt()
         {
             using (var friend = AppSession.Activated(backend, "customer", "774000023"))
-            using (var app = Customer(backend, "774000022"))
+            using (var app = AppSession.Activated(backend, "customer", "774000022"))
             {
                 app.WaitFor("| Places");
                 app.Do("menu");

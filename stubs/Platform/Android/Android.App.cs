@@ -65,8 +65,8 @@ namespace Android.App
         public Application() { }
         public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        /// <summary>The application's context: the app's Application object.</summary>
-        public static Context Context => Droid.App;
+        /// <summary>The application's context: the app's Application object (a plain one when no app was launched).</summary>
+        public static Context Context => Droid.App ??= new Application();
 
         public virtual void OnCreate() { }
     }

@@ -1,4 +1,5 @@
-// Stands in for Android.Media: MediaPlayer, MediaRecorder, AudioManager, Ringtone(Manager), MediaMetadataRetriever.
+// Stands in for Android.Media: MediaPlayer, MediaRecorder, AudioManager, Ringtone(Manager), MediaMetadataRetriever,
+// and the phone's media codec list (MediaCodecList, MediaCodecInfo) that the WebRTC stand-in reads.
 // Nothing makes a sound: players keep their state, print what they play and complete after the clip's length;
 // the recorder writes a small file that records how long it recorded.
 using System;
@@ -164,6 +165,44 @@ namespace Android.Media
         {
             get => speaker;
             set { if (speaker != value) Phone.Print("speakerphone " + (value ? "on" : "off")); speaker = value; }
+        }
+
+        /// <summary>A wired headset is plugged in.</summary>
+        public bool WiredHeadsetOn { get; set; }
+        /// <summary>A bluetooth headset's audio link is up.</summary>
+        public bool BluetoothScoOn { get; set; }
+    }
+
+    public enum MediaCodecListKind { RegularCodecs = 0, AllCodecs = 1 }
+
+    /// <summary>The phone's codecs: its chip's (Qualcomm) hardware encoders and Android's software ones.</summary>
+    public sealed class MediaCodecList
+    {
+        const int Yuv420Planar = 19, Yuv420SemiPlanar = 21, QcomPackedSemiPlanar32m = 0x7FA30C04, Surface = 0x7F000789;
+        static readonly MediaCodecInfo[] codecs =
+        {
+            new MediaCodecInfo("OMX.qcom.video.encoder.avc", true, "video/avc", QcomPackedSemiPlanar32m, Yuv420SemiPlanar, Surface),
+            new MediaCodecInfo("OMX.qcom.video.encoder.vp8", true, "video/x-vnd.on2.vp8", QcomPackedSemiPlanar32m, Yuv420SemiPlanar, Surface),
+            new MediaCodecInfo("OMX.qcom.video.decoder.vp9", false, "video/x-vnd.on2.vp9", QcomPackedSemiPlanar32m),
+            new MediaCodecInfo("OMX.google.vp9.encoder", true, "video/x-vnd.on2.vp9", Yuv420Planar, Surface),
+        };
+        public MediaCodecList(MediaCodecListKind kind) { }
+        public MediaCodecInfo[] GetCodecInfos() => codecs;
+    }
+
+    public sealed class MediaCodecInfo
+    {
+        readonly string type;
+        readonly int[] colorFormats;
+        internal MediaCodecInfo(string name, bool encoder, string type, params int[] colorFormats) { Name = name; IsEncoder = encoder; this.type = type; this.colorFormats = colorFormats; }
+        public string Name { get; }
+        public bool IsEncoder { get; }
+        public string[] GetSupportedTypes() => new[] { type };
+        public CodecCapabilities GetCapabilitiesForType(string type) => new CodecCapabilities { ColorFormats = colorFormats };
+
+        public sealed class CodecCapabilities
+        {
+            public System.Collections.Generic.IList<int> ColorFormats { get; internal set; }
         }
     }
 

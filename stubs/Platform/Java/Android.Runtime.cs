@@ -1,8 +1,10 @@
 // Stands in for Android.Runtime (Mono.Android): the attributes and JNI helpers that the app's Android code and the
-// generated WebRTC binding classes (002_Multiplatform) use. No JVM exists here: JNIEnv works on the peer table of
-// Java.Lang.Object, strings get handles of their own, and calls into Java return defaults.
+// generated WebRTC binding classes (002_Multiplatform) use. JNIEnv works on the Java VM stand-in's heap (Jvm.cs) and
+// the peer table of Java.Lang.Object.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Java.Interop;
 
 namespace Android.Runtime
 {
@@ -35,29 +37,16 @@ namespace Android.Runtime
 
     public static class JNIEnv
     {
-        static readonly Dictionary<IntPtr, string> strings = new Dictionary<IntPtr, string>();
-        static long next = 0x40000000;
-
-        public static IntPtr NewString(string text)
-        {
-            if (text == null) return IntPtr.Zero;
-            lock (strings)
-            {
-                var h = new IntPtr(++next);
-                strings[h] = text;
-                return h;
-            }
-        }
+        public static IntPtr NewString(string text) => Jvm.Ref(text);
 
         public static string GetString(IntPtr handle, JniHandleOwnership transfer)
         {
-            lock (strings) return strings.TryGetValue(handle, out var s) ? s : null;
+            var text = Jvm.Value(handle) as string;
+            if (transfer == JniHandleOwnership.TransferLocalRef) Jvm.Delete(handle);
+            return text;
         }
 
-        public static void DeleteLocalRef(IntPtr handle)
-        {
-            lock (strings) strings.Remove(handle);
-        }
+        public static void DeleteLocalRef(IntPtr handle) => Jvm.Delete(handle);
 
         public static IntPtr NewGlobalRef(IntPtr handle) => handle;
         public static void DeleteGlobalRef(IntPtr handle) { }
@@ -69,7 +58,13 @@ namespace Android.Runtime
         public static unsafe void CallVoidMethod(IntPtr handle, IntPtr methodId, JValue* args) { }
 
         public static Array GetArray(IntPtr handle, JniHandleOwnership transfer, Type elementType)
-            => Array.CreateInstance(elementType, 0);
+        {
+            var items = Jvm.Peers(handle, elementType).ToArray();
+            var array = Array.CreateInstance(elementType, items.Length);
+            items.CopyTo(array, 0);
+            if (transfer == JniHandleOwnership.TransferLocalRef) Jvm.Delete(handle);
+            return array;
+        }
     }
 
     public static class JNINativeWrapper
@@ -80,8 +75,16 @@ namespace Android.Runtime
     /// <summary>A java.util.Set seen from .NET.</summary>
     public class JavaSet<T> : HashSet<T>
     {
-        public static ICollection<T> FromJniHandle(IntPtr handle, JniHandleOwnership transfer) => new JavaSet<T>();
-        public static IntPtr ToLocalJniHandle(ICollection<T> items) => IntPtr.Zero;
+        public static ICollection<T> FromJniHandle(IntPtr handle, JniHandleOwnership transfer)
+        {
+            var set = new JavaSet<T>();
+            foreach (T item in Jvm.Peers(handle, typeof(T))) set.Add(item);
+            if (transfer == JniHandleOwnership.TransferLocalRef) Jvm.Delete(handle);
+            return set;
+        }
+
+        public static IntPtr ToLocalJniHandle(ICollection<T> items)
+            => items == null ? IntPtr.Zero : Jvm.Ref(new HashSet<object>(items.Select(i => Jvm.Value(((IJavaObject)i).Handle))));
     }
 
     /// <summary>Peer members of a class bound by Xamarin.Android.</summary>

@@ -1,9 +1,7 @@
 // Stands in for Java.Interop: JniPeerMembers (static and instance methods and fields of a bound Java class),
 // JniArgumentValue, JniObjectReference and JniPeerType, as the generated WebRTC bindings (002_Multiplatform) call them,
-// and the ExportField attribute. There is no JVM: invocations return defaults and fields keep their values per object.
+// and the ExportField attribute. The calls reach the Java-side classes through the Java VM stand-in (Jvm.cs).
 using System;
-using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace Java.Interop
 {
@@ -24,6 +22,8 @@ namespace Java.Interop
     {
         readonly long value;
         readonly double real;
+        internal long Raw => value;
+        internal double Real => real;
         public JniArgumentValue(IntPtr value) { this.value = (long)value; real = 0; }
         public JniArgumentValue(int value) { this.value = value; real = 0; }
         public JniArgumentValue(long value) { this.value = value; real = 0; }
@@ -45,9 +45,9 @@ namespace Java.Interop
         {
             ManagedPeerType = managedPeerType;
             JniPeerType = new JniPeerType(jniPeerTypeName);
-            StaticMethods = new JniStaticMethods();
-            StaticFields = new JniStaticFields();
-            InstanceMethods = new JniInstanceMethods();
+            StaticMethods = new JniStaticMethods(jniPeerTypeName);
+            StaticFields = new JniStaticFields(jniPeerTypeName);
+            InstanceMethods = new JniInstanceMethods(jniPeerTypeName);
             InstanceFields = new JniInstanceFields();
         }
 
@@ -58,41 +58,48 @@ namespace Java.Interop
         public JniInstanceMethods InstanceMethods { get; }
         public JniInstanceFields InstanceFields { get; }
 
+        static JniObjectReference Ref(object value) => new JniObjectReference(Jvm.Ref(value));
+
         public sealed unsafe class JniStaticMethods
         {
-            public JniObjectReference InvokeObjectMethod(string encodedMember, JniArgumentValue* parameters) => default;
-            public bool InvokeBooleanMethod(string encodedMember, JniArgumentValue* parameters) => false;
-            public void InvokeVoidMethod(string encodedMember, JniArgumentValue* parameters) { }
+            readonly string type;
+            internal JniStaticMethods(string type) { this.type = type; }
+            public JniObjectReference InvokeObjectMethod(string encodedMember, JniArgumentValue* parameters) => Ref(Jvm.Invoke(type, encodedMember, null, parameters));
+            public bool InvokeBooleanMethod(string encodedMember, JniArgumentValue* parameters) => (bool)Jvm.Invoke(type, encodedMember, null, parameters);
+            public void InvokeVoidMethod(string encodedMember, JniArgumentValue* parameters) => Jvm.Invoke(type, encodedMember, null, parameters);
         }
 
         public sealed class JniStaticFields
         {
-            public JniObjectReference GetObjectValue(string encodedMember) => default;
+            readonly string type;
+            internal JniStaticFields(string type) { this.type = type; }
+            public JniObjectReference GetObjectValue(string encodedMember) => Ref(Jvm.StaticField(type, encodedMember));
         }
 
         public sealed unsafe class JniInstanceMethods
         {
-            public JniObjectReference StartCreateInstance(string constructorSignature, Type declaringType, JniArgumentValue* parameters) => default;
+            readonly string type;
+            internal JniInstanceMethods(string type) { this.type = type; }
+            public JniObjectReference StartCreateInstance(string constructorSignature, Type declaringType, JniArgumentValue* parameters)
+                => Ref(Jvm.Invoke(type, "<init>." + constructorSignature, null, parameters));
             public void FinishCreateInstance(string constructorSignature, IJavaPeerable self, JniArgumentValue* parameters) { }
-            public JniObjectReference InvokeVirtualObjectMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => default;
-            public bool InvokeVirtualBooleanMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => false;
-            public void InvokeVirtualVoidMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) { }
-            public int InvokeAbstractInt32Method(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => 0;
+            public JniObjectReference InvokeVirtualObjectMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => Ref(Jvm.Invoke(type, encodedMember, Jvm.Object(self), parameters));
+            public bool InvokeVirtualBooleanMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => (bool)Jvm.Invoke(type, encodedMember, Jvm.Object(self), parameters);
+            public void InvokeVirtualVoidMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => Jvm.Invoke(type, encodedMember, Jvm.Object(self), parameters);
+            public int InvokeAbstractInt32Method(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => (int)Jvm.Invoke(type, encodedMember, Jvm.Object(self), parameters);
         }
 
-        /// <summary>Instance fields, kept per object.</summary>
+        /// <summary>Instance fields, kept on the Java object by name.</summary>
         public sealed class JniInstanceFields
         {
-            readonly ConditionalWeakTable<object, Dictionary<string, object>> values = new ConditionalWeakTable<object, Dictionary<string, object>>();
-            Dictionary<string, object> Of(object self) => values.GetOrCreateValue(self);
-            object Get(string member, object self) { var d = Of(self); lock (d) return d.TryGetValue(member, out var v) ? v : null; }
-            void Set(string member, object self, object value) { var d = Of(self); lock (d) d[member] = value; }
+            static object Get(string member, IJavaPeerable self) => Jvm.Object(self).Fields.TryGetValue(member.Substring(0, member.IndexOf('.')), out var v) ? v : null;
+            static void Set(string member, IJavaPeerable self, object value) => Jvm.Object(self).Fields[member.Substring(0, member.IndexOf('.'))] = value;
 
-            public JniObjectReference GetObjectValue(string encodedMember, IJavaPeerable self) => Get(encodedMember, self) is JniObjectReference r ? r : default;
+            public JniObjectReference GetObjectValue(string encodedMember, IJavaPeerable self) => Ref(Get(encodedMember, self));
             public bool GetBooleanValue(string encodedMember, IJavaPeerable self) => Get(encodedMember, self) is bool b && b;
             public int GetInt32Value(string encodedMember, IJavaPeerable self) => Get(encodedMember, self) is int i ? i : 0;
             public long GetInt64Value(string encodedMember, IJavaPeerable self) => Get(encodedMember, self) is long l ? l : 0;
-            public void SetValue(string encodedMember, IJavaPeerable self, JniObjectReference value) => Set(encodedMember, self, value);
+            public void SetValue(string encodedMember, IJavaPeerable self, JniObjectReference value) => Set(encodedMember, self, Jvm.Value(value.Handle));
             public void SetValue(string encodedMember, IJavaPeerable self, bool value) => Set(encodedMember, self, value);
             public void SetValue(string encodedMember, IJavaPeerable self, int value) => Set(encodedMember, self, value);
             public void SetValue(string encodedMember, IJavaPeerable self, long value) => Set(encodedMember, self, value);

@@ -21,12 +21,13 @@ namespace Java.Lang
             if (javaReference != IntPtr.Zero) SetHandle(javaReference, transfer);
         }
 
-        /// <summary>The peer's handle, given out (and mapped back to this object) the first time it is asked for.</summary>
+        /// <summary>The peer's handle, given out (and mapped back to this object) the first time it is asked for; a bound
+        /// Java class's peer (with its JniPeerMembers) has none until its Java object is made.</summary>
         public IntPtr Handle
         {
             get
             {
-                if (handle == IntPtr.Zero) SetHandle(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+                if (handle == IntPtr.Zero && JniPeerMembers == null) SetHandle(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
                 return handle;
             }
         }
@@ -54,9 +55,24 @@ namespace Java.Lang
         public static implicit operator Object(int value) => new Integer(value);
 
         public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer) where T : class
+            => GetObject(handle, typeof(T)) as T;
+
+        /// <summary>The peer of a handle; for an object of the Java side without one, a new peer of the type.</summary>
+        internal static object GetObject(IntPtr handle, Type type)
         {
-            lock (peers) return peers.TryGetValue(handle, out var o) ? o as T : null;
+            var peer = Peer(handle);
+            if (peer != null || !(Java.Interop.Jvm.Value(handle) is Java.Interop.JavaObject) || type.IsAbstract) return peer;
+            return Activator.CreateInstance(type, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic,
+                null, new object[] { handle, JniHandleOwnership.DoNotTransfer }, null);
         }
+
+        internal static Object Peer(IntPtr handle)
+        {
+            lock (peers) return peers.TryGetValue(handle, out var o) ? o : null;
+        }
+
+        /// <summary>A peer of an object of the Java side prints as Java's toString().</summary>
+        public override string ToString() => handle != IntPtr.Zero && Java.Interop.Jvm.Value(handle) is Java.Interop.JavaObject o ? o.ToString() : base.ToString();
 
         public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer) where T : class
             => GetObject<T>(handle, transfer);

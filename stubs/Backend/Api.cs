@@ -219,8 +219,7 @@ namespace Backend
             r["LogLevel"] = store.Settings.Value<int?>("LogLevel") ?? 99;
             r["resetNotification"] = false;
             r["root"] = 0;
-            r["groups"] = new JArray(store.Groups.Select(GroupJson));
-            r["items"] = new JArray(store.Items.Where(i => i.Group == 0).Select(ItemJson));
+            SubItems(r, store, 0);
             r["locations"] = new JArray(a == null ? new JObject[0] : a.Locations.Select(PlaceJson).ToArray());
             r["countries"] = new JArray(store.Countries.Select(x => new JObject { ["name"] = x.Name, ["id"] = x.Id, ["prefix"] = x.Prefix, ["code2"] = x.Code2 }));
             r["defCountry"] = store.DefaultCountry;
@@ -257,17 +256,6 @@ namespace Backend
         public static JObject PlaceJson(Place p)
         {
             return new JObject { ["id"] = p.Id, ["name"] = p.Name, ["address"] = p.Address, ["lat"] = p.Lat, ["lng"] = p.Lng };
-        }
-
-        // &id=<group> -> the group's sub-groups and items.
-        public static JObject GetSubItems(Call c)
-        {
-            int id = c.Int("id");
-            JObject r = Reply(200);
-            r["root"] = id;
-            r["groups"] = new JArray(c.Store.Groups.Where(g => g.Parent == id).Select(GroupJson));
-            r["items"] = new JArray(c.Store.Items.Where(i => i.Group == id).Select(ItemJson));
-            return r;
         }
 
         public static JObject info(Call c)

@@ -244,8 +244,8 @@ namespace ZendeTo
                 if (cartLabel != null)
                 {
                     cartLabel.Text = CartText;
+                    ShowHideCart();
                 }
-                ShowHideCart();
             });
         }
 

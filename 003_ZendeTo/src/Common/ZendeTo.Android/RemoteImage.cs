@@ -76,6 +76,7 @@ namespace ZendeTo
                 catch (Exception e)
                 {
                     Logger.Log(LogLevel.Error, "RemoteImage: unable to load " + Item + " image " + Id + ": " + e.Message);
+                    Device.BeginInvokeOnMainThread(() => OnImageLoaded?.Invoke(this, EventArgs.Empty));
                 }
                 Downloading = false;
             });

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace ZendeTo
@@ -14,6 +15,12 @@ namespace ZendeTo
             this.MainLabelFontSize = 24;
 
             DisplayComponents();
+
+            _ = Task.Run(async () =>
+            {
+                await activeOrder.RequestPrice("");
+                Device.BeginInvokeOnMainThread(RefreshButtons);
+            });
         }
 
         public override void BackClicked(object obj)

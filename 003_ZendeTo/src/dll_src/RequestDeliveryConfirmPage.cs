@@ -362,6 +362,7 @@ namespace ZendeTo
                     if (respOk)
                     {
                         activeDeliveryOrder.OrderDate = DateTime.Now;
+                        GenericOrder.ModifyingOrder = false;
 
                         activeDeliveryOrder.ResetRefereneOrder();
                         if (!GenericOrder.All.Contains(activeDeliveryOrder))

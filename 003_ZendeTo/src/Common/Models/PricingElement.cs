@@ -439,6 +439,11 @@ namespace ZendeTo
             return await base.SubmitOrderAsync(additionalParams + "&val1=" + TruckSize);
         }
 
+        public async override Task<bool> SubmitOrderModification(string additionalParams = "")
+        {
+            return await base.SubmitOrderModification(additionalParams + "&val1=" + TruckSize);
+        }
+
         static public void ResetActiveOrder()
         {
             ActiveOrderEntry = new SepticOrder();
@@ -550,6 +555,11 @@ namespace ZendeTo
         public async override Task<bool> SubmitOrderAsync(string additionalParams = "")
         {
             return await base.SubmitOrderAsync(additionalParams + FromLoc.GetUrlParams("From") + "&Desc=" + APICall.UrlEncode(Description));
+        }
+
+        public async override Task<bool> SubmitOrderModification(string additionalParams = "")
+        {
+            return await base.SubmitOrderModification(additionalParams + FromLoc.GetUrlParams("From") + "&Desc=" + APICall.UrlEncode(Description));
         }
 
         internal bool ValidDescription()

@@ -727,18 +727,15 @@ namespace ZendeTo
                             {
                                 DeliveryOrder.ActiveModifyOrderEntry.ResetRefereneOrder();
                             }
-                            MainLink.GotoPage("RequestDeliveryPickupLocPage");
-                            ClosePage();
+                            ClosePage("RequestDeliveryPickupLocPage");
                             break;
                         case OrderType.Tow:
                             TowOrder.ActiveModifyOrderEntry = GOrder as TowOrder;
-                            MainLink.GotoPage("RequestTowPickupLocPage");
-                            ClosePage();
+                            ClosePage("RequestTowPickupLocPage");
                             break;
                         case OrderType.Septic:
                             SepticOrder.ActiveModifyOrderEntry = GOrder as SepticOrder;
-                            MainLink.GotoPage("RequestSepticLocationPage");
-                            ClosePage();
+                            ClosePage("RequestSepticLocationPage");
                             break;
                     }
                 }

@@ -160,7 +160,7 @@ namespace ZendeTo
 
         public string getLabel()
         {
-            return name + " (" + position.Longitude.ToString("#.##") + "°," + position.Latitude.ToString("#.##") + "°)";
+            return name + " (" + position.Latitude.ToString("#.##") + "°," + position.Longitude.ToString("#.##") + "°)";
         }
 
         public string GetUrlParams(string pfx)

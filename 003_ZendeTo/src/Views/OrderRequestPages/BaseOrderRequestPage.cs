@@ -18,6 +18,7 @@ namespace ZendeTo
     public void SetNavigation()
     {
       menuType = GenericOrder.ModifyingOrder ? MenuType.None : MenuType.Back;
+      TerminationMethod = PageTerminationMethod.GotoMainPage;
 
       var statusTrim = DependencyService.Get<IAppVersion>().GetDeviceType == DeviceType.iPhoneX ? 35 : 20;
 

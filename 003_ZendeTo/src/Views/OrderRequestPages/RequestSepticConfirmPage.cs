@@ -77,7 +77,7 @@ namespace ZendeTo
       Device.BeginInvokeOnMainThread (async () =>
       {
         await BaseApp.BlockInterface();
-        var respOk = await activeOrder.SubmitOrderAsync ();
+        var respOk = GenericOrder.ModifyingOrder ? await activeOrder.SubmitOrderModification () : await activeOrder.SubmitOrderAsync ();
         await BaseApp.UnblockInterface ();
 
         if (respOk)
@@ -86,6 +86,7 @@ namespace ZendeTo
           GenericOrder.All.Add (activeOrder);
           Console.WriteLine ("Going to main page");
           SepticOrder.ResetActiveOrder ();
+          GenericOrder.ModifyingOrder = false;
           BaseApp.GotoMainPage ();
         }
         else

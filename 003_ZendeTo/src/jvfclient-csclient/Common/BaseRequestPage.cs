@@ -202,6 +202,7 @@ namespace ZendeTo
             if (result != null)
             {
                 rLoc.LocLabel.Text = rLoc.Pfx + ": " + result.getLabel();
+                rLoc.Loc = result;
             }
             return result;
         }

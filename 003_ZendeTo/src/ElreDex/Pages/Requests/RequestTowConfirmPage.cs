@@ -46,7 +46,7 @@ namespace ZendeTo
             Device.BeginInvokeOnMainThread(async () =>
             {
                 await BaseApp.BlockInterface();
-                bool respOk = await activeOrder.SubmitOrderAsync("");
+                bool respOk = GenericOrder.ModifyingOrder ? await activeOrder.SubmitOrderModification("") : await activeOrder.SubmitOrderAsync("");
                 await BaseApp.UnblockInterface();
 
                 if (respOk)
@@ -61,6 +61,7 @@ namespace ZendeTo
                      	Console.WriteLine("Going to main page");
 
                     TowOrder.ResetActiveOrder();
+                    GenericOrder.ModifyingOrder = false;
 
 					BaseApp.GotoMainPage();
                 }

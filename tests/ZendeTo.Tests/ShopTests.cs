@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -33,16 +34,33 @@ namespace ZendeTo.Tests
         }
 
         // Job 8: the shop's groups and items with pictures, an item page, the cart with its badge and total, the order in My Orders
+        // (after a restart too, where the app asks for the items it doesn't hold)
         [Fact]
         public void ShopItemsIntoTheCartAndTheOrderIntoMyOrders()
         {
-            using (var app = AppSession.Activated(backend, "customer", "777000011"))
+            string device = AppSession.NewDeviceDir();
+            using (var app = AppSession.Activated(backend, "customer", "777000011", device))
             {
                 string cart = FillCart(app);
                 Assert.Contains("2 x 3500 CFA", cart);
                 Assert.Contains("1 x 700 CFA", cart);
                 Assert.Contains("Total: 7700 CFA", cart);
+                Tap(app, "Confirm");
+                app.Do("answer Current Location");
+                app.Do("answer Allow");
+                app.WaitFor("Request has been submitted");
+                app.Do("answer OK");
             }
+            using (var again = new AppSession(backend, "customer", device))
+            {
+                again.Do("menu");
+                Tap(again, "My Orders");
+                string orders = again.WaitFor("Rice 5 kg");
+                Assert.Contains("7700", orders);
+                Assert.Contains("Qty = 2", orders);
+                Assert.Contains("Sugar 1 kg", orders);
+            }
+            Directory.Delete(device, true);
         }
 
         // An emptied cart says so and can't be confirmed

@@ -81,7 +81,7 @@ namespace ZendeTo
                 {
                     item = new StoreItem(id);
                     StoreGroup.UngroupedItems.Add(item);
-                    missingItems.Add(id);
+                    missingItems.Add((long)id);
                     System.Console.WriteLine("Not existing store item " + itemJson.getInt("id", 0));
 
                 }

@@ -59,6 +59,8 @@ namespace Platform
             try { message = Run(command ?? ""); }
             catch (Exception e) { message = "error: " + (e is ScreenException ? e.Message : e.ToString()); }
             MainThread.RunUntilIdle();
+            GC.Collect();   // the app is idle: the runtime may collect, as Android's does, so pages gone stop answering
+            GC.WaitForPendingFinalizers();
             var screen = Render();
             return message == null ? screen : "! " + message + Environment.NewLine + screen;
         }

@@ -24,30 +24,42 @@ namespace Xamarin.Forms
 
     public static class MessagingCenter
     {
+        // As Xamarin.Forms holds them: the subscriber weakly, and the callback's target weakly when it is the
+        // subscriber (else strongly), so a page that is gone and collected stops answering.
         class Subscription
         {
-            public object Subscriber;
+            public WeakReference Subscriber;
             public string Message;
             public Type SenderType;
             public Type ArgsType;
             public object Source;
-            public Action<object, object> Callback;
+            public MethodInfo Method;
+            public object StrongTarget;
+            public WeakReference WeakTarget;
+
+            public object Target => WeakTarget != null ? WeakTarget.Target : StrongTarget;
+            public bool Dead => !Subscriber.IsAlive || (WeakTarget != null && !WeakTarget.IsAlive);
         }
 
         static readonly List<Subscription> subscriptions = new List<Subscription>();
 
-        static void Add(object subscriber, string message, Type sender, Type args, object source, Action<object, object> callback)
+        static void Add(object subscriber, string message, Type sender, Type args, object source, Delegate callback)
         {
             if (subscriber == null) throw new ArgumentNullException(nameof(subscriber));
             if (callback == null) throw new ArgumentNullException("callback");
+            bool weak = callback.Target == subscriber;
             lock (subscriptions)
-                subscriptions.Add(new Subscription { Subscriber = subscriber, Message = message, SenderType = sender, ArgsType = args, Source = source, Callback = callback });
+                subscriptions.Add(new Subscription
+                {
+                    Subscriber = new WeakReference(subscriber), Message = message, SenderType = sender, ArgsType = args, Source = source,
+                    Method = callback.Method, StrongTarget = weak ? null : callback.Target, WeakTarget = weak ? new WeakReference(subscriber) : null
+                });
         }
 
         static void Remove(object subscriber, string message, Type sender, Type args)
         {
             lock (subscriptions)
-                subscriptions.RemoveAll(s => s.Subscriber == subscriber && s.Message == message && s.SenderType == sender && s.ArgsType == args);
+                subscriptions.RemoveAll(s => s.Dead || (s.Subscriber.Target == subscriber && s.Message == message && s.SenderType == sender && s.ArgsType == args));
         }
 
         static void Deliver(object sender, string message, Type senderType, Type argsType, object args)
@@ -55,21 +67,26 @@ namespace Xamarin.Forms
             if (sender == null) throw new ArgumentNullException(nameof(sender));
             List<Subscription> matching;
             lock (subscriptions)
+            {
+                subscriptions.RemoveAll(s => s.Dead);
                 matching = subscriptions.Where(s => s.Message == message && s.SenderType == senderType && s.ArgsType == argsType
                     && (s.Source == null || s.Source == sender)).ToList();
+            }
             foreach (var s in matching)
             {
                 bool still;
-                lock (subscriptions) still = subscriptions.Contains(s);
-                if (still) s.Callback(sender, args);
+                object target = s.Target;
+                lock (subscriptions) still = subscriptions.Contains(s) && s.Subscriber.IsAlive;
+                if (still && (target != null || s.Method.IsStatic))
+                    s.Method.Invoke(target, argsType == null ? new[] { sender } : new[] { sender, args });
             }
         }
 
         public static void Subscribe<TSender>(object subscriber, string message, Action<TSender> callback, TSender source = null) where TSender : class
-            => Add(subscriber, message, typeof(TSender), null, source, (s, a) => callback((TSender)s));
+            => Add(subscriber, message, typeof(TSender), null, source, callback);
 
         public static void Subscribe<TSender, TArgs>(object subscriber, string message, Action<TSender, TArgs> callback, TSender source = null) where TSender : class
-            => Add(subscriber, message, typeof(TSender), typeof(TArgs), source, (s, a) => callback((TSender)s, (TArgs)a));
+            => Add(subscriber, message, typeof(TSender), typeof(TArgs), source, callback);
 
         public static void Send<TSender>(TSender sender, string message) where TSender : class
             => Deliver(sender, message, typeof(TSender), null, null);

@@ -231,6 +231,7 @@ namespace Backend
             }).ToArray());
             bool admin = a != null && a.Admin > 0;
             r["TileStatus"] = new JArray(AdminTiles.Select(id => new JObject { ["id"] = id, ["enabled"] = admin, ["hidden"] = !admin }));
+            ((JArray)r["TileStatus"]).Add(MasterTile(store, a));
             r["activationStatus"] = a != null && c.App == DriverApp ? a.DriverStatus : 0;
             if (a != null)
             {

@@ -1,0 +1,96 @@
+using System;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ZendeTo.Tests
+{
+    [Collection("backend")]
+    public class SettingsTests
+    {
+        readonly BackendFixture backend;
+        public SettingsTests(BackendFixture backend) { this.backend = backend; }
+
+        // The number of the input on the screen's line that shows the text (the first such line).
+        static string N(AppSession app, string text)
+        {
+            var m = Regex.Match(app.Screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text));
+            Assert.True(m.Success, "no input with \"" + text + "\" on the screen:\n" + app.Screen);
+            return m.Groups[1].Value;
+        }
+
+        static string Tap(AppSession app, string text) => app.Do("tap " + N(app, text));
+
+        // Job 20: tile 104: vehicle photo and language; Save confirms once, on this visit and the next
+        [Fact]
+        public void DriverChangesPhotoAndLanguageAndEachSaveConfirmsOnce()
+        {
+            using (var app = AppSession.Activated(backend, "driver", "776000004"))
+            {
+                app.WaitFor("== TilePage ==");
+                Assert.DoesNotContain("icons8contactscolor48.png", app.Screen);   // no sub-accounts, no tile 301
+                Tap(app, "settingscolor50.png | Settings");
+                Assert.Contains("Auto Picture", app.WaitFor("== DriverSettingsPage =="));
+                Tap(app, "Button: Change");
+                Tap(app, "Change Picture");
+                app.Do("answer From Camera");
+                app.Do("answer Allow");
+                app.Do("answer Allow");
+                Tap(app, "Button: Save");
+                app.WaitFor("== DriverSettingsPage ==");
+                app.Do("pick " + N(app, "Picker: English") + " Francais");
+                Assert.Contains("Les paramètres ont été sauvegardés", Tap(app, "Button:    Save"));
+                Assert.Contains("== TilePage ==", app.Do("answer OK"));
+                Assert.DoesNotContain("[alert]", app.Screen);
+
+                Tap(app, "settingscolor50.png");
+                Assert.Contains("Image: (picture)", app.WaitFor("Image: (picture)"));   // the photo the backend serves
+                app.Do("pick " + N(app, "Picker: Francais") + " English");
+                Assert.Contains("Settings have been saved", Tap(app, "sauvegarder"));
+                Assert.Contains("== TilePage ==", app.Do("answer OK"));
+                Assert.DoesNotContain("[alert]", app.Screen);
+                Assert.Contains("| Settings", app.Screen);
+            }
+        }
+
+        // Job 28: a promotion with a time range (edited, saved, listed), then sent to a customer's phone
+        [Fact]
+        public void AdminSavesAPromotionAndSendsOneToACustomer()
+        {
+            using (var customer = AppSession.Activated(backend, "customer", "776000020"))
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                customer.WaitFor("== TilePage ==");
+                admin.WaitFor("== TilePage ==");
+                Tap(admin, "icons8promotion48.png");
+                Tap(admin, "Add");
+                admin.WaitFor("Time --");
+                admin.Do("type " + N(admin, "EntryCell Name") + " Van week");
+                admin.Do("pick " + N(admin, "Picker: All") + " Order Delivery");
+                admin.Do("pick " + N(admin, "Picker:  {Scooter") + " Van");
+                admin.Do("type " + N(admin, "Discount Percent") + " 10");
+                Tap(admin, "Button:   Add");
+                admin.Do("pick 3 " + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
+                Tap(admin, "Save");
+                string range = DateTime.Today.ToString("yyyy-MM-dd") + " 00:00 - " + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") + " 23:59";
+                Assert.Contains(range, admin.Screen);
+                Tap(admin, "Save");
+                Tap(admin, "Row: Van week");
+                Assert.Contains("Discount Percent (%): 10", admin.WaitFor(range));
+                Tap(admin, "Button:   -");   // the range is taken off again: no promotion runs for other tests
+                Tap(admin, "Save");
+                Tap(admin, "Row: Van week");
+                admin.WaitFor("Add");
+                Assert.DoesNotContain(range, admin.Screen);
+                Tap(admin, "Back");
+
+                admin.Do("tap 1");
+                Tap(admin, "icons8SendAd50.png");
+                admin.Do("type " + N(admin, "EntryCell Title") + " Van week");
+                admin.Do("type " + N(admin, "EntryCell URL") + " https://zendeto.example/promo/van");
+                admin.Do("type " + N(admin, "EntryCell Phone") + " 776000020");
+                Assert.Contains("Request has been submitted", Tap(admin, "Send"));
+                Assert.Contains("WebView: https://zendeto.example/promo/van", customer.WaitFor("== PromoPage =="));
+            }
+        }
+    }
+}

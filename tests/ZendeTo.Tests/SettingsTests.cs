@@ -10,15 +10,15 @@ namespace ZendeTo.Tests
         readonly BackendFixture backend;
         public SettingsTests(BackendFixture backend) { this.backend = backend; }
 
-        // The number of the input on the screen's line that shows the text (the first such line).
-        static string N(AppSession app, string text)
+        // The number of the input on the screen's line that shows the text (the first such line, or the last).
+        static string N(AppSession app, string text, bool last = false)
         {
-            var m = Regex.Match(app.Screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text));
-            Assert.True(m.Success, "no input with \"" + text + "\" on the screen:\n" + app.Screen);
-            return m.Groups[1].Value;
+            var all = Regex.Matches(app.Screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text));
+            Assert.True(all.Count > 0, "no input with \"" + text + "\" on the screen:\n" + app.Screen);
+            return all[last ? all.Count - 1 : 0].Groups[1].Value;
         }
 
-        static string Tap(AppSession app, string text) => app.Do("tap " + N(app, text));
+        static string Tap(AppSession app, string text, bool last = false) => app.Do("tap " + N(app, text, last));
 
         // Job 20: tile 104: vehicle photo and language; Save confirms once, on this visit and the next
         [Fact]
@@ -49,6 +49,46 @@ namespace ZendeTo.Tests
                 Assert.Contains("== TilePage ==", app.Do("answer OK"));
                 Assert.DoesNotContain("[alert]", app.Screen);
                 Assert.Contains("| Settings", app.Screen);
+            }
+        }
+
+        // Job 21: the master driver's sub-accounts with their balances (tile 301), then one's sales and cash by day
+        [Fact]
+        public void MasterDriverSeesSubAccountsAndASubAccountsSalesByDay()
+        {
+            using (var app = AppSession.Activated(backend, "driver", "776000001"))
+            {
+                app.WaitFor("== TilePage ==");
+                Tap(app, "icons8contactscolor48.png");
+                app.WaitFor("221776000002 | Awa Ndiaye | 12500 CFA");
+                Assert.Contains("221776000003 | Cheikh Fall | 8000 CFA", app.Screen);
+                Tap(app, "Awa Ndiaye");
+                Assert.Contains("12/01/2026 | 3000 | 2500", app.WaitFor("Date | Credit | Cash"));
+                Assert.Contains("12/02/2026 | 5000 | 0", app.Screen);
+            }
+        }
+
+        // Job 25: the admin reads the system settings and changes the air-distance factor (set back at the end)
+        [Fact]
+        public void AdminReadsAndChangesTheSystemSettings()
+        {
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                admin.WaitFor("== TilePage ==");
+                Tap(admin, "settingscolor50.png | Settings", true);
+                string factor = Regex.Match(admin.WaitFor("Air Distance Factor: "), @"Air Distance Factor: (\S+)").Groups[1].Value;
+                Assert.Contains("Max Toll (Van): 4000", admin.Screen);
+                admin.Do("type " + N(admin, "Air Distance Factor") + " 1,6");
+                Tap(admin, "Button:    Save");
+                Assert.Contains("== TilePage ==", admin.Screen);
+                Tap(admin, "settingscolor50.png | Settings", true);
+                Assert.Contains("Air Distance Factor: 1.6", admin.WaitFor("Air Distance Factor: "));
+
+                admin.Do("type " + N(admin, "Air Distance Factor") + " x");
+                Assert.Contains("Unable to complete request", Tap(admin, "Button:    Save"));
+                admin.Do("answer OK");
+                admin.Do("type " + N(admin, "Air Distance Factor") + " " + factor);
+                Assert.Contains("== TilePage ==", Tap(admin, "Button:    Save"));
             }
         }
 
@@ -90,6 +130,30 @@ namespace ZendeTo.Tests
                 admin.Do("type " + N(admin, "EntryCell Phone") + " 776000020");
                 Assert.Contains("Request has been submitted", Tap(admin, "Send"));
                 Assert.Contains("WebView: https://zendeto.example/promo/van", customer.WaitFor("== PromoPage =="));
+            }
+        }
+
+        // A promotion sent to no phone reaches every customer; an unknown phone is refused
+        [Fact]
+        public void APromotionSentToNoPhoneReachesEveryCustomer()
+        {
+            using (var one = AppSession.Activated(backend, "customer", "776000021"))
+            using (var two = AppSession.Activated(backend, "customer", "776000022"))
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                one.WaitFor("== TilePage ==");
+                two.WaitFor("== TilePage ==");
+                admin.WaitFor("== TilePage ==");
+                Tap(admin, "icons8SendAd50.png");
+                admin.Do("type " + N(admin, "EntryCell Title") + " For everyone");
+                admin.Do("type " + N(admin, "EntryCell URL") + " https://zendeto.example/promo/all");
+                admin.Do("type " + N(admin, "EntryCell Phone") + " 776000099");
+                Assert.Contains("Unable to complete request", Tap(admin, "Send"));
+                admin.Do("answer OK");
+                admin.Do("type " + N(admin, "EntryCell Phone") + " ");
+                Assert.Contains("Request has been submitted", Tap(admin, "Send"));
+                Assert.Contains("https://zendeto.example/promo/all", one.WaitFor("== PromoPage =="));
+                Assert.Contains("https://zendeto.example/promo/all", two.WaitFor("== PromoPage =="));
             }
         }
     }

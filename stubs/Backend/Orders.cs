@@ -231,6 +231,8 @@ namespace Backend
             int[] sizes = type == 2 ? new[] { 1, 2, 3, 99 } : type == 5 ? new[] { 1, 2 } : new[] { 1 };
             JObject r = Reply(200);
             r["prices"] = new JArray(sizes.Select(s => new JObject { ["param1"] = s, ["price"] = store.OrderPrice(type, s, km), ["sub"] = new JArray() }));
+            foreach (JObject p in r["prices"])
+                ApplyPromos(store, type, p);
             r["distance"] = Math.Round(km, 3);
             return r;
         }

@@ -20,6 +20,24 @@ namespace ZendeTo.Tests
 
         static string Tap(AppSession app, string text, bool last = false) => app.Do("tap " + N(app, text, last));
 
+        // A customer's delivery request from the tile page to the package sizes and their prices
+        static string Quote(AppSession app)
+        {
+            Tap(app, "Delivery");
+            while (app.Screen.Contains("answer: Allow"))
+                app.Do("answer Allow");
+            Tap(app, "Current Location");
+            Tap(app, "Choose From Map");
+            app.Do("maptap 1 14.7097 -17.4488");
+            Tap(app, "Select");
+            Tap(app, "Skip");
+            app.Do("type " + N(app, "Editor") + " A box of mangoes");
+            Tap(app, "Next");
+            return app.WaitFor("What is the package size");
+        }
+
+        static int Price(string screen, string image) => int.Parse(Regex.Match(screen, Regex.Escape(image) + @" \| (\d+) CFA").Groups[1].Value);
+
         // Job 20: tile 104: vehicle photo and language; Save confirms once, on this visit and the next
         [Fact]
         public void DriverChangesPhotoAndLanguageAndEachSaveConfirmsOnce()
@@ -68,21 +86,26 @@ namespace ZendeTo.Tests
             }
         }
 
-        // Job 25: the admin reads the system settings and changes the air-distance factor (set back at the end)
+        // Job 25: the admin reads the system settings and changes the air-distance factor (set back at the end):
+        // a customer's next delivery price follows it
         [Fact]
-        public void AdminReadsAndChangesTheSystemSettings()
+        public void AdminChangesTheAirDistanceFactorAndTheNextPriceFollows()
         {
+            int before;
+            using (var customer = AppSession.Activated(backend, "customer", "776000023"))
+                before = Price(Quote(customer), "deliverytuctuc80h.png");
             using (var admin = AppSession.Activated(backend, "driver", "770000000"))
             {
                 admin.WaitFor("== TilePage ==");
                 Tap(admin, "settingscolor50.png | Settings", true);
                 string factor = Regex.Match(admin.WaitFor("Air Distance Factor: "), @"Air Distance Factor: (\S+)").Groups[1].Value;
                 Assert.Contains("Max Toll (Van): 4000", admin.Screen);
-                admin.Do("type " + N(admin, "Air Distance Factor") + " 1,6");
-                Tap(admin, "Button:    Save");
-                Assert.Contains("== TilePage ==", admin.Screen);
+                admin.Do("type " + N(admin, "Air Distance Factor") + " 2,6");
+                Assert.Contains("== TilePage ==", Tap(admin, "Button:    Save"));
                 Tap(admin, "settingscolor50.png | Settings", true);
-                Assert.Contains("Air Distance Factor: 1.6", admin.WaitFor("Air Distance Factor: "));
+                Assert.Contains("Air Distance Factor: 2.6", admin.WaitFor("Air Distance Factor: "));
+                using (var customer = AppSession.Activated(backend, "customer", "776000024"))
+                    Assert.True(Price(Quote(customer), "deliverytuctuc80h.png") > before);
 
                 admin.Do("type " + N(admin, "Air Distance Factor") + " x");
                 Assert.Contains("Unable to complete request", Tap(admin, "Button:    Save"));
@@ -92,7 +115,7 @@ namespace ZendeTo.Tests
             }
         }
 
-        // Job 28: a promotion with a time range (edited, saved, listed), then sent to a customer's phone
+        // Job 28: a promotion with a time range (edited, saved, listed) discounts a customer's price; one is sent to his phone
         [Fact]
         public void AdminSavesAPromotionAndSendsOneToACustomer()
         {
@@ -114,6 +137,7 @@ namespace ZendeTo.Tests
                 string range = DateTime.Today.ToString("yyyy-MM-dd") + " 00:00 - " + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") + " 23:59";
                 Assert.Contains(range, admin.Screen);
                 Tap(admin, "Save");
+                Assert.Matches(@"deliveryvan80h.png \| \d+ CFA  \+ Van week -\d+ CFA", Quote(customer));
                 Tap(admin, "Row: Van week");
                 Assert.Contains("Discount Percent (%): 10", admin.WaitFor(range));
                 Tap(admin, "Button:   -");   // the range is taken off again: no promotion runs for other tests

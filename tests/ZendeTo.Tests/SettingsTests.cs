@@ -1,0 +1,184 @@
+using System;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ZendeTo.Tests
+{
+    [Collection("backend")]
+    public class SettingsTests
+    {
+        readonly BackendFixture backend;
+        public SettingsTests(BackendFixture backend) { this.backend = backend; }
+
+        // The number of the input on the screen's line that shows the text (the first such line, or the last).
+        static string N(AppSession app, string text, bool last = false)
+        {
+            var all = Regex.Matches(app.Screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text));
+            Assert.True(all.Count > 0, "no input with \"" + text + "\" on the screen:\n" + app.Screen);
+            return all[last ? all.Count - 1 : 0].Groups[1].Value;
+        }
+
+        static string Tap(AppSession app, string text, bool last = false) => app.Do("tap " + N(app, text, last));
+
+        // A customer's delivery request from the tile page to the package sizes and their prices
+        static string Quote(AppSession app)
+        {
+            Tap(app, "Delivery");
+            while (app.Screen.Contains("answer: Allow"))
+                app.Do("answer Allow");
+            Tap(app, "Current Location");
+            Tap(app, "Choose From Map");
+            app.Do("maptap 1 14.7097 -17.4488");
+            Tap(app, "Select");
+            Tap(app, "Skip");
+            app.Do("type " + N(app, "Editor") + " A box of mangoes");
+            Tap(app, "Next");
+            return app.WaitFor("What is the package size");
+        }
+
+        static int Price(string screen, string image) => int.Parse(Regex.Match(screen, Regex.Escape(image) + @" \| (\d+) CFA").Groups[1].Value);
+
+        // Job 20: tile 104: vehicle photo and language; Save confirms once, on this visit and the next
+        [Fact]
+        public void DriverChangesPhotoAndLanguageAndEachSaveConfirmsOnce()
+        {
+            using (var app = AppSession.Activated(backend, "driver", "776000004"))
+            {
+                app.WaitFor("== TilePage ==");
+                Assert.DoesNotContain("icons8contactscolor48.png", app.Screen);   // no sub-accounts, no tile 301
+                Tap(app, "settingscolor50.png | Settings");
+                Assert.Contains("Auto Picture", app.WaitFor("== DriverSettingsPage =="));
+                Tap(app, "Button: Change");
+                Tap(app, "Change Picture");
+                app.Do("answer From Camera");
+                app.Do("answer Allow");
+                app.Do("answer Allow");
+                Tap(app, "Button: Save");
+                app.WaitFor("== DriverSettingsPage ==");
+                app.Do("pick " + N(app, "Picker: English") + " Francais");
+                Assert.Contains("Les paramètres ont été sauvegardés", Tap(app, "Button:    Save"));
+                Assert.Contains("== TilePage ==", app.Do("answer OK"));
+                Assert.DoesNotContain("[alert]", app.Screen);
+
+                Tap(app, "settingscolor50.png");
+                Assert.Contains("Image: (picture)", app.WaitFor("Image: (picture)"));   // the photo the backend serves
+                app.Do("pick " + N(app, "Picker: Francais") + " English");
+                Assert.Contains("Settings have been saved", Tap(app, "sauvegarder"));
+                Assert.Contains("== TilePage ==", app.Do("answer OK"));
+                Assert.DoesNotContain("[alert]", app.Screen);
+                Assert.Contains("| Settings", app.Screen);
+            }
+        }
+
+        // Job 21: the master driver's sub-accounts with their balances (tile 301), then one's sales and cash by day
+        [Fact]
+        public void MasterDriverSeesSubAccountsAndASubAccountsSalesByDay()
+        {
+            using (var app = AppSession.Activated(backend, "driver", "776000001"))
+            {
+                app.WaitFor("== TilePage ==");
+                Tap(app, "icons8contactscolor48.png");
+                app.WaitFor("221776000002 | Awa Ndiaye | 12500 CFA");
+                Assert.Contains("221776000003 | Cheikh Fall | 8000 CFA", app.Screen);
+                Tap(app, "Awa Ndiaye");
+                Assert.Contains("12/01/2026 | 3000 | 2500", app.WaitFor("Date | Credit | Cash"));
+                Assert.Contains("12/02/2026 | 5000 | 0", app.Screen);
+            }
+        }
+
+        // Job 25: the admin reads the system settings and changes the air-distance factor (set back at the end):
+        // a customer's next delivery price follows it
+        [Fact]
+        public void AdminChangesTheAirDistanceFactorAndTheNextPriceFollows()
+        {
+            int before;
+            using (var customer = AppSession.Activated(backend, "customer", "776000023"))
+                before = Price(Quote(customer), "deliverytuctuc80h.png");
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                admin.WaitFor("== TilePage ==");
+                Tap(admin, "settingscolor50.png | Settings", true);
+                string factor = Regex.Match(admin.WaitFor("Air Distance Factor: "), @"Air Distance Factor: (\S+)").Groups[1].Value;
+                Assert.Contains("Max Toll (Van): 4000", admin.Screen);
+                admin.Do("type " + N(admin, "Air Distance Factor") + " 2,6");
+                Assert.Contains("== TilePage ==", Tap(admin, "Button:    Save"));
+                Tap(admin, "settingscolor50.png | Settings", true);
+                Assert.Contains("Air Distance Factor: 2.6", admin.WaitFor("Air Distance Factor: "));
+                using (var customer = AppSession.Activated(backend, "customer", "776000024"))
+                    Assert.True(Price(Quote(customer), "deliverytuctuc80h.png") > before);
+
+                admin.Do("type " + N(admin, "Air Distance Factor") + " x");
+                Assert.Contains("Unable to complete request", Tap(admin, "Button:    Save"));
+                admin.Do("answer OK");
+                admin.Do("type " + N(admin, "Air Distance Factor") + " " + factor);
+                Assert.Contains("== TilePage ==", Tap(admin, "Button:    Save"));
+            }
+        }
+
+        // Job 28: a promotion with a time range (edited, saved, listed) discounts a customer's price; one is sent to his phone
+        [Fact]
+        public void AdminSavesAPromotionAndSendsOneToACustomer()
+        {
+            using (var customer = AppSession.Activated(backend, "customer", "776000020"))
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                customer.WaitFor("== TilePage ==");
+                admin.WaitFor("== TilePage ==");
+                Tap(admin, "icons8promotion48.png");
+                Tap(admin, "Add");
+                admin.WaitFor("Time --");
+                admin.Do("type " + N(admin, "EntryCell Name") + " Van week");
+                admin.Do("pick " + N(admin, "Picker: All") + " Order Delivery");
+                admin.Do("pick " + N(admin, "Picker:  {Scooter") + " Van");
+                admin.Do("type " + N(admin, "Discount Percent") + " 10");
+                Tap(admin, "Button:   Add");
+                admin.Do("pick 3 " + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
+                Tap(admin, "Save");
+                string range = DateTime.Today.ToString("yyyy-MM-dd") + " 00:00 - " + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") + " 23:59";
+                Assert.Contains(range, admin.Screen);
+                Tap(admin, "Save");
+                Assert.Matches(@"deliveryvan80h.png \| \d+ CFA  \+ Van week -\d+ CFA", Quote(customer));
+                Tap(admin, "Row: Van week");
+                Assert.Contains("Discount Percent (%): 10", admin.WaitFor(range));
+                Tap(admin, "Button:   -");   // the range is taken off again: no promotion runs for other tests
+                Tap(admin, "Save");
+                Tap(admin, "Row: Van week");
+                admin.WaitFor("Add");
+                Assert.DoesNotContain(range, admin.Screen);
+                Tap(admin, "Back");
+
+                admin.Do("tap 1");
+                Tap(admin, "icons8SendAd50.png");
+                admin.Do("type " + N(admin, "EntryCell Title") + " Van week");
+                admin.Do("type " + N(admin, "EntryCell URL") + " https://zendeto.example/promo/van");
+                admin.Do("type " + N(admin, "EntryCell Phone") + " 776000020");
+                Assert.Contains("Request has been submitted", Tap(admin, "Send"));
+                Assert.Contains("WebView: https://zendeto.example/promo/van", customer.WaitFor("== PromoPage =="));
+            }
+        }
+
+        // A promotion sent to no phone reaches every customer; an unknown phone is refused
+        [Fact]
+        public void APromotionSentToNoPhoneReachesEveryCustomer()
+        {
+            using (var one = AppSession.Activated(backend, "customer", "776000021"))
+            using (var two = AppSession.Activated(backend, "customer", "776000022"))
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                one.WaitFor("== TilePage ==");
+                two.WaitFor("== TilePage ==");
+                admin.WaitFor("== TilePage ==");
+                Tap(admin, "icons8SendAd50.png");
+                admin.Do("type " + N(admin, "EntryCell Title") + " For everyone");
+                admin.Do("type " + N(admin, "EntryCell URL") + " https://zendeto.example/promo/all");
+                admin.Do("type " + N(admin, "EntryCell Phone") + " 776000099");
+                Assert.Contains("Unable to complete request", Tap(admin, "Send"));
+                admin.Do("answer OK");
+                admin.Do("type " + N(admin, "EntryCell Phone") + " ");
+                Assert.Contains("Request has been submitted", Tap(admin, "Send"));
+                Assert.Contains("https://zendeto.example/promo/all", one.WaitFor("== PromoPage =="));
+                Assert.Contains("https://zendeto.example/promo/all", two.WaitFor("== PromoPage =="));
+            }
+        }
+    }
+}

@@ -58,7 +58,6 @@ namespace Backend
     {
         const int DriverApp = 2;
         static readonly string[] Unsigned = { "SendActivationCode", "ValidateActivationCode", "GetAppInitView" };
-        static readonly int[] AdminTiles = { 201, 202, 203, 204, 205, 206, 207, 208 };
 
         public static JObject Reply(int msgNo)
         {
@@ -229,8 +228,7 @@ namespace Backend
                 ["id"] = n.Id, ["title"] = n.Title, ["body"] = n.Body, ["data"] = n.Data, ["creationdate"] = Store.Time(n.Created),
                 ["type"] = n.Type, ["validity"] = n.Validity
             }).ToArray());
-            bool admin = a != null && a.Admin > 0;
-            r["TileStatus"] = new JArray(AdminTiles.Select(id => new JObject { ["id"] = id, ["enabled"] = admin, ["hidden"] = !admin }));
+            r["TileStatus"] = TileStatus(a);
             r["activationStatus"] = a != null && c.App == DriverApp ? a.DriverStatus : 0;
             if (a != null)
             {

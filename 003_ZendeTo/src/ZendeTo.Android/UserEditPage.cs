@@ -180,7 +180,7 @@ namespace ZendeTo
                 var dat = (DeliveryAutoType)DriverAutoTypePicker.SelectedItem;
                 user.AutoSize = dat.Size;
             }
-            else
+            else if (user.IsSeptic)
             {
                 var dat = (SepticAutoType)SepticAutoTypePicker.SelectedItem;
                 user.AutoSize = dat.Size;

@@ -156,7 +156,7 @@ namespace Backend
             long me = c.Account.Id;
             if (c.Has("admin") && c.Account.Admin > 0)
                 return "admin";
-            if (c.Has("driver") && o.DriverId == me)
+            if (c.Has("driver") && (o.DriverId == me || o.OfferTo == me))
                 return "driver";
             if (o.CustomerId == me || o.Shares.Contains(me))
                 return "customer";
@@ -275,6 +275,7 @@ namespace Backend
             o.Status = o.Pmt == 5 ? 13 : 1;                  // Orange Money: waiting for its payment
             o.History.Add(new OrderStatusEntry { Status = o.Status, Time = o.Created });
             store.Orders.Add(o);
+            store.OfferOrder(o);
             store.Log("order " + o.Id + " type " + o.Type + " price " + o.Price + " from " + c.Phone);
             JObject r = Reply(200);
             r["OrderId"] = o.Id;

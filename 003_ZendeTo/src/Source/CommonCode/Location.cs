@@ -308,7 +308,7 @@ namespace ZendeTo
 				case LocationType.Position:
                     if (checkPosition)
                         return OtherExtensions.Distance(this.position,loc.position) < 0.000001;
-                    return loc == this;
+                    return loc == this || OtherExtensions.Distance(this.position,loc.position) < 0.000001;
 
 				default :
 					return false;

@@ -35,8 +35,8 @@ namespace ZendeTo
 
 						if (respOK)
 						{
+							await ClosePageAsync();
 							OtherExtensions.DoNotAwait(BaseApp.ShowModalPage(new OrderDetailPage(GOrder, OrderListType.Driver, OrderDetailPageType.Action), true));
-							ClosePage();
 						}
 						else
 							await DisplayErrorAlert(Trx.Error_UnableToCompleteRequest);

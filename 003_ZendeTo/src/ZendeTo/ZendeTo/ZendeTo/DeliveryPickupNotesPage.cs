@@ -69,7 +69,7 @@ namespace ZendeTo
                 await BaseApp.UnblockInterface();
                 if (respOk)
                 {
-                    int pageToClose = activeDeliveryOrder.PaymentLocationIsDeliveryLocation() ? 3 : 4;
+                    int pageToClose = activeDeliveryOrder.PaymentLocationIsPickupLocation() ? 4 : 3;
                     ClosePage("", null, false, pageToClose);
                 } else
                 {

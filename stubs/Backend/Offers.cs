@@ -21,8 +21,9 @@ namespace Backend
     public partial class Store
     {
         Timer offerTimer;
+        public Dictionary<string, DateTime> Seen = new Dictionary<string, DateTime>();     // a device's last fetch of its pushes
 
-        // A driver app with a device registered is online; septic trucks must be of the order's size
+        // A driver app is online while its device fetches its pushes; septic trucks must be of the order's size
         static bool Serves(Account a, Order o)
         {
             switch (o.Type)
@@ -41,7 +42,7 @@ namespace Backend
             EndOffer(o);
             if (o.DriverId > 0 || o.Status != 1 || !new[] { 2, 3, 5, 6 }.Contains(o.Type))
                 return;
-            Account d = Enumerable.Reverse(Devices).Where(x => x.App == 2).Select(x => AccountById(x.UserId))
+            Account d = Enumerable.Reverse(Devices).Where(x => x.App == 2 && Seen.ContainsKey(x.Token) && Seen[x.Token] > DateTime.UtcNow.AddSeconds(-10)).Select(x => AccountById(x.UserId))
                 .FirstOrDefault(a => a != null && a.DriverStatus == 0 && Serves(a, o) && !o.OfferedTo.Contains(a.Id));
             if (d == null)
             {

@@ -187,6 +187,7 @@ namespace Backend
         public JArray TakePushes(string token)
         {
             List<JObject> list;
+            Seen[token] = DateTime.UtcNow;
             if (!Pushes.TryGetValue(token, out list))
                 return new JArray();
             Pushes.Remove(token);

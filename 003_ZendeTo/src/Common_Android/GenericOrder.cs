@@ -55,6 +55,9 @@ namespace ZendeTo
         public byte[] DeliveryImageStream;
 
         public string DeliveryNotes;
+        public byte[] PickupImageStream;
+        public string PickupNotes;
+        public static GenericOrder ActiveDriverOrder;
 
         public bool Shared;
 
@@ -715,6 +718,41 @@ namespace ZendeTo
                     return true;
             }
             return false;
+        }
+
+        public virtual async Task<bool> SubmitOrderPickup(string additionalParams = "")
+        {
+
+            JsonObj resp = await APICall.CallAndWaitAsync("OrderUpdate",
+                "&updateType=Pickup&item=Order&id=" + Id + "&notes=" + APICall.UrlEncode(PickupNotes) + additionalParams);
+            Console.WriteLine("Submit Order Pickup Response Received");
+            if (resp == null)
+            {
+                return false;
+            }
+            else
+            {
+                int MessageCode = resp.getInt("msg_no", 0);
+                Logger.Log(LogLevel.Info, "Order Response Code = " + MessageCode);
+                switch (MessageCode)
+                {
+                    case 200:
+                        Status = OrderStatus.OrderPickedUp;
+                        if (PickupImageStream != null)
+                        {
+                            Dictionary<string, string> param = new Dictionary<string, string>
+                    {
+                        { "type", "6" } ,
+                        { "item", "Order" } ,
+                        { "itemId", "" + Id }
+                    };
+                            APICall.UploadFile(param, PickupImageStream);
+                        }
+                        return true;
+                    default:
+                        return false;
+                }
+            }
         }
 
         //Driver and Admin Delivery

@@ -7,7 +7,7 @@ namespace ZendeTo
     {
         Button BackButton;
         Button NextButton;
-        DeliveryOrder activeDeliveryOrder;
+        GenericOrder activeDeliveryOrder;
         private Editor DescEditor;
 
         public DeliveryDropoffNotesPage() : base(true)
@@ -18,7 +18,7 @@ namespace ZendeTo
             string pageTitle =  Translation.GetText(Trx.General_AddNotes) + ":";
             string pageImage = "icons8text30.png";
 
-            activeDeliveryOrder = DeliveryOrder.ActiveOrderEntry;
+            activeDeliveryOrder = GenericOrder.ActiveDriverOrder;
 
             DescEditor = new Editor()
             {

@@ -9,7 +9,7 @@ namespace ZendeTo
     {
         Button BackButton;
         Button NextButton;
-        DeliveryOrder activeDeliveryOrder;
+        GenericOrder activeDeliveryOrder;
         private Button CameraBtn;
         private Button LibraryBtn;
         private bool CameraSupported = true;
@@ -21,7 +21,7 @@ namespace ZendeTo
             menuType = MenuType.None;
             TerminationMethod = PageTerminationMethod.ModalPop;
 
-            activeDeliveryOrder = DeliveryOrder.ActiveOrderEntry;
+            activeDeliveryOrder = GenericOrder.ActiveDriverOrder;
 
             string pageTitle = Translation.GetText(Trx.Delivery_TakeDeliveryPicture);
             string pageImage = "icons8camera30.png";

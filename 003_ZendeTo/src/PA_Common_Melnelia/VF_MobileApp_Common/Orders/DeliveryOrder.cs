@@ -43,8 +43,6 @@ namespace ZendeTo
             Loc = to;
         }
 
-        public byte[] PickupImageStream;
-        public string PickupNotes;
 
         public const int NUM_OF_WEIGHT_CHOICES = 3;
         public const int NUM_OF_SIZE_CHOICES = 3;
@@ -256,40 +254,6 @@ namespace ZendeTo
             return PaymentRequired(SizeCategory);
         }
 
-        public virtual async Task<bool> SubmitOrderPickup(string additionalParams = "")
-        {
-
-            JsonObj resp = await APICall.CallAndWaitAsync("OrderUpdate",
-                "&updateType=Pickup&item=Order&id=" + Id + "&notes=" + APICall.UrlEncode(PickupNotes) + additionalParams);
-            Console.WriteLine("Submit Order Pickup Response Received");
-            if (resp == null)
-            {
-                return false;
-            }
-            else
-            {
-                int MessageCode = resp.getInt("msg_no", 0);
-                Logger.Log(LogLevel.Info, "Order Response Code = " + MessageCode);
-                switch (MessageCode)
-                {
-                    case 200:
-                        Status = OrderStatus.OrderPickedUp;
-                        if (PickupImageStream != null)
-                        {
-                            Dictionary<string, string> param = new Dictionary<string, string>
-                    {
-                        { "type", "6" } ,
-                        { "item", "Order" } ,
-                        { "itemId", "" + Id }
-                    };
-                            APICall.UploadFile(param, PickupImageStream);
-                        }
-                        return true;
-                    default:
-                        return false;
-                }
-            }
-        }
         public static List<DeliveryAutoType> GetSizeList()
         {
 

@@ -4,14 +4,14 @@ namespace ZendeTo
 {
     public class ConfirmPaymentCollectionPage : BaseRequestButtonListPage
     {
-        private DeliveryOrder activeDeliveryOrder;
+        private GenericOrder activeDeliveryOrder;
         public bool PaymentCollected;
 
         public ConfirmPaymentCollectionPage() : base(Trx.Payment_DidYouCollectPayment, "", 2, true)
         {
             menuType = MenuType.None;
             TerminationMethod = PageTerminationMethod.ModalPop;
-            activeDeliveryOrder = DeliveryOrder.ActiveOrderEntry;
+            activeDeliveryOrder = GenericOrder.ActiveDriverOrder;
             ViewUnderTitle = new Label
             {
                 TextColor = Color.LimeGreen,

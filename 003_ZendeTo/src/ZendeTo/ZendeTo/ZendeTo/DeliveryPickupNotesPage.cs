@@ -9,7 +9,7 @@ namespace ZendeTo
     {
         private Button BackButton;
         private Button NextButton;
-        private DeliveryOrder activeDeliveryOrder;
+        private GenericOrder activeDeliveryOrder;
         private Editor DescEditor;
 
         public DeliveryPickupNotesPage() : base(true)
@@ -20,7 +20,7 @@ namespace ZendeTo
             String title = Translation.GetText(Trx.General_AddNotes) + ":";
             String imageName = "icons8text30.png";
 
-            activeDeliveryOrder = DeliveryOrder.ActiveOrderEntry;
+            activeDeliveryOrder = GenericOrder.ActiveDriverOrder;
 
             DescEditor = new Editor { Text = activeDeliveryOrder.PickupNotes, VerticalOptions = LayoutOptions.FillAndExpand };
 

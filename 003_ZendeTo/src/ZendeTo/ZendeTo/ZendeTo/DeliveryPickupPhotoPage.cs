@@ -9,7 +9,7 @@ namespace ZendeTo
     {
         private Button BackButton;
         private Button NextButton;
-        private DeliveryOrder activeDeliveryOrder;
+        private GenericOrder activeDeliveryOrder;
         private Button CameraBtn;
         private Button LibraryBtn;
         private Image ChosenImage;
@@ -21,7 +21,7 @@ namespace ZendeTo
             menuType = MenuType.None;
             TerminationMethod = PageTerminationMethod.ModalPop;
 
-            activeDeliveryOrder = DeliveryOrder.ActiveOrderEntry;
+            activeDeliveryOrder = GenericOrder.ActiveDriverOrder;
 
             String title = Translation.GetText(Trx.Delivery_TakePickupPicture);
             String imageName = "icons8camera30.png";

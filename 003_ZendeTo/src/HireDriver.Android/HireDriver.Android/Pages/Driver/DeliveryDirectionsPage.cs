@@ -176,13 +176,13 @@ namespace ZendeTo
 		{
 			if (DeliveryDirection == DeliveryDirectionType.Delivery)
 			{
-				DeliveryOrder.ActiveOrderEntry = (DeliveryOrder)GenericOrder.GetOrder(OrderId, OrderListType.Driver);
+				GenericOrder.ActiveDriverOrder = GenericOrder.GetOrder(OrderId, OrderListType.Driver);
 
 				OtherExtensions.DoNotAwait(BaseApp.ShowModalPage(new DeliveryDropoffPhotoPage(), true));
 			}
 			else
 			{
-				DeliveryOrder.ActiveOrderEntry = (DeliveryOrder)GenericOrder.GetOrder(OrderId, OrderListType.Driver);
+				GenericOrder.ActiveDriverOrder = GenericOrder.GetOrder(OrderId, OrderListType.Driver);
 
 				OtherExtensions.DoNotAwait(BaseApp.ShowModalPage(new DeliveryPickupPhotoPage(), true));
 			}

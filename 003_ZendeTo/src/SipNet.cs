@@ -21,6 +21,12 @@ namespace ZendeTo
 		private string uuid = "";
 		private long orderId;
 		private int _CallPurpose;
+		private static long lastSession;
+		private long sessionId;
+		private Request callRequest;
+		private bool incoming;
+		private bool answered;
+		private string registration = "Unregistered";
 		
 		public void setDelegate(ISIPPhoneDelegate iSIPPhoneDelegate)
 		{
@@ -81,24 +87,54 @@ namespace ZendeTo
 
         public void answer()
 		{
-			Logger.Log(LogLevel.Info, "SipNet: Need to implement RejectCall");
+			if (callRequest == null || !incoming || answered)
+				return;
+			answered = true;
+			client.SendResponse(callRequest, 200, "OK");
 		}
 
         public bool call(string phone, List<NameValueItem> headers)
         {
-			Logger.Log(LogLevel.Info, "SipNet: Need to implement RejectCall");
+			if (client == null || callRequest != null)
+			{
+				Logger.Log(LogLevel.Warning, "SipNet: can't call " + phone + (client == null ? ", not registered" : ", a call is on"));
+				return false;
+			}
+			Invite invite = new Invite();
+			invite.Uri = "sip:" + phone + "@" + host;
+			invite.From = new ContactInfo(user, "sip:" + user + "@" + host);
+			invite.To = new ContactInfo(phone, "sip:" + phone + "@" + host);
+			invite.CallID = uuid;
+			foreach (NameValueItem header in headers ?? new List<NameValueItem>())
+				invite.Headers[header.Name] = header.Value;
+			callRequest = invite;
+			incoming = false;
+			answered = false;
+			client.SendRequest(invite);
             return true;
         }
 
         public string getRegistrationStatus()
 		{
-			Logger.Log(LogLevel.Info, "SipNet: Need to implement RejectCall");
-            return "";
+            return registration;
         }
 
         public void hangup()
 		{
-			Logger.Log(LogLevel.Info, "SipNet: Need to implement RejectCall");
+			if (callRequest == null)
+				return;
+			if (incoming && !answered)
+			{
+				rejectCall();
+				return;
+			}
+			Request end = answered ? (Request)new Bye() : new Cancel();
+			end.Uri = callRequest.Uri;
+			end.From = new ContactInfo(user, "sip:" + user + "@" + host);
+			end.To = incoming ? callRequest.From : callRequest.To;
+			end.CallID = callRequest.CallID;
+			callRequest = null;
+			client.SendRequest(end);
         }
 
         public bool microphoneEnabled(bool request)
@@ -109,7 +145,7 @@ namespace ZendeTo
 
         public void mute(bool mt)
 		{
-			Logger.Log(LogLevel.Info, "SipNet: Need to implement RejectCall");
+			AudioManager().MicrophoneMute = mt;
         }
 
         public bool PermissionGranted()
@@ -120,6 +156,15 @@ namespace ZendeTo
 
         public void register()
 		{
+			if (user == "YOUR_SIP_USER")
+			{
+				Logger.Log(LogLevel.Info, "SipNet: no SIP account yet");
+				return;
+			}
+			if (client != null && client.Username != user)
+				unregister();
+			if (client == null)
+			{
 			client = new SipClient(host, port, user, pass);
 			logger = new Independentsoft.Sip.Logger();
 			logger.WriteLog += new WriteLogEventHandler(OnWriteLog);
@@ -127,6 +172,8 @@ namespace ZendeTo
 			client.ReceiveRequest += new ReceiveRequestEventHandler(OnReceiveRequest);
 			client.ReceiveResponse += new ReceiveResponseEventHandler(OnReceiveResponse);
 			client.Connect();
+			}
+			registration = "Registering";
 
 			string sipuri = "sip:" + user + "@" + host;
 
@@ -140,7 +187,10 @@ namespace ZendeTo
 
         public void rejectCall()
 		{
-			Logger.Log(LogLevel.Info, "SipNet: Need to implement RejectCall");
+			if (callRequest == null || !incoming || answered)
+				return;
+			client.SendResponse(callRequest, 603, "Decline");
+			callRequest = null;
         }
 
         public void RequestPermissions()
@@ -156,13 +206,126 @@ namespace ZendeTo
 
         public void speaker(bool spkr)
 		{
-			Logger.Log(LogLevel.Info, "SipNet: Need to implement RejectCall");
+			AudioManager().SpeakerphoneOn = spkr;
         }
 
         public void unregister()
 		{
-			Logger.Log(LogLevel.Info, "SipNet: Need to implement RejectCall");
+			if (client == null)
+				return;
+			string sipuri = "sip:" + client.Username + "@" + host;
+			Register request = new Register();
+			request.Uri = "sip:" + host;
+			request.From = new ContactInfo(client.Username, sipuri);
+			request.To = new ContactInfo(client.Username, sipuri);
+			request.Expires = 0;
+			client.SendRequest(request);
+			client.Disconnect();
+			client = null;
+			Status(global::ZendeTo.Droid.SIPService.RegisterStatusAction, registration = "Unregistered");
         }
+
+		static global::Android.Media.AudioManager AudioManager()
+		{
+			return (global::Android.Media.AudioManager)global::Android.App.Application.Context.GetSystemService(global::Android.Content.Context.AudioService);
+		}
+
+		// Reported as SIPService's broadcasts, which PortMessageReceiver handles on the main thread.
+		void Status(string action, string description)
+		{
+			global::Android.Content.Intent intent = new global::Android.Content.Intent(action);
+			intent.PutExtra("Description", description);
+			intent.PutExtra("SessionID", sessionId);
+			global::Android.App.Application.Context.SendBroadcast(intent);
+		}
+
+		void CallStatus(string status)
+		{
+			if (status != "Ringing" && status != "Answered")
+				callRequest = null;
+			Status(global::ZendeTo.Droid.SIPService.CallStatusAction, status);
+		}
+
+		// The app's CallType for the extension the caller dialled (the relay's kinds).
+		static int Purpose(string extension)
+		{
+			string kind = extension.TrimEnd("0123456789".ToCharArray());
+			if (kind == "t")
+				return (int)CallType.Taxi;
+			if (kind == "d" || kind == "o" || kind == "od" || kind == "op")
+				return (int)CallType.Delivery;
+			if (kind == "c" || kind == "h")
+				return (int)CallType.Support;
+			return (int)CallType.Call;
+		}
+
+		void Received(Request request)
+		{
+			bool current = callRequest != null && request.CallID == callRequest.CallID;
+			switch (request.Method)
+			{
+				case "INVITE":
+					if (callRequest != null)
+					{
+						client.SendResponse(request, 486, "Busy Here");
+						return;
+					}
+					callRequest = request;
+					incoming = true;
+					answered = false;
+					sessionId = ++lastSession;
+					uuid = request.CallID;
+					string location;
+					string[] latLng = (request.Headers.TryGetValue("X-Location", out location) ? location : "").Split(',');
+					double lat, lng;
+					callerPosition = latLng.Length == 2 && double.TryParse(latLng[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lat)
+						&& double.TryParse(latLng[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lng) ? new Xamarin.Forms.Maps.Position(lat, lng) : new Xamarin.Forms.Maps.Position(0, 0);
+					string order;
+					orderId = request.Headers.TryGetValue("X-OrderId", out order) && long.TryParse(order, out orderId) ? orderId : 0;
+					_CallPurpose = Purpose(request.To.DisplayName ?? "");
+					client.SendResponse(request, 180, "Ringing");
+					BaseCallManager.IncomingSIPCall(sessionId, callerPosition, uuid, orderId, _CallPurpose);
+					break;
+				case "BYE":
+				case "CANCEL":
+					client.AcceptRequest(request);
+					if (current)
+						CallStatus("Ended");
+					break;
+				case "ACK":
+					break;
+				default:
+					client.AcceptRequest(request);
+					break;
+			}
+		}
+
+		void Received(Response response)
+		{
+			if (response.Method == "REGISTER")
+			{
+				registration = response.StatusCode == 200 ? "Registered" : "Failed";
+				Status(global::ZendeTo.Droid.SIPService.RegisterStatusAction, registration);
+				return;
+			}
+			if (callRequest == null || incoming || response.CallID != callRequest.CallID || response.Method != "INVITE")
+				return;
+			if (response.StatusCode == 180)
+				CallStatus("Ringing");
+			else if (response.StatusCode == 200)
+			{
+				Ack ack = new Ack();
+				ack.Uri = callRequest.Uri;
+				ack.From = callRequest.From;
+				ack.To = callRequest.To;
+				ack.CallID = callRequest.CallID;
+				client.SendRequest(ack);
+				answered = true;
+				CallStatus("Answered");
+			}
+			else if (response.StatusCode >= 300)
+				CallStatus("Failed");
+		}
 
 		public static SipNet SharedInstance;
 		private SIPTransportType transport = SIPTransportType.UDP;
@@ -237,6 +400,7 @@ namespace ZendeTo
 		public bool StartCall(BaseActiveCall call, List<NameValueItem> headers)
 		{
 			uuid = call.UUID;
+			call.SessionId = sessionId = ++lastSession;
 			return this.call(call.Contact, headers);
 		}
 
@@ -271,17 +435,18 @@ namespace ZendeTo
 			return true;
 		}
 
-		private static void OnReceiveRequest(object sender, RequestEventArgs e)
+		private void OnReceiveRequest(object sender, RequestEventArgs e)
 		{
 			Logger.Log(LogLevel.Info, "Received Request: ");
 			Logger.Log(LogLevel.Info, e.Request.ToString());
-			client.AcceptRequest(e.Request);
+			Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Received(e.Request));
 		}
 
-		private static void OnReceiveResponse(object sender, ResponseEventArgs e)
+		private void OnReceiveResponse(object sender, ResponseEventArgs e)
 		{
 			Logger.Log(LogLevel.Info, "Received Response: ");
 			Logger.Log(LogLevel.Info, e.Response.ToString());
+			Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Received(e.Response));
 		}
 
 		private static void OnWriteLog(object sender, WriteLogEventArgs e)

@@ -236,7 +236,7 @@ namespace Backend
             {
                 r["account"] = UserJson(a);
                 r["balance"] = a.Balance;
-                r["sipUser"] = a.Phone;
+                r["sipUser"] = Store.SipUser(a, c.App);
                 r["sipPassword"] = a.SipPassword;
                 r["sipDomain"] = c.Host;
                 r["sipPort"] = c.Port;

@@ -1,15 +1,18 @@
 // Stand-in for the SIP server the app registers with: a relay of SIP messages carried as JSON over HTTP.
 // POST sip/send {from, to, method, status, callId, headers{}, body}; GET sip/<user> hands out and removes what is queued.
-// - SIP user = the account's phone (GetAppInitView's sipUser). A request has status 0; a response has its status code
-//   (method then names the request it answers).
+// - SIP user = "<phone>-<app>" (GetAppInitView's sipUser): one per account and app, so the customer and driver apps of
+//   one person each get their own calls. A request has status 0; a response has its status code (method then names
+//   the request it answers).
 // - REGISTER records `from` as online (headers.Expires "0": offline) and queues a 200 back to it.
 // - INVITE with a new callId goes to the user behind the dialled extension (`to`, "sip:" and "@host" ignored):
 //   t<taxi id> the taxi driver; d<order id> the order's driver; o<order id> the order's customer; od / op<order id>
 //   (dialled by the driver: delivery / pickup contact) the order's customer; c1 customer service (an admin, online first);
 //   h<chat id> the chat's other party (customer service when it has none); a plain phone of an account, that account.
 //   Its headers are carried (X-Location, X-OrderId) and X-DestType (CallDestType), X-RefType, X-RefId are added.
-//   Unknown extension -> 404 back to the caller; callee offline -> a "voip" push wakes it and the INVITE waits in its
-//   queue, or 480 back when it has no device.
+//   The callee's app: the driver app for a taxi, a driver or customer service, else the customer app; another app of
+//   the callee's when only that one is registered.
+//   Unknown extension -> 404 back to the caller; callee offline -> a "voip" push wakes that app and the INVITE waits in
+//   its queue, or 480 back when it has no device.
 // - A response with a known callId goes back to `from`, who sent the request (SIP keeps the request's From in its
 //   responses); ACK, BYE and CANCEL go to the other side of that call.
 
@@ -33,6 +36,27 @@ namespace Backend
         public HashSet<string> SipOnline = new HashSet<string>();
         public List<SipCall> SipCalls = new List<SipCall>();
         public Dictionary<string, List<JObject>> SipQueues = new Dictionary<string, List<JObject>>();
+
+        public static string SipUser(Account a, int app)
+        {
+            return a.Phone + "-" + app;
+        }
+
+        public Account SipAccount(string user)
+        {
+            return AccountByPhone(user.Split('-')[0]);
+        }
+
+        // The SIP user a call to this account goes to (null: none registered and no device)
+        string SipCallee(Account callee, bool driverApp)
+        {
+            string driverUser = SipUser(callee, 2);
+            List<string> online = SipOnline.Where(u => SipAccount(u) == callee).OrderBy(u => (u == driverUser) == driverApp ? 0 : 1).ToList();
+            if (online.Count > 0)
+                return online[0];
+            Device device = Devices.Where(d => d.UserId == callee.Id).OrderBy(d => (d.App == 2) == driverApp ? 0 : 1).FirstOrDefault();
+            return device == null ? null : SipUser(callee, device.App);
+        }
 
         public JArray SipTake(string user)
         {
@@ -132,29 +156,27 @@ namespace Backend
                 SipQueue(from, SipResponse(msg, 404));
                 return 200;
             }
-            call.Callee = callee.Phone;
-            if (!SipOnline.Contains(callee.Phone))
+            call.Callee = SipCallee(callee, call.DestType == 5 || call.DestType == 1 || call.DestType == 6 || (call.DestType == 7 && callee.Admin > 0));
+            if (call.Callee == null)
             {
-                if (!Devices.Any(d => d.UserId == callee.Id))
-                {
-                    call.End = call.Start;
-                    call.Cause = 2;
-                    SipQueue(from, SipResponse(msg, 480));
-                    return 200;
-                }
-                Notify(callee.Id, "Incoming call", "", new JObject { ["msgType"] = "voip", ["callId"] = callId });
+                call.End = call.Start;
+                call.Cause = 2;
+                SipQueue(from, SipResponse(msg, 480));
+                return 200;
             }
+            if (!SipOnline.Contains(call.Callee))
+                Notify(callee.Id, "Incoming call", "", new JObject { ["msgType"] = "voip", ["callId"] = callId }, int.Parse(call.Callee.Split('-')[1]));
             headers["X-DestType"] = call.DestType.ToString();
             headers["X-RefType"] = call.RefType.ToString();
             headers["X-RefId"] = call.RefId.ToString();
-            SipQueue(callee.Phone, msg);
+            SipQueue(call.Callee, msg);
             return 200;
         }
 
         Account SipResolve(SipCall call, string from, JObject headers)
         {
             string ext = call.Extension;
-            Account caller = AccountByPhone(from);
+            Account caller = SipAccount(from);
             if (ext == "c1")
             {
                 call.DestType = 6;
@@ -201,7 +223,7 @@ namespace Backend
         Account CustomerService()
         {
             List<Account> admins = Accounts.Where(a => a.Admin > 0).ToList();
-            return admins.FirstOrDefault(a => SipOnline.Contains(a.Phone)) ?? admins.FirstOrDefault();
+            return admins.FirstOrDefault(a => SipOnline.Contains(SipUser(a, 2))) ?? admins.FirstOrDefault();
         }
     }
 }

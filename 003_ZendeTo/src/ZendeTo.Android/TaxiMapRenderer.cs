@@ -203,6 +203,11 @@ namespace ZendeTo.Droid
             NativeMap.InfoWindowClick += MapOnMarkerClick;
 
             NativeMap.SetOnMarkerClickListener(this);
+
+            // Pins added and a route asked for before the map was ready
+            AddPins(customPins);
+            if (formsMap.DrawRoute)
+                OnElementPropertyChanged(Element, new PropertyChangedEventArgs(TaxiMap.DrawRouteProperty.PropertyName));
         }
        
         protected override MarkerOptions CreateMarker(Pin pin) {

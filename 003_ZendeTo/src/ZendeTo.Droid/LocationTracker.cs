@@ -268,11 +268,6 @@ namespace ZendeTo.Droid
                 {
                     Logger.Log(LogLevel.Info, "LocationTracker(RequestPermission): Location permission was not already granted.");
                     this.PermissionGrantAction = resp;
-                    if (this.PermissionGrantAction != null)
-                    {
-                        Logger.Log(LogLevel.Info, "LocationTracker(RequestPermission): Notifying app that it was not already granted.");
-                        this.PermissionGrantAction(false); 
-                    }
 
                     if (activity.ShouldShowRequestPermissionRationale(Manifest.Permission.AccessFineLocation))
                     {

@@ -41,6 +41,8 @@ namespace Android.Content
 
         public virtual void UnregisterReceiver(BroadcastReceiver receiver) => Droid.UnregisterReceiver(receiver, false);
 
+        public virtual void SendBroadcast(Intent intent) => Droid.SendBroadcast(this, intent, false, false, null);
+
         public virtual void SendOrderedBroadcast(Intent intent, string receiverPermission, BroadcastReceiver resultReceiver,
             Handler scheduler, Android.App.Result initialCode, string initialData, Bundle initialExtras)
             => Droid.SendBroadcast(this, intent, true, false, resultReceiver);

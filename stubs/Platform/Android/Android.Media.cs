@@ -158,12 +158,18 @@ namespace Android.Media
 
     public class AudioManager : Java.Lang.Object
     {
-        bool speaker;
+        bool speaker, mute;
 
         public bool SpeakerphoneOn
         {
             get => speaker;
             set { if (speaker != value) Phone.Print("speakerphone " + (value ? "on" : "off")); speaker = value; }
+        }
+
+        public bool MicrophoneMute
+        {
+            get => mute;
+            set { if (mute != value) Phone.Print("microphone " + (value ? "muted" : "on")); mute = value; }
         }
     }
 

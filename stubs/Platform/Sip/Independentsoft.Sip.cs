@@ -144,13 +144,11 @@ namespace Independentsoft.Sip
         }
 
         /// <summary>Answers a request with 200 OK.</summary>
-        public void AcceptRequest(Request request) => SendResponse(Answer(request, 200, "OK"));
+        public void AcceptRequest(Request request) => SendResponse(request, 200, "OK");
 
-        Response Answer(Request request, int status, string reason)
-        {
-            var response = new Response(status, reason) { From = request.From, To = request.To, CallID = request.CallID, Method = request.Method };
-            return response;
-        }
+        /// <summary>Answers a request with any status (180 Ringing, 486 Busy Here, 603 Decline...).</summary>
+        public void SendResponse(Request request, int status, string reason)
+            => SendResponse(new Response(status, reason) { From = request.From, To = request.To, CallID = request.CallID, Method = request.Method });
 
         void Send(JObject message)
         {
@@ -252,4 +250,12 @@ namespace Independentsoft.Sip.Methods
         public Register() : base("REGISTER") { }
         public int Expires { get; set; }
     }
+
+    public class Invite : Request { public Invite() : base("INVITE") { } }
+
+    public class Ack : Request { public Ack() : base("ACK") { } }
+
+    public class Bye : Request { public Bye() : base("BYE") { } }
+
+    public class Cancel : Request { public Cancel() : base("CANCEL") { } }
 }

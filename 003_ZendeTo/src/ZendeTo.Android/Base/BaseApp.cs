@@ -395,6 +395,7 @@ namespace ZendeTo
 			case "CustomerTaxiRequest":
 				driverOrder = await GenericOrder.GetOrFetchOrderAsync (idOrder, OrderListType.Driver);
 
+				Device.BeginInvokeOnMainThread (() => {
 				TaxiMapDirectionTaxi page = new TaxiMapDirectionTaxi (driverOrder.Id, driverOrder.Loc.position);
 				if (QueueModals) {
 					PendingModalDisplayPages.Add (page);
@@ -403,6 +404,7 @@ namespace ZendeTo
 				}
 
 				SendToMessageCenter ("TaxiRequested");
+				});
 				break;
 
 			case "CustomerCancelTaxi":
@@ -414,6 +416,7 @@ namespace ZendeTo
 				break;
 
 			case "TaxiRequest":
+				Device.BeginInvokeOnMainThread (() => {
 				CustomerTaxiArrivingPage cPage = new CustomerTaxiArrivingPage(order.Id, order.DriverId);
 					if (QueueModals) {
 						PendingModalDisplayPages.Add (cPage);
@@ -422,6 +425,7 @@ namespace ZendeTo
 					}
 				
 				SendToMessageCenter("TaxiRequested");
+				});
 				break;
 
 			case "CancelTaxi":

@@ -124,7 +124,10 @@ namespace ZendeTo.Droid
         /// <param name="notification"></param>
         public virtual void LaunchMainActivity(global::ZendeTo.Notification notification)
         {
-
+            Intent intent = new Intent(this, typeof(MainActivity));
+            intent.AddFlags(ActivityFlags.NewTask | ActivityFlags.SingleTop);
+            intent.PutExtra(Notifications.ParcelableNotificationIntentExtraString, notification.GetJsonString(false));
+            StartActivity(intent);
         }
     }
 

@@ -65,12 +65,7 @@ namespace ZendeTo
             {
 				HorizontalOptions = LayoutOptions.Center,
 				Margin = new Thickness(10, 20, 10, DeviceDependent.BottomMargin+30),
-                ColumnSpacing = 20,
-                Children =
-                {
-					GreenButton,
-					RedButton
-                }
+                ColumnSpacing = 20
             };
 
             BottomStack.Children.Add(GreenButton, 0, 0);

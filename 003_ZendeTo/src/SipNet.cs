@@ -87,14 +87,19 @@ namespace ZendeTo
 
         public void answer()
 		{
-			if (callRequest == null || !incoming || answered)
-				return;
-			answered = true;
-			client.SendResponse(callRequest, 200, "OK");
+			lock (this)
+			{
+				if (callRequest == null || !incoming || answered)
+					return;
+				answered = true;
+				client.SendResponse(callRequest, 200, "OK");
+			}
 		}
 
         public bool call(string phone, List<NameValueItem> headers)
         {
+			lock (this)
+			{
 			if (client == null || callRequest != null)
 			{
 				Logger.Log(LogLevel.Warning, "SipNet: can't call " + phone + (client == null ? ", not registered" : ", a call is on"));
@@ -111,6 +116,7 @@ namespace ZendeTo
 			incoming = false;
 			answered = false;
 			client.SendRequest(invite);
+			}
             return true;
         }
 
@@ -121,6 +127,8 @@ namespace ZendeTo
 
         public void hangup()
 		{
+			lock (this)
+			{
 			if (callRequest == null)
 				return;
 			if (incoming && !answered)
@@ -135,6 +143,7 @@ namespace ZendeTo
 			end.CallID = callRequest.CallID;
 			callRequest = null;
 			client.SendRequest(end);
+			}
         }
 
         public bool microphoneEnabled(bool request)
@@ -187,10 +196,13 @@ namespace ZendeTo
 
         public void rejectCall()
 		{
-			if (callRequest == null || !incoming || answered)
-				return;
-			client.SendResponse(callRequest, 603, "Decline");
-			callRequest = null;
+			lock (this)
+			{
+				if (callRequest == null || !incoming || answered)
+					return;
+				client.SendResponse(callRequest, 603, "Decline");
+				callRequest = null;
+			}
         }
 
         public void RequestPermissions()
@@ -280,11 +292,15 @@ namespace ZendeTo
 					double lat, lng;
 					callerPosition = latLng.Length == 2 && double.TryParse(latLng[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lat)
 						&& double.TryParse(latLng[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lng) ? new Xamarin.Forms.Maps.Position(lat, lng) : new Xamarin.Forms.Maps.Position(0, 0);
-					string order;
-					orderId = request.Headers.TryGetValue("X-OrderId", out order) && long.TryParse(order, out orderId) ? orderId : 0;
+					string header;
+					orderId = request.Headers.TryGetValue("X-OrderId", out header) && long.TryParse(header, out orderId) ? orderId : 0;
 					_CallPurpose = Purpose(request.To.DisplayName ?? "");
 					client.SendResponse(request, 180, "Ringing");
-					BaseCallManager.IncomingSIPCall(sessionId, callerPosition, uuid, orderId, _CallPurpose);
+					long session = sessionId, order = orderId;
+					string callId = uuid;
+					int purpose = _CallPurpose;
+					Xamarin.Forms.Maps.Position position = callerPosition;
+					Xamarin.Forms.Device.BeginInvokeOnMainThread(() => BaseCallManager.IncomingSIPCall(session, position, callId, order, purpose));
 					break;
 				case "BYE":
 				case "CANCEL":
@@ -439,14 +455,16 @@ namespace ZendeTo
 		{
 			Logger.Log(LogLevel.Info, "Received Request: ");
 			Logger.Log(LogLevel.Info, e.Request.ToString());
-			Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Received(e.Request));
+			lock (this)
+				Received(e.Request);
 		}
 
 		private void OnReceiveResponse(object sender, ResponseEventArgs e)
 		{
 			Logger.Log(LogLevel.Info, "Received Response: ");
 			Logger.Log(LogLevel.Info, e.Response.ToString());
-			Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Received(e.Response));
+			lock (this)
+				Received(e.Response);
 		}
 
 		private static void OnWriteLog(object sender, WriteLogEventArgs e)

@@ -1,0 +1,93 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ZendeTo.Tests
+{
+    // Taxi rides and calls: a seeded taxi driver (each test its own) and a new customer, side by side
+    [Collection("backend")]
+    public class TaxiTests
+    {
+        readonly BackendFixture backend;
+        public TaxiTests(BackendFixture backend) { this.backend = backend; }
+
+        // The input number of the screen line holding the text
+        static string N(string screen, string text) => Regex.Match(screen, @"\[(\d+)\][^\[\n]*" + Regex.Escape(text)).Groups[1].Value;
+
+        // AppSession.Activated, once the activation page is up (the driver app may still show its launch page)
+        static AppSession Activated(BackendFixture backend, string app, string phone)
+        {
+            var session = new AppSession(backend, app);
+            session.WaitFor("What is your phone number?");
+            session.Do("type 2 " + phone);
+            session.Do("tap 3");
+            session.Do("type 1 " + backend.ActivationCode("221" + phone));
+            session.Do("tap 2");
+            return session;
+        }
+
+        static void Allow(AppSession app)
+        {
+            while (app.Screen.Contains("answer: Allow | Deny"))
+                app.Do("answer Allow");
+        }
+
+        // The driver's tile 102: location allowed, online for private rides
+        static AppSession OnlineDriver(BackendFixture backend, string phone)
+        {
+            var driver = Activated(backend, "driver", phone);
+            driver.Do("tap " + N(driver.WaitFor("| Taxi"), "| Taxi"));
+            Allow(driver);
+            driver.Do("toggle " + N(driver.WaitFor("Private"), "Switch: off"));
+            return driver;
+        }
+
+        // The customer's tile 2: permissions, current location, private ride, the taxi tapped on the map, then called
+        static AppSession CallTaxi(BackendFixture backend, string phone, string taxiId)
+        {
+            var customer = Activated(backend, "customer", phone);
+            customer.Do("tap " + N(customer.Screen, "| Taxi"));
+            Allow(customer);
+            Assert.DoesNotContain("grant", customer.Screen);
+            customer.Do("tap " + N(customer.WaitFor("Select Taxi Pickup Location"), "Next"));
+            customer.Do("tap " + N(customer.Screen, "Private"));
+            customer.Do("tap " + N(customer.Screen, "Next"));
+            customer.Do("tap " + N(customer.WaitFor("marker Taxi " + taxiId), "marker Taxi " + taxiId));
+            Assert.Contains("Taxi #\n" + taxiId, customer.Screen.Replace("\r", ""));
+            customer.Do("tap " + N(customer.Screen, "phonegreen50.png"));
+            customer.WaitFor("Ringing ...");
+            return customer;
+        }
+
+        // Job 3: a near taxi on the map, called, asked for during the call; it comes (its position polled), the
+        // customer says picked up, the driver completes the ride and the customer rates it
+        [Fact]
+        public void CustomerCallsANearTaxiRequestsItAndRatesTheRide()
+        {
+            using (var driver = OnlineDriver(backend, "773000001"))
+            using (var customer = CallTaxi(backend, "773000002", "731"))
+            {
+                driver.Do("tap " + N(driver.WaitFor("Taxi Request"), "Answer"));
+                customer.WaitFor("Answered");
+                customer.Do("tap " + N(customer.Screen, "stoptaxired50.png"));
+                customer.WaitFor("== CustomerTaxiArrivingPage ==");
+
+                driver.WaitFor("== TaxiMapDirectionTaxi ==");
+                driver.Do("gps 14.7001 -17.4502");
+                customer.WaitFor("marker Taxi 731 at 14.7001,-17.4502");
+                customer.Do("tap " + N(customer.Screen, "Pickup"));
+                customer.WaitFor("== TilePage ==");
+
+                driver.WaitFor("[alert] Complete");
+                driver.Do("answer OK");
+                driver.Do("tap " + N(driver.WaitFor("Ride Completed"), "Ride Completed"));
+                driver.Do("tap " + N(driver.WaitFor("How was your Taxi Ride?"), "Close"));
+
+                customer.WaitFor("How was your Taxi Ride?");
+                customer.Do("tap " + (int.Parse(N(customer.Screen, "☆")) + 4));
+                Assert.DoesNotContain("☆", customer.Screen);
+                customer.Do("tap " + N(customer.Screen, "Accept"));
+                Assert.DoesNotContain("How was your Taxi Ride?", customer.Screen);
+            }
+        }
+    }
+}

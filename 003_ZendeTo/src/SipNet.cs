@@ -141,7 +141,7 @@ namespace ZendeTo
 			end.From = new ContactInfo(user, "sip:" + user + "@" + host);
 			end.To = incoming ? callRequest.From : callRequest.To;
 			end.CallID = callRequest.CallID;
-			callRequest = null;
+			CallOver();
 			client.SendRequest(end);
 			}
         }
@@ -201,7 +201,7 @@ namespace ZendeTo
 				if (callRequest == null || !incoming || answered)
 					return;
 				client.SendResponse(callRequest, 603, "Decline");
-				callRequest = null;
+				CallOver();
 			}
         }
 
@@ -254,8 +254,16 @@ namespace ZendeTo
 		void CallStatus(string status)
 		{
 			if (status != "Ringing" && status != "Answered")
-				callRequest = null;
+				CallOver();
 			Status(global::ZendeTo.Droid.SIPService.CallStatusAction, status);
+		}
+
+		// The call is over: the device's audio back to normal
+		void CallOver()
+		{
+			callRequest = null;
+			mute(false);
+			speaker(false);
 		}
 
 		// The app's CallType for the extension the caller dialled (the relay's kinds).

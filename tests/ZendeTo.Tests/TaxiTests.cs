@@ -89,5 +89,60 @@ namespace ZendeTo.Tests
                 Assert.DoesNotContain("How was your Taxi Ride?", customer.Screen);
             }
         }
+
+        // Job 19: the driver online, a taxi call with the customer's position, answered, the ride taken during the call;
+        // the route to the customer, pickup, driving, ride complete and the rating
+        [Fact]
+        public void TaxiDriverTakesACallDrivesToTheCustomerAndCompletesTheRide()
+        {
+            using (var driver = OnlineDriver(backend, "773000003"))
+            using (var customer = CallTaxi(backend, "773000004", "733"))
+            {
+                Assert.Contains("Pin: Customer (14.6937,-17.4441)", driver.WaitFor("Taxi Request"));
+                driver.Do("tap " + N(driver.Screen, "Answer"));
+                customer.WaitFor("Answered");
+                driver.Do("tap " + N(driver.Screen, "stoptaxired50.png"));
+                Assert.Contains("marker  at 14.6937,-17.4441", driver.WaitFor("== TaxiMapDirectionTaxi =="));
+                Assert.Contains("route", driver.WaitFor("route"));
+                customer.WaitFor("== CustomerTaxiArrivingPage ==");
+
+                driver.Do("tap " + N(driver.Screen, "Pickup"));
+                customer.WaitFor("Taxi Indicated that pickup is Complete");
+                customer.Do("answer OK");
+                driver.Do("tap " + N(driver.WaitFor("Ride Completed"), "Ride Completed"));
+                driver.Do("tap " + (int.Parse(N(driver.WaitFor("How was your Taxi Ride?"), "☆")) + 3));
+                driver.Do("tap " + N(driver.Screen, "Accept"));
+                driver.WaitFor("== TilePage ==");
+                customer.WaitFor("How was your Taxi Ride?");
+            }
+        }
+
+        // Job 15: the call pages: ringing, answered, mute and speaker on the device, hung up by the other side; a call
+        // hung up before it is answered closes the driver's page; a declined call shows the customer it failed
+        [Fact]
+        public void TaxiCallsRingAnswerMuteHangUpAndDecline()
+        {
+            using (var driver = OnlineDriver(backend, "773000005"))
+            using (var customer = CallTaxi(backend, "773000006", "735"))
+            {
+                driver.Do("tap " + N(driver.WaitFor("Taxi Request"), "Answer"));
+                customer.WaitFor("Answered");
+                Assert.Contains("[device] microphone muted", customer.Do("tap " + N(customer.Screen, "Mute")));
+                Assert.Contains("[device] speakerphone on", customer.Do("tap " + N(customer.Screen, "Speaker")));
+                driver.Do("tap " + N(driver.Screen, "Hangup"));
+                Assert.Contains("[device] microphone on", customer.WaitFor("== TaxiPage =="));
+
+                customer.Do("tap " + N(customer.Screen, "phonegreen50.png"));
+                driver.WaitFor("Taxi Request");
+                customer.Do("tap " + N(customer.WaitFor("Ringing ..."), "Hangup"));
+                driver.WaitFor("== TaxiDriverViewPage ==");
+
+                customer.Do("tap " + N(customer.WaitFor("== TaxiPage =="), "phonegreen50.png"));
+                driver.Do("tap " + N(driver.WaitFor("Taxi Request"), "Decline"));
+                customer.WaitFor("Failed");
+                customer.Do("tap " + N(customer.Screen, "Hangup"));
+                customer.WaitFor("== TaxiPage ==");
+            }
+        }
     }
 }

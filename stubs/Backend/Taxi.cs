@@ -57,13 +57,6 @@ namespace Backend
             return Reply(200);
         }
 
-        static double Km(double lat1, double lng1, double lat2, double lng2)
-        {
-            double dLat = (lat2 - lat1) * Math.PI / 180, dLng = (lng2 - lng1) * Math.PI / 180;
-            double a = Math.Pow(Math.Sin(dLat / 2), 2) + Math.Cos(lat1 * Math.PI / 180) * Math.Cos(lat2 * Math.PI / 180) * Math.Pow(Math.Sin(dLng / 2), 2);
-            return 6371 * 2 * Math.Asin(Math.Sqrt(a));
-        }
-
         // &lat=&lng=&rideType= -> taxis[]{id, lat, lng, imageId, rating}: approved taxi drivers online for the ride type,
         // with a position near the pickup, not on a ride
         public static JObject GetNearTaxis(Call c)
@@ -71,7 +64,7 @@ namespace Backend
             double lat = c.Double("lat"), lng = c.Double("lng");
             string key = TaxiActivity + ":" + c.Int("rideType");
             IEnumerable<Account> taxis = c.Store.Accounts.Where(a => a.Taxi > 0 && a.DriverStatus == 0 && a.OnlineStatus.GetValueOrDefault(key) > 0
-                && a.LocTime != default(DateTime) && Km(lat, lng, a.LocLat, a.LocLng) <= NearKm
+                && a.LocTime != default(DateTime) && Store.Km(lat, lng, a.LocLat, a.LocLng) <= NearKm
                 && !c.Store.Orders.Any(o => o.Type == 4 && o.DriverId == a.Id && (o.Status == TaxiRequested || o.Status == PickedUp)));
             JObject r = Reply(200);
             r["taxis"] = new JArray(taxis.Select(a => new JObject
@@ -98,6 +91,7 @@ namespace Backend
             if (from.Length == 0 ? o.Status == PickedUp || o.Status == Completed || o.Status == Cancelled : !from.Contains(o.Status))
                 return Reply(409);
             o.Status = status;
+            o.History.Add(new OrderStatusEntry { Status = status, Time = DateTime.UtcNow, Note = updateType });
             c.Store.Notify(byDriver ? o.CustomerId : o.DriverId, title, "Taxi ride " + o.Id,
                 new JObject { ["msgType"] = "OrderUpdate", ["updateType"] = updateType, ["idOrder"] = o.Id }, byDriver ? RiderApp : DriverApp);
             return Reply(200);
@@ -159,7 +153,7 @@ namespace Backend
         public static JObject GetDirections(Call c)
         {
             double fLat = c.Double("FromLat"), fLng = c.Double("FromLng"), tLat = c.Double("ToLat"), tLng = c.Double("ToLng");
-            int steps = Math.Max(1, Math.Min(50, (int)Km(fLat, fLng, tLat, tLng)));
+            int steps = Math.Max(1, Math.Min(50, (int)Store.Km(fLat, fLng, tLat, tLng)));
             JObject r = Reply(200);
             r["polyline"] = new JArray(Enumerable.Range(0, steps + 1).Select(i => new JObject
             {

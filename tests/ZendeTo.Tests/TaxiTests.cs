@@ -20,8 +20,10 @@ namespace ZendeTo.Tests
             session.WaitFor("What is your phone number?");
             session.Do("type 2 " + phone);
             session.Do("tap 3");
+            session.WaitFor("Enter the activation code");
             session.Do("type 1 " + backend.ActivationCode("221" + phone));
             session.Do("tap 2");
+            session.WaitFor("== TilePage ==");
             return session;
         }
 

@@ -56,7 +56,6 @@ namespace ZendeTo.Tests
             customer.Do("tap " + N(customer.WaitFor("marker Taxi " + taxiId), "marker Taxi " + taxiId));
             Assert.Contains("Taxi #\n" + taxiId, customer.Screen.Replace("\r", ""));
             customer.Do("tap " + N(customer.Screen, "phonegreen50.png"));
-            customer.WaitFor("Ringing ...");
             return customer;
         }
 
@@ -127,7 +126,9 @@ namespace ZendeTo.Tests
             using (var driver = OnlineDriver(backend, "773000005"))
             using (var customer = CallTaxi(backend, "773000006", "735"))
             {
-                driver.Do("tap " + N(driver.WaitFor("Taxi Request"), "Answer"));
+                driver.WaitFor("Taxi Request");
+                customer.WaitFor("Ringing ...");
+                driver.Do("tap " + N(driver.Screen, "Answer"));
                 customer.WaitFor("Answered");
                 Assert.Contains("[device] microphone muted", customer.Do("tap " + N(customer.Screen, "Mute")));
                 Assert.Contains("[device] speakerphone on", customer.Do("tap " + N(customer.Screen, "Speaker")));
@@ -144,6 +145,21 @@ namespace ZendeTo.Tests
                 customer.WaitFor("Failed");
                 customer.Do("tap " + N(customer.Screen, "Hangup"));
                 customer.WaitFor("== TaxiPage ==");
+            }
+        }
+
+        // A driver whose app sleeps is off SIP: the call's voip push brings the app back, it registers and gets the call
+        [Fact]
+        public void ACallWakesTheSleepingDriverApp()
+        {
+            using (var driver = OnlineDriver(backend, "773000007"))
+            {
+                Assert.Contains("Home screen", driver.Do("sleep"));
+                using (var customer = CallTaxi(backend, "773000008", "737"))
+                {
+                    driver.Do("tap " + N(driver.WaitFor("Taxi Request"), "Answer"));
+                    customer.WaitFor("Answered");
+                }
             }
         }
     }

@@ -95,7 +95,7 @@ namespace Backend
             });
 
             app.MapGet("/imageFromDB.php", (HttpContext ctx) => Download(store, ctx.Request.Query["id"]));
-            app.MapGet("/dataFromDB.php", (HttpContext ctx) => Download(store, ctx.Request.Query["id"]));
+            app.MapGet("/dataFromDB.php", (HttpContext ctx) => Download(store, ctx.Request.Query["id"], ctx.Request.Query["item"]));
 
             app.MapGet("/fcm/{token}", (string token) =>
             {
@@ -153,14 +153,15 @@ namespace Backend
             return args;
         }
 
-        static IResult Download(Store store, string id)
+        // item=chat: the file uploaded for that chat message (upload item Chat, itemId the message)
+        static IResult Download(Store store, string id, string item = null)
         {
             long n;
             Upload up = null;
             lock (store)
             {
                 if (long.TryParse(id, out n))
-                    up = store.Uploads.FirstOrDefault(u => u.Id == n);
+                    up = store.Uploads.LastOrDefault(u => item == "chat" ? u.Item == "Chat" && u.ItemId == id : u.Id == n);
             }
             if (up == null)
                 return Results.NotFound();

@@ -20,7 +20,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Backend
 {
-    public class SipCall
+    public partial class SipCall
     {
         public string CallId, Caller, Callee, Extension;
         public int DestType, RefType, Cause;    // CallDestType, ReferenceType, CallTerminationCause
@@ -124,6 +124,7 @@ namespace Backend
             SipCall call = new SipCall { CallId = callId, Caller = from, Extension = ext, Start = DateTime.UtcNow };
             Account callee = SipResolve(call, from, headers);
             SipCalls.Add(call);
+            RecordCallApps(call, callee);
             Log("sip INVITE " + from + " -> " + ext + (callee == null ? " (no such destination)" : " = " + callee.Phone));
             if (callee == null)
             {

@@ -151,6 +151,16 @@ namespace Platform
                         i.Tap();
                         return null;
                     }
+                case "hold":
+                    {
+                        var i = InputAt(rest, out var value);
+                        if (!(i.Target is Button b)) throw new ScreenException("nothing to hold at " + rest);
+                        if (i.Disabled) return "disabled";
+                        b.SendPressed();
+                        MainThread.RunFor(TimeSpan.FromSeconds(value.Length == 0 ? 1 : Number(value)));
+                        b.SendReleased();
+                        return null;
+                    }
                 case "type":
                     {
                         var i = InputAt(rest, out var value);

@@ -61,11 +61,14 @@ namespace Xamarin.Forms
         public event EventHandler Pressed;
         public event EventHandler Released;
 
+        public void SendPressed() => Pressed?.Invoke(this, EventArgs.Empty);
+        public void SendReleased() => Released?.Invoke(this, EventArgs.Empty);
+
         /// <summary>A tap: Pressed, Released, the Command, then Clicked.</summary>
         public void SendClicked()
         {
-            Pressed?.Invoke(this, EventArgs.Empty);
-            Released?.Invoke(this, EventArgs.Empty);
+            SendPressed();
+            SendReleased();
             if (Command != null && Command.CanExecute(CommandParameter)) Command.Execute(CommandParameter);
             Clicked?.Invoke(this, EventArgs.Empty);
         }

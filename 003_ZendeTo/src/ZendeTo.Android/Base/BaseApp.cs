@@ -70,6 +70,7 @@ namespace ZendeTo
 			if (AppIsForeground && initialized) {
 				Logger.Log(LogLevel.Info, "Notification App is Open"+ (LaunchedFromNotification? ", Launched from Notification": ""));
 				RemoteNotificationReceived (data, LaunchedFromNotification);
+				NotificationQueue.Notifications.RemoveAll (n => n.Id == IdNotification);
 			} else {
 				Logger.Log (LogLevel.Info, "Adding Notification to pending queue");
 				NotificationQueue.Add (title, body, from, data, (long)IdNotification);
@@ -765,7 +766,9 @@ namespace ZendeTo
 			NotificationQueue.Notifications.Clear ();
 
 			Device.BeginInvokeOnMainThread (async () => {
-				foreach (Page page in PendingModalDisplayPages) {
+				List<Page> pages = new List<Page> (PendingModalDisplayPages);
+				PendingModalDisplayPages.Clear ();
+				foreach (Page page in pages) {
 
 					System.Threading.EventWaitHandle waitHandle = new System.Threading.EventWaitHandle(false, System.Threading.EventResetMode.AutoReset);
 
@@ -777,7 +780,6 @@ namespace ZendeTo
 
 					await Task.Run(() => { waitHandle.WaitOne(); });
 				}
-				PendingModalDisplayPages.Clear ();
 			});
 		}
 
@@ -837,6 +839,7 @@ namespace ZendeTo
 
 			DependencyService.Get <ISIPPhone>().SetTransport (AccountInfo.SIPTransport);
 			DependencyService.Get <ISIPPhone>().register ();
+			Device.BeginInvokeOnMainThread (DisplayPendingNotifications);
 		}
 
 		public static bool AppIsForeground = false;

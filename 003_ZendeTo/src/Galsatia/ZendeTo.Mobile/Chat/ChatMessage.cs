@@ -88,7 +88,7 @@ namespace ZendeTo
             data = msg.getString("data");
             MessageTime = msg.GetDateTime("time");
             Incoming = msg.getBoolean("incoming");
-            FileType = (DataFileType)msg.getInt("dataType", 0);
+            FileType = (DataFileType)msg.getInt("dataType", (int)DataFileType.Text);
             if(FileType != DataFileType.Text)
             {
                 remoteData = true;

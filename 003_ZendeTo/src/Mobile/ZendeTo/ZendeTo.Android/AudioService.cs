@@ -90,7 +90,7 @@ namespace ZendeTo.Droid
             }
 
 
-            _player.SetDataSource(url);
+            _player.SetDataSource(APICall.BackendRequestUrl(url));
             _player.Prepare();
 
 

@@ -1,0 +1,52 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ZendeTo.Tests
+{
+    [Collection("backend")]
+    public class ChatTests
+    {
+        readonly BackendFixture backend;
+        public ChatTests(BackendFixture backend) { this.backend = backend; }
+
+        // The number of the input (or shade notification) whose line holds the text
+        static string N(string screen, string text)
+        {
+            Match m = Regex.Match(screen, @"\[(?:shade\] )?(\d+)[\].][^\n]*" + Regex.Escape(text));
+            Assert.True(m.Success, "no \"" + text + "\" on\n" + screen);
+            return m.Groups[1].Value;
+        }
+
+        // Job 9: a conversation with customer service, text and recorded audio, the admin's answer by push
+        [Fact]
+        public void CustomerChatsWithCustomerServiceWhoAnswersByPush()
+        {
+            using (var customer = AppSession.Activated(backend, "customer", "775000901"))
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                customer.Do("tap " + N(customer.WaitFor("Contact CS"), "Contact CS"));
+                customer.Do("tap " + N(customer.WaitFor("editpencil30.png"), "editpencil30.png"));
+                customer.Do("type 1 Parcel 901 lost");
+                customer.Do("tap " + N(customer.Screen, "Continue"));
+                Assert.Contains("(empty list)", customer.Do("tap " + N(customer.WaitFor("== ChatPage =="), "iconsend50.png")));
+                customer.Do("type " + N(customer.Screen, "Entry:") + " Where is my parcel?");
+                customer.Do("tap " + N(customer.Screen, "iconsend50.png"));
+                Assert.Contains("recorded", customer.Do("hold " + N(customer.Screen, "microphone50.png") + " 2"));
+                Assert.Contains("playfilled.png", customer.Screen);
+                customer.Do("back");
+
+                admin.Do("notification " + N(admin.WaitFor("Parcel 901 lost"), "Parcel 901 lost"));
+                admin.WaitFor("Where is my parcel? |");
+                admin.WaitFor("playfilled.png");
+                Assert.Contains("dataFromDB.php?id=", admin.Do("tap " + N(admin.Screen, "playfilled.png")));
+                admin.WaitFor("finished playing");
+                admin.Do("type " + N(admin.Screen, "Entry:") + " It is on its way");
+                admin.Do("tap " + N(admin.Screen, "iconsend50.png"));
+
+                customer.Do("notification " + N(customer.WaitFor("It is on its way"), "It is on its way"));
+                customer.WaitFor("== ChatPage ==");
+                Assert.Contains("Where is my parcel? |", customer.WaitFor("It is on its way |"));
+            }
+        }
+    }
+}

@@ -1,3 +1,5 @@
+using System.Net.Http;
+using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -46,6 +48,32 @@ namespace ZendeTo.Tests
                 customer.Do("notification " + N(customer.WaitFor("It is on its way"), "It is on its way"));
                 customer.WaitFor("== ChatPage ==");
                 Assert.Contains("Where is my parcel? |", customer.WaitFor("It is on its way |"));
+            }
+        }
+    
+        // A SIP message through the backend's relay, as the phones' SIP clients send them
+        void Sip(string from, string to, string method, int status, string callId)
+        {
+            string json = "{\"from\":\"" + from + "\",\"to\":\"" + to + "\",\"method\":\"" + method + "\",\"status\":" + status + ",\"callId\":\"" + callId + "\",\"headers\":{}}";
+            using (var http = new HttpClient())
+                http.PostAsync(backend.Url + "sip/send", new StringContent(json, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+        }
+
+        // Job 27: a call to customer service, answered and hung up, in the admin's call log
+        [Fact]
+        public void AdminCallLogListsAnAnsweredCall()
+        {
+            using (var customer = AppSession.Activated(backend, "customer", "775000903"))
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                customer.WaitFor("Contact CS");
+                Sip("221775000903", "c1", "INVITE", 0, "call903");
+                Sip("221770000000", "221775000903", "INVITE", 200, "call903");
+                admin.Do("wait 2");
+                Sip("221775000903", "221770000000", "BYE", 0, "call903");
+                admin.Do("tap " + N(admin.WaitFor("Calls"), "Calls"));
+                string row = admin.WaitFor("221775000903");
+                Assert.Matches(@"Dur: 0:(0[1-9]|[1-5][0-9]) \| Ref: None #0 \| From: \| 221775000903 \| App: Biz \| Answered \| To: \| 221770000000 \| App: Driver \| Type: CS", row);
             }
         }
     }

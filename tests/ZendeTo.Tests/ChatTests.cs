@@ -51,6 +51,51 @@ namespace ZendeTo.Tests
             }
         }
     
+        static int Count(string screen, string text) => Regex.Matches(screen, Regex.Escape(text)).Count;
+
+        // Job 14: a push in the foreground on another page, one replayed on resume, one tapped in the shade, each handled once
+        [Fact]
+        public void ChatPushesArriveOnceAwakeAndAsleep()
+        {
+            using (var customer = AppSession.Activated(backend, "customer", "775000904"))
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                customer.Do("tap " + N(customer.WaitFor("Contact CS"), "Contact CS"));
+                customer.Do("tap " + N(customer.WaitFor("editpencil30.png"), "editpencil30.png"));
+                customer.Do("type 1 Push 904");
+                customer.Do("tap " + N(customer.Screen, "Continue"));
+                customer.Do("type " + N(customer.WaitFor("== ChatPage =="), "Entry:") + " Hello 904");
+                customer.Do("tap " + N(customer.Screen, "iconsend50.png"));
+                customer.Do("back");
+                admin.Do("notification " + N(admin.WaitFor("Push 904"), "Push 904"));
+                admin.WaitFor("Hello 904 |");
+
+                void Answer(string text)
+                {
+                    admin.Do("type " + N(admin.Screen, "Entry:") + " " + text);
+                    admin.Do("tap " + N(admin.Screen, "iconsend50.png"));
+                }
+                Answer("First answer");
+                Assert.Contains("== ChatListPage ==", customer.WaitFor("QuaroTro: First answer"));
+                customer.Do("wait 2");
+                Assert.Equal(1, Count(customer.Screen, "First answer"));
+
+                customer.Do("sleep");
+                Answer("Second answer");
+                customer.WaitFor("Push 904: Second answer");
+                customer.Do("resume");
+                customer.WaitFor("== ChatPage ==");
+                Assert.Equal(1, Count(customer.WaitFor("Second answer |"), "Second answer |"));
+
+                customer.Do("sleep");
+                Answer("Third answer");
+                customer.Do("notification " + N(customer.WaitFor("Push 904: Third answer"), "Third answer"));
+                customer.Do("wait 2");
+                Assert.Equal(1, Count(customer.WaitFor("Third answer |"), "Third answer |"));
+                Assert.Contains("== ChatListPage ==", customer.Do("back"));
+            }
+        }
+
         // A SIP message through the backend's relay, as the phones' SIP clients send them
         void Sip(string from, string to, string method, int status, string callId)
         {

@@ -125,6 +125,8 @@ namespace Backend
             ChatMessage m = new ChatMessage { Id = store.NewId(), SenderId = a.Id, Side = side, DataType = dataType, Data = dataType == 1 ? data : "", Time = now };
             chat.Msgs.Add(m);
             chat.Last = now;
+            foreach (Alert al in store.Alerts.Where(x => x.Id == chat.AlertId))
+                al.Last = now;
             if (c.Long("idChat") > 0 || chat.AlertId == 0)     // a new alert's push already told the admins
                 PushChatMessage(store, chat, m);
             JObject r = Reply(200);
@@ -151,7 +153,7 @@ namespace Backend
             store.Chats.Add(chat);
             store.Log("new chat " + chat.Id + " by " + a.Phone + ": " + chat.Title);
             if (remote == AdminParty)
-                chat.AlertId = store.AddAlert(1, chat.Title, a, chat.Id);
+                chat.AlertId = store.AddAlert(1, a.Id, chat.Id, chat.Title);
             return chat;
         }
 
@@ -172,47 +174,6 @@ namespace Backend
             List<long> to = otherSide == AdminParty ? store.Accounts.Where(x => x.Admin > 0 && x.Id != m.SenderId).Select(x => x.Id).ToList() : new List<long> { otherId };
             foreach (long id in to.Where(id => id > 0))
                 store.Notify(id, chat.Title, body, data, otherSide == CustomerParty ? CustomerApp : DriverApp);
-        }
-    }
-
-    // The smallest alerts until the driver area's land (reconciled at that merge): an alert for the admins, pushed to them.
-    public class Alert
-    {
-        public long Id, UserId, IParam1;
-        public int Type;                                // AlertType: 1 GeneralHelp, 2 DriverSignup, 3 OrderNoDriver
-        public string Desc = "";
-        public DateTime Time, Last;
-        public bool Cleared;
-    }
-
-    public partial class Store
-    {
-        public List<Alert> Alerts = new List<Alert>();
-
-        public long AddAlert(int type, string desc, Account user, long iParam1)
-        {
-            Alert alert = new Alert { Id = NewId(), Type = type, Desc = desc, UserId = user.Id, IParam1 = iParam1, Time = DateTime.UtcNow, Last = DateTime.UtcNow };
-            Alerts.Add(alert);
-            JObject data = new JObject { ["msgType"] = "ChatMsg", ["toAdmin"] = true, ["idAlert"] = alert.Id, ["idChat"] = type == 1 ? iParam1 : 0, ["data"] = desc, ["dataType"] = 1 };
-            foreach (Account admin in Accounts.Where(a => a.Admin > 0 && a.Id != user.Id).ToList())
-                Notify(admin.Id, "New alert", desc, data, 2);
-            return alert.Id;
-        }
-    }
-
-    public static partial class Api
-    {
-        public static JObject GetAlerts(Call c)
-        {
-            if (c.Account.Admin == 0)
-                return Reply(401);
-            JObject r = Reply(200);
-            r["Alerts"] = new JArray(c.Store.Alerts.Where(x => !x.Cleared).Select(x => new JObject
-            {
-                ["id"] = x.Id, ["type"] = x.Type, ["desc"] = x.Desc, ["time"] = Store.Time(x.Time), ["idUser"] = x.UserId,
-                ["phone"] = (c.Store.AccountById(x.UserId) ?? new Account()).Phone, ["iParam1"] = x.IParam1, ["last"] = Store.Time(x.Last)
-            }));
-            return r;
         }
     }
 }

@@ -96,6 +96,45 @@ namespace ZendeTo.Tests
             }
         }
 
+        // An order shared with a sleeping phone: tapped in the shade, its Shared alert shows once, not again when the tiles come back
+        [Fact]
+        public void SharedOrderPushTappedInTheShadeIsHandledOnce()
+        {
+            using (var owner = AppSession.Activated(backend, "customer", "775000905"))
+            using (var friend = AppSession.Activated(backend, "customer", "775000906"))
+            {
+                friend.WaitFor("== TilePage ==");
+                friend.Do("sleep");
+                owner.Do("tap " + N(owner.WaitFor("Septic"), "Septic"));
+                while (owner.Screen.Contains("answer: Allow"))
+                    owner.Do("answer Allow");
+                owner.Do("tap " + N(owner.Screen, "Current Location"));
+                owner.Do("tap " + N(owner.WaitFor("Small |"), "Small |"));
+                owner.Do("tap " + N(owner.Screen, "Cash"));
+                owner.Do("tap " + N(owner.Screen, "Send Request"));
+                owner.Do("tap " + N(owner.WaitFor("My Orders"), "My Orders"));
+                owner.Do("tap " + N(owner.WaitFor("Septic Request"), "Septic Request"));
+                owner.Do("tap " + N(owner.WaitFor("Action"), "Action"));
+                owner.Do("answer Share");
+                foreach (char digit in "775000906")
+                    owner.Do("tap " + N(owner.Screen, "Button: " + digit));
+                owner.Do("tap " + N(owner.Screen, "Next"));
+                owner.Do("tap " + N(owner.WaitFor("Other"), "Other"));
+                owner.Do("tap " + N(owner.Screen, "Next"));
+                owner.WaitFor("Request has been submitted");
+
+                friend.Do("notification " + N(friend.WaitFor("Shared order:"), "Shared order:"));
+                friend.WaitFor("An order has been shared with you.");
+                friend.Do("answer OK");
+                friend.Do("menu");
+                friend.Do("tap " + N(friend.Screen, "Main Menu"));
+                Assert.DoesNotContain("[alert]", friend.WaitFor("== TilePage =="));
+                Assert.DoesNotContain("[alert]", friend.Do("wait 2"));
+                friend.Do("sleep");
+                Assert.DoesNotContain("[alert]", friend.Do("resume"));
+            }
+        }
+
         // A SIP message through the backend's relay, as the phones' SIP clients send them
         void Sip(string from, string to, string method, int status, string callId)
         {

@@ -229,6 +229,7 @@ namespace Backend
                 ["type"] = n.Type, ["validity"] = n.Validity
             }).ToArray());
             r["TileStatus"] = TileStatus(a);
+            ((JArray)r["TileStatus"]).Add(MasterTile(store, a));
             r["activationStatus"] = a != null && c.App == DriverApp ? a.DriverStatus : 0;
             if (a != null)
             {

@@ -28,7 +28,7 @@ namespace Backend
 
     public static partial class Api
     {
-        const int AdminParty = 0, CustomerParty = 3, CustomerApp = 7, OrderRef = 2;
+        const int AdminParty = 0, CustomerParty = 3, OrderRef = 2;
 
         // The caller's party in a chat; an admin who is no party reads it as customer service; -1 when neither.
         static int ChatSide(Chat chat, Account a)

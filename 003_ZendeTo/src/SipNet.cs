@@ -100,22 +100,22 @@ namespace ZendeTo
         {
 			lock (this)
 			{
-			if (client == null || callRequest != null)
-			{
-				Logger.Log(LogLevel.Warning, "SipNet: can't call " + phone + (client == null ? ", not registered" : ", a call is on"));
-				return false;
-			}
-			Invite invite = new Invite();
-			invite.Uri = "sip:" + phone + "@" + host;
-			invite.From = new ContactInfo(user, "sip:" + user + "@" + host);
-			invite.To = new ContactInfo(phone, "sip:" + phone + "@" + host);
-			invite.CallID = uuid;
-			foreach (NameValueItem header in headers ?? new List<NameValueItem>())
-				invite.Headers[header.Name] = header.Value;
-			callRequest = invite;
-			incoming = false;
-			answered = false;
-			client.SendRequest(invite);
+				if (client == null || callRequest != null)
+				{
+					Logger.Log(LogLevel.Warning, "SipNet: can't call " + phone + (client == null ? ", not registered" : ", a call is on"));
+					return false;
+				}
+				Invite invite = new Invite();
+				invite.Uri = "sip:" + phone + "@" + host;
+				invite.From = new ContactInfo(user, "sip:" + user + "@" + host);
+				invite.To = new ContactInfo(phone, "sip:" + phone + "@" + host);
+				invite.CallID = uuid;
+				foreach (NameValueItem header in headers ?? new List<NameValueItem>())
+					invite.Headers[header.Name] = header.Value;
+				callRequest = invite;
+				incoming = false;
+				answered = false;
+				client.SendRequest(invite);
 			}
             return true;
         }
@@ -129,20 +129,20 @@ namespace ZendeTo
 		{
 			lock (this)
 			{
-			if (callRequest == null)
-				return;
-			if (incoming && !answered)
-			{
-				rejectCall();
-				return;
-			}
-			Request end = answered ? (Request)new Bye() : new Cancel();
-			end.Uri = callRequest.Uri;
-			end.From = new ContactInfo(user, "sip:" + user + "@" + host);
-			end.To = incoming ? callRequest.From : callRequest.To;
-			end.CallID = callRequest.CallID;
-			CallOver();
-			client.SendRequest(end);
+				if (callRequest == null)
+					return;
+				if (incoming && !answered)
+				{
+					rejectCall();
+					return;
+				}
+				Request end = answered ? (Request)new Bye() : new Cancel();
+				end.Uri = callRequest.Uri;
+				end.From = new ContactInfo(user, "sip:" + user + "@" + host);
+				end.To = incoming ? callRequest.From : callRequest.To;
+				end.CallID = callRequest.CallID;
+				CallOver();
+				client.SendRequest(end);
 			}
         }
 
@@ -174,13 +174,13 @@ namespace ZendeTo
 				unregister();
 			if (client == null)
 			{
-			client = new SipClient(host, port, user, pass);
-			logger = new Independentsoft.Sip.Logger();
-			logger.WriteLog += new WriteLogEventHandler(OnWriteLog);
-			client.Logger = logger;
-			client.ReceiveRequest += new ReceiveRequestEventHandler(OnReceiveRequest);
-			client.ReceiveResponse += new ReceiveResponseEventHandler(OnReceiveResponse);
-			client.Connect();
+				client = new SipClient(host, port, user, pass);
+				logger = new Independentsoft.Sip.Logger();
+				logger.WriteLog += new WriteLogEventHandler(OnWriteLog);
+				client.Logger = logger;
+				client.ReceiveRequest += new ReceiveRequestEventHandler(OnReceiveRequest);
+				client.ReceiveResponse += new ReceiveResponseEventHandler(OnReceiveResponse);
+				client.Connect();
 			}
 			registration = "Registering";
 

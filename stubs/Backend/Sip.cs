@@ -25,7 +25,7 @@ namespace Backend
 {
     public class SipCall
     {
-        public string CallId, Caller, Callee, Extension;
+        public string CallId, Caller, Callee, Extension;   // Caller, Callee: SIP users (Store.SipAccount gives the account)
         public int DestType, RefType, Cause;    // CallDestType, ReferenceType, CallTerminationCause
         public long RefId;
         public DateTime Start, Answered, End;

@@ -13,16 +13,10 @@ namespace ZendeTo.Tests
         // The input number of the screen line holding the text
         static string N(string screen, string text) => Regex.Match(screen, @"\[(\d+)\][^\[\n]*" + Regex.Escape(text)).Groups[1].Value;
 
-        // AppSession.Activated, once the activation page is up (the driver app may still show its launch page)
+        // AppSession.Activated, at the tiles
         static AppSession Activated(BackendFixture backend, string app, string phone)
         {
-            var session = new AppSession(backend, app);
-            session.WaitFor("What is your phone number?");
-            session.Do("type 2 " + phone);
-            session.Do("tap 3");
-            session.WaitFor("Enter the activation code");
-            session.Do("type 1 " + backend.ActivationCode("221" + phone));
-            session.Do("tap 2");
+            var session = AppSession.Activated(backend, app, phone);
             session.WaitFor("== TilePage ==");
             return session;
         }

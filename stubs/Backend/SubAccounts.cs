@@ -29,5 +29,17 @@ namespace Backend
             return r;
         }
 
+        // &id=<sub-account> -> SaleCredit[], Cash[] {date, tot}: the sub-account's sales and cash-outs per day.
+        public static JObject GetSubAccountSummary(Call c)
+        {
+            Account sub = c.Store.AccountById(c.Long("id"));
+            if (sub == null || sub.Master != c.Account.Id)
+                return Reply(403);
+            JObject r = Reply(200);
+            foreach (string kind in new[] { "SaleCredit", "Cash" })
+                r[kind] = new JArray(c.Store.Sales.Where(s => s.AccountId == sub.Id && s.Kind == kind).GroupBy(s => s.Time.Date)
+                    .OrderByDescending(g => g.Key).Select(g => new JObject { ["date"] = g.Key.ToString("yyyy-MM-dd"), ["tot"] = g.Sum(s => s.Amount) }));
+            return r;
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -10,15 +11,18 @@ namespace ZendeTo.Tests
         readonly BackendFixture backend;
         public SettingsTests(BackendFixture backend) { this.backend = backend; }
 
-        // The number of the input on the screen's line that shows the text (the first such line, or the last).
-        static string N(AppSession app, string text, bool last = false)
+        // The number of the input on the screen's line that shows the text (the first such line, or the last);
+        // waits for it when asked.
+        static string N(AppSession app, string text, bool last = false, bool wait = false)
         {
+            if (wait)
+                app.WaitFor(text);
             var all = Regex.Matches(app.Screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text));
             Assert.True(all.Count > 0, "no input with \"" + text + "\" on the screen:\n" + app.Screen);
             return all[last ? all.Count - 1 : 0].Groups[1].Value;
         }
 
-        static string Tap(AppSession app, string text, bool last = false) => app.Do("tap " + N(app, text, last));
+        static string Tap(AppSession app, string text, bool last = false, bool wait = false) => app.Do("tap " + N(app, text, last, wait));
 
         // A customer's delivery request from the tile page to the package sizes and their prices
         static string Quote(AppSession app)
@@ -70,18 +74,38 @@ namespace ZendeTo.Tests
             }
         }
 
-        // Job 21: the master driver's sub-accounts with their balances (tile 301), then one's sales and cash by day
+        // Job 21: a sale on a sub-account's phone; the master driver sees his sub-accounts with their balances
+        // (tile 301), then that one's sales and cash by day
         [Fact]
         public void MasterDriverSeesSubAccountsAndASubAccountsSalesByDay()
         {
+            using (var sub = AppSession.Activated(backend, "customer", "776000002"))
+            {
+                sub.WaitFor("Wallet: 12500 CFA");
+                Tap(sub, "| Topup");
+                foreach (char k in "776000030")
+                    Tap(sub, "Button: " + k);
+                Tap(sub, "Next »");
+                Tap(sub, "Row: Orange", false, true);
+                Tap(sub, "Next »");
+                Tap(sub, "Row: Orange credit");
+                Tap(sub, "Next »");
+                sub.WaitFor("Credit Amount:");
+                foreach (char k in "1000")
+                    Tap(sub, "Button: " + k);
+                Tap(sub, "Next »");
+                Tap(sub, "Confirm");
+                sub.WaitFor("Wallet: 11500 CFA");
+            }
             using (var app = AppSession.Activated(backend, "driver", "776000001"))
             {
                 app.WaitFor("== TilePage ==");
                 Tap(app, "icons8contactscolor48.png");
-                app.WaitFor("221776000002 | Awa Ndiaye | 12500 CFA");
+                app.WaitFor("221776000002 | Awa Ndiaye | 11500 CFA");
                 Assert.Contains("221776000003 | Cheikh Fall | 8000 CFA", app.Screen);
                 Tap(app, "Awa Ndiaye");
-                Assert.Contains("12/01/2026 | 3000 | 2500", app.WaitFor("Date | Credit | Cash"));
+                Assert.Contains(DateTime.UtcNow.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + " | 1000 | 0", app.WaitFor("Date | Credit | Cash"));
+                Assert.Contains("12/01/2026 | 3000 | 2500", app.Screen);
                 Assert.Contains("12/02/2026 | 5000 | 0", app.Screen);
             }
         }

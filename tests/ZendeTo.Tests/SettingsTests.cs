@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -46,7 +47,8 @@ namespace ZendeTo.Tests
         [Fact]
         public void DriverChangesPhotoAndLanguageAndEachSaveConfirmsOnce()
         {
-            using (var app = AppSession.Activated(backend, "driver", "776000004"))
+            string device = AppSession.NewDeviceDir();
+            using (var app = AppSession.Activated(backend, "driver", "776000004", device))
             {
                 app.WaitFor("== TilePage ==");
                 Assert.DoesNotContain("icons8contactscolor48.png", app.Screen);   // no sub-accounts, no tile 301
@@ -65,13 +67,18 @@ namespace ZendeTo.Tests
                 Assert.DoesNotContain("[alert]", app.Screen);
 
                 Tap(app, "settingscolor50.png");
-                Assert.Contains("Image: (picture)", app.WaitFor("Image: (picture)"));   // the photo the backend serves
                 app.Do("pick " + N(app, "Picker: Francais") + " English");
                 Assert.Contains("Settings have been saved", Tap(app, "sauvegarder"));
                 Assert.Contains("== TilePage ==", app.Do("answer OK"));
                 Assert.DoesNotContain("[alert]", app.Screen);
                 Assert.Contains("| Settings", app.Screen);
             }
+            using (var again = new AppSession(backend, "driver", device))
+            {
+                Tap(again, "settingscolor50.png", false, true);
+                again.WaitFor("Image: (picture)");   // the photo the backend serves for him
+            }
+            Directory.Delete(device, true);
         }
 
         // Job 21: a sale on a sub-account's phone; the master driver sees his sub-accounts with their balances

@@ -1,7 +1,6 @@
 // Stand-in for the PHP backend's master driver accounts: a master driver's sub-accounts (GetSubAccounts) and a
 // sub-account's sales and cash-outs per day (GetSubAccountSummary), from the sales the backend records.
 
-using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 

@@ -160,7 +160,7 @@ namespace ZendeTo
 
         public string getLabel()
         {
-            return name + " (" + position.Longitude.ToString("#.##") + "°," + position.Latitude.ToString("#.##") + "°)";
+            return name + " (" + position.Latitude.ToString("#.##") + "°," + position.Longitude.ToString("#.##") + "°)";
         }
 
         public string GetUrlParams(string pfx)
@@ -308,7 +308,7 @@ namespace ZendeTo
 				case LocationType.Position:
                     if (checkPosition)
                         return OtherExtensions.Distance(this.position,loc.position) < 0.000001;
-                    return loc == this;
+                    return loc == this || OtherExtensions.Distance(this.position,loc.position) < 0.000001;
 
 				default :
 					return false;

@@ -9,7 +9,7 @@ namespace ZendeTo
     {
         private Button BackButton;
         private Button NextButton;
-        private DeliveryOrder activeDeliveryOrder;
+        private GenericOrder activeDeliveryOrder;
         private Editor DescEditor;
 
         public DeliveryPickupNotesPage() : base(true)
@@ -20,7 +20,7 @@ namespace ZendeTo
             String title = Translation.GetText(Trx.General_AddNotes) + ":";
             String imageName = "icons8text30.png";
 
-            activeDeliveryOrder = DeliveryOrder.ActiveOrderEntry;
+            activeDeliveryOrder = GenericOrder.ActiveDriverOrder;
 
             DescEditor = new Editor { Text = activeDeliveryOrder.PickupNotes, VerticalOptions = LayoutOptions.FillAndExpand };
 
@@ -69,7 +69,7 @@ namespace ZendeTo
                 await BaseApp.UnblockInterface();
                 if (respOk)
                 {
-                    int pageToClose = activeDeliveryOrder.PaymentLocationIsDeliveryLocation() ? 3 : 4;
+                    int pageToClose = activeDeliveryOrder.PaymentLocationIsPickupLocation() ? 4 : 3;
                     ClosePage("", null, false, pageToClose);
                 } else
                 {

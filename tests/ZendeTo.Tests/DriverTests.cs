@@ -112,5 +112,128 @@ namespace ZendeTo.Tests
             }
             System.IO.Directory.Delete(device, true);
         }
+        static string Tap(AppSession app, string text) => app.Do("tap " + Num(app.Screen, text));
+
+        // The customer's delivery from here to Marche HLM, paid cash at the given place; returns the order detail
+        static string RequestDelivery(AppSession app, string payAt)
+        {
+            Tap(app, "| Delivery");
+            while (app.Screen.Contains("answer: Allow")) app.Do("answer Allow");
+            Tap(app, "Current Location");
+            Tap(app, "Choose From Map");
+            app.Do("maptap 1 14.7097 -17.4488");
+            Tap(app, "Select");
+            Tap(app, "Skip");
+            app.Do("type 2 A box of mangoes");
+            Tap(app, "Next");
+            app.WaitFor("What is the package size");
+            Tap(app, "deliveryscooter80h.png");
+            Tap(app, "Cash");
+            Tap(app, payAt);
+            return Tap(app, "Send Request");
+        }
+
+        // Waits for an offer on the driver's screen, allowing the location on the way
+        static string Offer(AppSession driver)
+        {
+            for (int i = 0; i < 60 && !driver.Screen.Contains("OfferPage =="); i++)
+                driver.Do(driver.Screen.Contains("answer: Allow") ? "answer Allow" : "wait 1");
+            return driver.WaitFor("OfferPage ==");
+        }
+
+        static void Photo(AppSession driver)
+        {
+            Tap(driver, "From Camera");
+            while (driver.Screen.Contains("answer: Allow")) driver.Do("answer Allow");
+            Tap(driver, "Next");
+        }
+
+        // Job 17: a delivery declined by both online drivers (the last registered asked first) becomes an alert for the admins
+        [Fact]
+        public void ADeclinedOfferGoesToTheNextDriverThenToTheAdmins()
+        {
+            using (var admin = Admin())
+            using (var first = AppSession.Activated(backend, "driver", "772000902"))
+            using (var last = AppSession.Activated(backend, "driver", "772000905"))
+            using (var customer = AppSession.Activated(backend, "customer", "772000102"))
+            {
+                string id = Regex.Match(RequestDelivery(customer, "Pickup Location"), @"# (\d+)").Groups[1].Value;
+                Assert.Contains("Delivery Request", Offer(last));
+                Tap(last, "Decline");
+                Assert.DoesNotContain("OfferPage", last.Screen);
+                Offer(first);
+                Tap(first, "Decline");
+                admin.WaitFor("Order " + id + " (Processing) has no driver");
+            }
+        }
+
+        // Job 18: accepted, picked up with photo and notes, delivered with photo, payment asked at the customer's, confirmed by the customer; then in History
+        [Fact]
+        public void DriverCarriesOutADelivery()
+        {
+            using (var driver = AppSession.Activated(backend, "driver", "772000901"))
+            using (var customer = AppSession.Activated(backend, "customer", "772000103"))
+            {
+                driver.WaitFor("== TilePage ==");
+                string id = Regex.Match(RequestDelivery(customer, "Delivery Location"), @"# (\d+)").Groups[1].Value;
+                Offer(driver);
+                Assert.Contains("# " + id, Tap(driver, "Accept"));
+                customer.WaitFor("Accepted");
+                customer.Do("answer OK");
+
+                Tap(driver, "Action");
+                driver.Do("answer Pickup");
+                Tap(driver, "Collected");
+                Photo(driver);
+                driver.Do("type 1 Fragile");
+                Tap(driver, "Confirm Pickup");
+                Assert.Contains("Order Picked Up", driver.WaitFor("== OrderDetailPage =="));
+                customer.WaitFor("Ready For Delivery");
+
+                Tap(driver, "Action");
+                driver.Do("answer Delivery");
+                Tap(driver, "Delivered");
+                Photo(driver);
+                Assert.Contains("Did you collect the payment?", driver.Screen);
+                Tap(driver, "Yes");
+                Assert.Contains("How was the service?", Tap(driver, "Confirm"));
+                Tap(driver, "Close");
+
+                customer.WaitFor("Please confirm if you have received your order");
+                Tap(customer, "Confirm");
+                Tap(customer, "Close");
+                Tap(driver, "History");
+                Assert.Contains("# " + id, driver.WaitFor("Delivered"));
+            }
+        }
+
+        // A septic order goes to the truck of its size only, and through the location map to the customer's confirm
+        [Fact]
+        public void SepticJobGoesToATruckOfItsSize()
+        {
+            using (var small = AppSession.Activated(backend, "driver", "772000906"))
+            using (var large = AppSession.Activated(backend, "driver", "772000904"))
+            using (var customer = AppSession.Activated(backend, "customer", "772000104"))
+            {
+                small.WaitFor("== TilePage ==");
+                Tap(customer, "| Septic");
+                while (customer.Screen.Contains("answer: Allow")) customer.Do("answer Allow");
+                Tap(customer, "Current Location");
+                customer.WaitFor("Large |");
+                Tap(customer, "Large");
+                Tap(customer, "Cash");
+                Tap(customer, "Send Request");
+                Offer(large);
+                Tap(large, "Accept");
+                Tap(large, "Action");
+                large.Do("answer Location Map");
+                Tap(large, "Delivered");
+                Photo(large);
+                Tap(large, "Confirm");
+                Tap(large, "Close");
+                customer.WaitFor("Driver Delivered");
+                Assert.DoesNotContain("OfferPage", small.Do("show"));
+            }
+        }
     }
 }

@@ -13,6 +13,7 @@ namespace ZendeTo.Tests
         static string Num(string screen, string text)
         {
             var m = Regex.Match(screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text));
+            if (!m.Success) m = Regex.Match(screen, @"\[(\d+)\][^\[]*" + Regex.Escape(text));
             Assert.True(m.Success, text + " not on the screen:\n" + screen);
             return m.Groups[1].Value;
         }
@@ -233,6 +234,45 @@ namespace ZendeTo.Tests
                 Tap(large, "Close");
                 customer.WaitFor("Driver Delivered");
                 Assert.DoesNotContain("OfferPage", small.Do("show"));
+            }
+        }
+        // A tow accepted from its offer, then carried out from the Tow Car tile's list: pickup and drop-off with photos
+        [Fact]
+        public void TowJobFromItsTile()
+        {
+            using (var driver = AppSession.Activated(backend, "driver", "772000903"))
+            using (var customer = AppSession.Activated(backend, "customer", "772000105"))
+            {
+                driver.WaitFor("== TilePage ==");
+                Tap(customer, "| Tow Car");
+                while (customer.Screen.Contains("answer: Allow")) customer.Do("answer Allow");
+                Tap(customer, "Current Location");
+                Tap(customer, "Choose From Map");
+                customer.Do("maptap 1 14.746 -17.4561");
+                Tap(customer, "Select");
+                Tap(customer, "Skip");
+                customer.Do("type 2 Red Toyota");
+                Tap(customer, "Next");
+                Tap(customer, "Cash");
+                Tap(customer, "Send Request");
+                Offer(driver);
+                string id = Regex.Match(Tap(driver, "Accept"), @"# (\d+)").Groups[1].Value;
+                driver.Do("back");
+                Tap(driver, "Tow Car");
+                Tap(driver, "# " + id);
+                Tap(driver, "Action");
+                driver.Do("answer Pickup");
+                Tap(driver, "Collected");
+                Photo(driver);
+                Tap(driver, "Confirm Pickup");
+                Assert.Contains("Order Picked Up", driver.WaitFor("== OrderDetailPage =="));
+                Tap(driver, "Action");
+                driver.Do("answer Delivery");
+                Tap(driver, "Delivered");
+                Photo(driver);
+                Tap(driver, "Confirm");
+                Tap(driver, "Close");
+                customer.WaitFor("Please confirm if you have received your order");
             }
         }
     }

@@ -59,6 +59,8 @@ namespace Platform
             try { message = Run(command ?? ""); }
             catch (Exception e) { message = "error: " + (e is ScreenException ? e.Message : e.ToString()); }
             MainThread.RunUntilIdle();
+            GC.Collect();   // the app is idle: the runtime may collect, as Android's does, so pages gone stop answering
+            GC.WaitForPendingFinalizers();
             var screen = Render();
             return message == null ? screen : "! " + message + Environment.NewLine + screen;
         }
@@ -149,6 +151,16 @@ namespace Platform
                         if (i.Disabled) return "disabled";
                         if (i.Tap == null) throw new ScreenException("nothing to tap at " + rest);
                         i.Tap();
+                        return null;
+                    }
+                case "hold":
+                    {
+                        var i = InputAt(rest, out var value);
+                        if (!(i.Target is Button b)) throw new ScreenException("nothing to hold at " + rest);
+                        if (i.Disabled) return "disabled";
+                        b.SendPressed();
+                        MainThread.RunFor(TimeSpan.FromSeconds(value.Length == 0 ? 1 : Number(value)));
+                        b.SendReleased();
                         return null;
                     }
                 case "type":

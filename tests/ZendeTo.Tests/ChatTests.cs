@@ -135,6 +135,40 @@ namespace ZendeTo.Tests
             }
         }
 
+        // Two promotions sent to a sleeping phone: on resume the first page, on back the second, then the tiles
+        [Fact]
+        public void PromotionsQueuedWhileAsleepShowOneAfterTheOther()
+        {
+            using (var customer = AppSession.Activated(backend, "customer", "775000907"))
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                customer.WaitFor("== TilePage ==");
+                customer.Do("sleep");
+                foreach (string promo in new[] { "first", "second" })
+                {
+                    admin.Do("tap " + N(admin.WaitFor("icons8SendAd50.png"), "icons8SendAd50.png"));
+                    admin.Do("type " + N(admin.WaitFor("EntryCell Title"), "EntryCell Title") + " Promo " + promo);
+                    admin.Do("type " + N(admin.Screen, "EntryCell URL") + " https://zendeto.example/promo/" + promo);
+                    admin.Do("type " + N(admin.Screen, "EntryCell Phone") + " 775000907");
+                    admin.Do("tap " + N(admin.Screen, "Send"));
+                    admin.WaitFor("Request has been submitted");
+                    admin.Do("answer OK");
+                    customer.WaitFor("Promo " + promo);
+                    if (!admin.Screen.Contains("icons8SendAd50.png"))
+                        admin.Do("back");
+                }
+                customer.Do("resume");
+                Assert.Contains("WebView: https://zendeto.example/promo/first", customer.WaitFor("== PromoPage =="));
+                customer.Do("back");
+                Assert.Contains("WebView: https://zendeto.example/promo/second", customer.WaitFor("== PromoPage =="));
+                customer.Do("back");
+                customer.WaitFor("== TilePage ==");
+                string after = customer.Do("wait 3");
+                Assert.DoesNotContain("exception", after);
+                Assert.Contains("== TilePage ==", after);
+            }
+        }
+
         // A SIP message through the backend's relay, as the phones' SIP clients send them
         void Sip(string from, string to, string method, int status, string callId)
         {

@@ -169,6 +169,45 @@ namespace ZendeTo.Tests
             }
         }
 
+        // A friend's location in the foreground and while asleep (from the shade), each shown once
+        [Fact]
+        public void FriendLocationArrivesOnceAwakeAndAsleep()
+        {
+            using (var sender = AppSession.Activated(backend, "customer", "775000908"))
+            using (var friend = AppSession.Activated(backend, "customer", "775000909"))
+            {
+                friend.WaitFor("== TilePage ==");
+                void Send()
+                {
+                    sender.Do("menu");
+                    sender.Do("tap " + N(sender.Screen, "Send My Location"));
+                    sender.Do("type " + N(sender.WaitFor("Phone Number"), "Entry:") + " 775000909");
+                    sender.Do("tap " + N(sender.Screen, "Button: Send"));
+                    sender.Do("answer Current Location");
+                    while (sender.Screen.Contains("answer: Allow"))
+                        sender.Do("answer Allow");
+                    sender.WaitFor("Location Sent");
+                    sender.Do("answer OK");
+                }
+                string Seen()
+                {
+                    for (int i = 0; i < 30 && !friend.Screen.Contains("== FriendLocationNotificationPage =="); i++)
+                        friend.Do(friend.Screen.Contains("answer: Allow") ? "answer Allow" : "wait 1");
+                    return friend.WaitFor("== FriendLocationNotificationPage ==");
+                }
+                Send();
+                Assert.Contains("Pin: Customer (14.6937,-17.4441)", Seen());
+                Assert.Contains("== TilePage ==", friend.Do("tap " + N(friend.Screen, "Ignore")));
+
+                friend.Do("sleep");
+                Send();
+                friend.Do("notification " + N(friend.WaitFor("sent you a location"), "sent you a location"));
+                Seen();
+                friend.Do("tap " + N(friend.Screen, "Ignore"));
+                Assert.Contains("== TilePage ==", friend.Do("wait 2"));
+            }
+        }
+
         // A SIP message through the backend's relay, as the phones' SIP clients send them
         void Sip(string from, string to, string method, int status, string callId)
         {

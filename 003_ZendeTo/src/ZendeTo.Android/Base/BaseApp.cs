@@ -396,6 +396,7 @@ namespace ZendeTo
 			case "CustomerTaxiRequest":
 				driverOrder = await GenericOrder.GetOrFetchOrderAsync (idOrder, OrderListType.Driver);
 
+				Device.BeginInvokeOnMainThread (() => {
 				TaxiMapDirectionTaxi page = new TaxiMapDirectionTaxi (driverOrder.Id, driverOrder.Loc.position);
 				if (QueueModals) {
 					PendingModalDisplayPages.Add (page);
@@ -404,6 +405,7 @@ namespace ZendeTo
 				}
 
 				SendToMessageCenter ("TaxiRequested");
+				});
 				break;
 
 			case "CustomerCancelTaxi":
@@ -415,6 +417,7 @@ namespace ZendeTo
 				break;
 
 			case "TaxiRequest":
+				Device.BeginInvokeOnMainThread (() => {
 				CustomerTaxiArrivingPage cPage = new CustomerTaxiArrivingPage(order.Id, order.DriverId);
 					if (QueueModals) {
 						PendingModalDisplayPages.Add (cPage);
@@ -423,6 +426,7 @@ namespace ZendeTo
 					}
 				
 				SendToMessageCenter("TaxiRequested");
+				});
 				break;
 
 			case "CancelTaxi":

@@ -77,8 +77,10 @@ namespace ZendeTo.Tests
         public static AppSession Activated(BackendFixture backend, string app, string phone, string deviceDir = null)
         {
             var session = new AppSession(backend, app, deviceDir);
+            session.WaitFor("What is your phone number?");
             session.Do("type 2 " + phone);
             session.Do("tap 3");
+            session.WaitFor("Enter the activation code");
             session.Do("type 1 " + backend.ActivationCode("221" + phone));
             session.Do("tap 2");
             return session;

@@ -1,5 +1,3 @@
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -208,29 +206,42 @@ namespace ZendeTo.Tests
             }
         }
 
-        // A SIP message through the backend's relay, as the phones' SIP clients send them
-        void Sip(string from, string to, string method, int status, string callId)
-        {
-            string json = "{\"from\":\"" + from + "\",\"to\":\"" + to + "\",\"method\":\"" + method + "\",\"status\":" + status + ",\"callId\":\"" + callId + "\",\"headers\":{}}";
-            using (var http = new HttpClient())
-                http.PostAsync(backend.Url + "sip/send", new StringContent(json, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
-        }
-
-        // Job 27: a call to customer service, answered and hung up, in the admin's call log
+        // Job 27: the admin calls a customer from their conversation, answered then declined; the call log lists both
+        // and opens the conversation
         [Fact]
-        public void AdminCallLogListsAnAnsweredCall()
+        public void AdminCallLogListsCallsAndOpensTheirChat()
         {
             using (var customer = AppSession.Activated(backend, "customer", "775000903"))
             using (var admin = AppSession.Activated(backend, "driver", "770000000"))
             {
-                customer.WaitFor("Contact CS");
-                Sip("221775000903", "c1", "INVITE", 0, "call903");
-                Sip("221770000000", "221775000903", "INVITE", 200, "call903");
+                customer.Do("tap " + N(customer.WaitFor("Contact CS"), "Contact CS"));
+                customer.Do("tap " + N(customer.WaitFor("editpencil30.png"), "editpencil30.png"));
+                customer.Do("type 1 Call 903");
+                customer.Do("tap " + N(customer.Screen, "Continue"));
+                customer.Do("type " + N(customer.WaitFor("== ChatPage =="), "Entry:") + " Please call me");
+                customer.Do("tap " + N(customer.Screen, "iconsend50.png"));
+                admin.Do("notification " + N(admin.WaitFor("Call 903"), "Call 903"));
+                admin.Do("tap " + N(admin.WaitFor("Please call me |"), "Button:   Call"));
+                for (int i = 0; i < 30 && !customer.Screen.Contains("== IncomingCallPage =="); i++)
+                    customer.Do(customer.Screen.Contains("answer: Allow") ? "answer Allow" : "wait 1");
+                customer.Do("tap " + N(customer.WaitFor("Answer"), "Answer"));
+                admin.WaitFor("Answered");
                 admin.Do("wait 2");
-                Sip("221775000903", "221770000000", "BYE", 0, "call903");
+                admin.Do("tap " + N(admin.Screen, "Hangup"));
+                admin.Do("tap " + N(admin.WaitFor("== ChatPage =="), "Button:   Call"));
+                customer.Do("tap " + N(customer.WaitFor("Decline"), "Decline"));
+                admin.Do("tap " + N(admin.WaitFor("Failed"), "Hangup"));
+                admin.WaitFor("== ChatPage ==");
+                admin.Do("back");
+                admin.Do("menu");
+                admin.Do("tap " + N(admin.Screen, "Main Menu"));
                 admin.Do("tap " + N(admin.WaitFor("Calls"), "Calls"));
-                string row = admin.WaitFor("221775000903");
-                Assert.Matches(@"Dur: 0:(0[1-9]|[1-5][0-9]) \| Ref: None #0 \| From: \| 221775000903 \| App: Biz \| Answered \| To: \| 221770000000 \| App: Driver \| Type: CS", row);
+                string log = admin.WaitFor("221775000903");
+                string call = @" \| Ref: Chat #\d+ \| From: \| 221770000000 \| App: Driver \| {0} \| To: \| 221775000903 \| App: Biz \| Type: ChatUser";
+                Assert.Matches("Dur: 0:(0[1-9]|[1-5][0-9])" + string.Format(call, "Answered"), log);
+                Assert.Matches("Dur: 0:00" + string.Format(call, "Busy"), log);
+                admin.Do("tap " + N(log, "Answered"));
+                Assert.Contains("Please call me |", admin.WaitFor("== ChatPage =="));
             }
         }
     }

@@ -206,6 +206,52 @@ namespace ZendeTo.Tests
             }
         }
 
+        // An order given to a driver by the admin: to the sleeping driver app from the shade, then in the foreground, each once
+        [Fact]
+        public void DeliveryOrderPushReachesTheDriverAsleepAndAwake()
+        {
+            using (var customer = AppSession.Activated(backend, "customer", "775000910"))
+            using (var driver = AppSession.Activated(backend, "driver", "775000950"))
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                customer.Do("tap " + N(customer.WaitFor("Septic"), "Septic"));
+                while (customer.Screen.Contains("answer: Allow"))
+                    customer.Do("answer Allow");
+                customer.Do("tap " + N(customer.Screen, "Current Location"));
+                customer.Do("tap " + N(customer.WaitFor("Small |"), "Small |"));
+                customer.Do("tap " + N(customer.Screen, "Cash"));
+                customer.Do("tap " + N(customer.Screen, "Send Request"));
+                customer.WaitFor("== TilePage ==");
+                driver.WaitFor("Deliveries");
+                driver.Do("sleep");
+
+                admin.Do("tap " + N(admin.WaitFor("Manage Orders"), "Manage Orders"));
+                admin.Do("tap " + N(admin.WaitFor("(221775000910)"), "(221775000910)"));
+                void GiveToDriver()
+                {
+                    admin.Do("tap " + N(admin.WaitFor("Action"), "Action"));
+                    admin.Do("answer Change Driver");
+                    admin.Do("pick " + N(admin.WaitFor("Mamadou Ba (Scooter)"), "Picker") + " Mamadou Ba (Scooter)");
+                    admin.Do("tap " + N(admin.Screen, "Save"));
+                    admin.WaitFor("Driver Has been Saved.");
+                    admin.Do("answer OK");
+                }
+                void Shown()
+                {
+                    for (int i = 0; i < 30 && !driver.Screen.Contains("== NotificationRequestDelivery =="); i++)
+                        driver.Do(driver.Screen.Contains("answer: Allow") ? "answer Allow" : "wait 1");
+                    Assert.Contains("Pin: Customer (14.6937,-17.4441)", driver.WaitFor("Delivery Request"));
+                    Assert.Contains("== TilePage ==", driver.Do("tap " + N(driver.Screen, "OK")));
+                    Assert.Contains("== TilePage ==", driver.Do("wait 2"));
+                }
+                GiveToDriver();
+                driver.Do("notification " + N(driver.WaitFor("An order was given to you"), "An order was given to you"));
+                Shown();
+                GiveToDriver();
+                Shown();
+            }
+        }
+
         // Job 27: the admin calls a customer from their conversation, answered then declined; the call log lists both
         // and opens the conversation
         [Fact]

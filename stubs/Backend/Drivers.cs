@@ -60,7 +60,7 @@ namespace Backend
         static readonly string[] Services = { "", "Delivery", "Taxi", "Septic", "Tow" };
 
         // The tiles by role: 101, 103 delivery; 102 taxi; 105, 107 tow; 106, 108 septic; 104 any driver role;
-        // 301 accounts with sub-accounts (none yet); 201-208 admins.
+        // 201-208 admins.
         public static JArray TileStatus(Account a)
         {
             Dictionary<int, bool> shown = new Dictionary<int, bool>();
@@ -72,7 +72,6 @@ namespace Backend
             shown[105] = shown[107] = a != null && a.Tow > 0;
             shown[106] = shown[108] = a != null && a.Septic > 0;
             shown[104] = a != null && a.AnyDriverRole;
-            shown[301] = false;
             return new JArray(shown.Select(p => new JObject { ["id"] = p.Key, ["enabled"] = p.Value, ["hidden"] = !p.Value }));
         }
 

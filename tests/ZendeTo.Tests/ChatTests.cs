@@ -49,6 +49,19 @@ namespace ZendeTo.Tests
             }
         }
     
+        // A small septic emptying at the current location, paid cash
+        static void SepticOrder(AppSession customer)
+        {
+            customer.Do("tap " + N(customer.WaitFor("Septic"), "Septic"));
+            while (customer.Screen.Contains("answer: Allow"))
+                customer.Do("answer Allow");
+            customer.Do("tap " + N(customer.Screen, "Current Location"));
+            customer.Do("tap " + N(customer.WaitFor("Small |"), "Small |"));
+            customer.Do("tap " + N(customer.Screen, "Cash"));
+            customer.Do("tap " + N(customer.Screen, "Send Request"));
+            customer.WaitFor("== TilePage ==");
+        }
+
         static int Count(string screen, string text) => Regex.Matches(screen, Regex.Escape(text)).Count;
 
         // Job 14: a push in the foreground on another page, one replayed on resume, one tapped in the shade, each handled once
@@ -103,13 +116,7 @@ namespace ZendeTo.Tests
             {
                 friend.WaitFor("== TilePage ==");
                 friend.Do("sleep");
-                owner.Do("tap " + N(owner.WaitFor("Septic"), "Septic"));
-                while (owner.Screen.Contains("answer: Allow"))
-                    owner.Do("answer Allow");
-                owner.Do("tap " + N(owner.Screen, "Current Location"));
-                owner.Do("tap " + N(owner.WaitFor("Small |"), "Small |"));
-                owner.Do("tap " + N(owner.Screen, "Cash"));
-                owner.Do("tap " + N(owner.Screen, "Send Request"));
+                SepticOrder(owner);
                 owner.Do("tap " + N(owner.WaitFor("My Orders"), "My Orders"));
                 owner.Do("tap " + N(owner.WaitFor("Septic Request"), "Septic Request"));
                 owner.Do("tap " + N(owner.WaitFor("Action"), "Action"));
@@ -214,14 +221,7 @@ namespace ZendeTo.Tests
             using (var driver = AppSession.Activated(backend, "driver", "775000950"))
             using (var admin = AppSession.Activated(backend, "driver", "770000000"))
             {
-                customer.Do("tap " + N(customer.WaitFor("Septic"), "Septic"));
-                while (customer.Screen.Contains("answer: Allow"))
-                    customer.Do("answer Allow");
-                customer.Do("tap " + N(customer.Screen, "Current Location"));
-                customer.Do("tap " + N(customer.WaitFor("Small |"), "Small |"));
-                customer.Do("tap " + N(customer.Screen, "Cash"));
-                customer.Do("tap " + N(customer.Screen, "Send Request"));
-                customer.WaitFor("== TilePage ==");
+                SepticOrder(customer);
                 driver.WaitFor("Deliveries");
                 driver.Do("sleep");
 
@@ -231,10 +231,10 @@ namespace ZendeTo.Tests
                 {
                     admin.Do("tap " + N(admin.WaitFor("Action"), "Action"));
                     admin.Do("answer Change Driver");
-                    admin.Do("pick " + N(admin.WaitFor("Mamadou Ba (Scooter)"), "Picker") + " Mamadou Ba (Scooter)");
+                    admin.Do("pick " + N(admin.WaitFor("== AdminManageOrderPage =="), "Picker") + " Mamadou Ba (Scooter)");
                     admin.Do("tap " + N(admin.Screen, "Save"));
                     admin.WaitFor("Driver Has been Saved.");
-                    admin.Do("answer OK");
+                    Assert.Contains("(Mamadou Ba)", admin.Do("answer OK"));
                 }
                 void Shown()
                 {
@@ -249,6 +249,33 @@ namespace ZendeTo.Tests
                 Shown();
                 GiveToDriver();
                 Shown();
+            }
+        }
+
+        // Orders offered to a septic truck: asleep, from the shade, declined; awake, on its page, accepted
+        [Fact]
+        public void OrderOfferReachesTheDriverAsleepAndAwake()
+        {
+            using (var truck = AppSession.Activated(backend, "driver", "775000951"))
+            using (var customer = AppSession.Activated(backend, "customer", "775000911"))
+            {
+                truck.WaitFor("Septic");
+                truck.Do("sleep");
+                SepticOrder(customer);
+                truck.Do("notification " + N(truck.WaitFor("A new order for you"), "A new order for you"));
+                void Offer(string answer)
+                {
+                    for (int i = 0; i < 30 && !truck.Screen.Contains("Button:   Accept"); i++)
+                        truck.Do(truck.Screen.Contains("answer: Allow") ? "answer Allow" : "wait 1");
+                    Assert.Contains("Pin: Customer (14.6937,-17.4441)", truck.WaitFor("Button:   Decline"));
+                    truck.Do("tap " + N(truck.Screen, "Button:   " + answer));
+                }
+                Offer("Decline");
+                Assert.Contains("== TilePage ==", truck.WaitFor("== TilePage =="));
+                Assert.DoesNotContain("Accept", truck.Do("wait 2"));
+                SepticOrder(customer);
+                Offer("Accept");
+                Assert.Contains("Septic Request", truck.WaitFor("== OrderDetailPage =="));
             }
         }
 

@@ -126,7 +126,10 @@ namespace Backend
             chat.Msgs.Add(m);
             chat.Last = now;
             foreach (Alert al in store.Alerts.Where(x => x.Id == chat.AlertId))
+            {
                 al.Last = now;
+                al.Cleared = al.Cleared && side == AdminParty;      // the user writing again opens a cleared alert again
+            }
             if (c.Long("idChat") > 0 || chat.AlertId == 0)     // a new alert's push already told the admins
                 PushChatMessage(store, chat, m);
             JObject r = Reply(200);

@@ -23,7 +23,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Backend
 {
-    public partial class SipCall
+    public class SipCall
     {
         public string CallId, Caller, Callee, Extension;   // Caller, Callee: SIP users (Store.SipAccount gives the account)
         public int DestType, RefType, Cause;    // CallDestType, ReferenceType, CallTerminationCause
@@ -148,7 +148,6 @@ namespace Backend
             SipCall call = new SipCall { CallId = callId, Caller = from, Extension = ext, Start = DateTime.UtcNow };
             Account callee = SipResolve(call, from, headers);
             SipCalls.Add(call);
-            RecordCallApps(call, callee);
             Log("sip INVITE " + from + " -> " + ext + (callee == null ? " (no such destination)" : " = " + callee.Phone));
             if (callee == null)
             {

@@ -1,5 +1,3 @@
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -51,6 +49,19 @@ namespace ZendeTo.Tests
             }
         }
     
+        // A small septic emptying at the current location, paid cash
+        static void SepticOrder(AppSession customer)
+        {
+            customer.Do("tap " + N(customer.WaitFor("Septic"), "Septic"));
+            while (customer.Screen.Contains("answer: Allow"))
+                customer.Do("answer Allow");
+            customer.Do("tap " + N(customer.Screen, "Current Location"));
+            customer.Do("tap " + N(customer.WaitFor("Small |"), "Small |"));
+            customer.Do("tap " + N(customer.Screen, "Cash"));
+            customer.Do("tap " + N(customer.Screen, "Send Request"));
+            customer.WaitFor("== TilePage ==");
+        }
+
         static int Count(string screen, string text) => Regex.Matches(screen, Regex.Escape(text)).Count;
 
         // Job 14: a push in the foreground on another page, one replayed on resume, one tapped in the shade, each handled once
@@ -105,13 +116,7 @@ namespace ZendeTo.Tests
             {
                 friend.WaitFor("== TilePage ==");
                 friend.Do("sleep");
-                owner.Do("tap " + N(owner.WaitFor("Septic"), "Septic"));
-                while (owner.Screen.Contains("answer: Allow"))
-                    owner.Do("answer Allow");
-                owner.Do("tap " + N(owner.Screen, "Current Location"));
-                owner.Do("tap " + N(owner.WaitFor("Small |"), "Small |"));
-                owner.Do("tap " + N(owner.Screen, "Cash"));
-                owner.Do("tap " + N(owner.Screen, "Send Request"));
+                SepticOrder(owner);
                 owner.Do("tap " + N(owner.WaitFor("My Orders"), "My Orders"));
                 owner.Do("tap " + N(owner.WaitFor("Septic Request"), "Septic Request"));
                 owner.Do("tap " + N(owner.WaitFor("Action"), "Action"));
@@ -135,29 +140,181 @@ namespace ZendeTo.Tests
             }
         }
 
-        // A SIP message through the backend's relay, as the phones' SIP clients send them
-        void Sip(string from, string to, string method, int status, string callId)
+        // Two promotions sent to a sleeping phone: on resume the first page, on back the second, then the tiles
+        [Fact]
+        public void PromotionsQueuedWhileAsleepShowOneAfterTheOther()
         {
-            string json = "{\"from\":\"" + from + "\",\"to\":\"" + to + "\",\"method\":\"" + method + "\",\"status\":" + status + ",\"callId\":\"" + callId + "\",\"headers\":{}}";
-            using (var http = new HttpClient())
-                http.PostAsync(backend.Url + "sip/send", new StringContent(json, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+            using (var customer = AppSession.Activated(backend, "customer", "775000907"))
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                customer.WaitFor("== TilePage ==");
+                customer.Do("sleep");
+                foreach (string promo in new[] { "first", "second" })
+                {
+                    admin.Do("tap " + N(admin.WaitFor("icons8SendAd50.png"), "icons8SendAd50.png"));
+                    admin.Do("type " + N(admin.WaitFor("EntryCell Title"), "EntryCell Title") + " Promo " + promo);
+                    admin.Do("type " + N(admin.Screen, "EntryCell URL") + " https://zendeto.example/promo/" + promo);
+                    admin.Do("type " + N(admin.Screen, "EntryCell Phone") + " 775000907");
+                    admin.Do("tap " + N(admin.Screen, "Send"));
+                    admin.WaitFor("Request has been submitted");
+                    admin.Do("answer OK");
+                    customer.WaitFor("Promo " + promo);
+                    if (!admin.Screen.Contains("icons8SendAd50.png"))
+                        admin.Do("back");
+                }
+                customer.Do("resume");
+                Assert.Contains("WebView: https://zendeto.example/promo/first", customer.WaitFor("== PromoPage =="));
+                customer.Do("back");
+                Assert.Contains("WebView: https://zendeto.example/promo/second", customer.WaitFor("== PromoPage =="));
+                customer.Do("back");
+                customer.WaitFor("== TilePage ==");
+                string after = customer.Do("wait 3");
+                Assert.DoesNotContain("exception", after);
+                Assert.Contains("== TilePage ==", after);
+            }
         }
 
-        // Job 27: a call to customer service, answered and hung up, in the admin's call log
+        // A friend's location in the foreground and while asleep (from the shade), each shown once
         [Fact]
-        public void AdminCallLogListsAnAnsweredCall()
+        public void FriendLocationArrivesOnceAwakeAndAsleep()
+        {
+            using (var sender = AppSession.Activated(backend, "customer", "775000908"))
+            using (var friend = AppSession.Activated(backend, "customer", "775000909"))
+            {
+                friend.WaitFor("== TilePage ==");
+                void Send()
+                {
+                    sender.Do("menu");
+                    sender.Do("tap " + N(sender.Screen, "Send My Location"));
+                    sender.Do("type " + N(sender.WaitFor("Phone Number"), "Entry:") + " 775000909");
+                    sender.Do("tap " + N(sender.Screen, "Button: Send"));
+                    sender.Do("answer Current Location");
+                    while (sender.Screen.Contains("answer: Allow"))
+                        sender.Do("answer Allow");
+                    sender.WaitFor("Location Sent");
+                    sender.Do("answer OK");
+                }
+                string Seen()
+                {
+                    for (int i = 0; i < 30 && !friend.Screen.Contains("== FriendLocationNotificationPage =="); i++)
+                        friend.Do(friend.Screen.Contains("answer: Allow") ? "answer Allow" : "wait 1");
+                    return friend.WaitFor("== FriendLocationNotificationPage ==");
+                }
+                Send();
+                Assert.Contains("Pin: Customer (14.6937,-17.4441)", Seen());
+                Assert.Contains("== TilePage ==", friend.Do("tap " + N(friend.Screen, "Ignore")));
+
+                friend.Do("sleep");
+                Send();
+                friend.Do("notification " + N(friend.WaitFor("sent you a location"), "sent you a location"));
+                Seen();
+                friend.Do("tap " + N(friend.Screen, "Ignore"));
+                Assert.Contains("== TilePage ==", friend.Do("wait 2"));
+            }
+        }
+
+        // An order given to a driver by the admin: to the sleeping driver app from the shade, then in the foreground, each once
+        [Fact]
+        public void DeliveryOrderPushReachesTheDriverAsleepAndAwake()
+        {
+            using (var customer = AppSession.Activated(backend, "customer", "775000910"))
+            using (var driver = AppSession.Activated(backend, "driver", "775000950"))
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                SepticOrder(customer);
+                driver.WaitFor("Deliveries");
+                driver.Do("sleep");
+
+                admin.Do("tap " + N(admin.WaitFor("Manage Orders"), "Manage Orders"));
+                admin.Do("tap " + N(admin.WaitFor("(221775000910)"), "(221775000910)"));
+                void GiveToDriver()
+                {
+                    admin.Do("tap " + N(admin.WaitFor("Action"), "Action"));
+                    admin.Do("answer Change Driver");
+                    admin.Do("pick " + N(admin.WaitFor("== AdminManageOrderPage =="), "Picker") + " Mamadou Ba (Scooter)");
+                    admin.Do("tap " + N(admin.Screen, "Save"));
+                    admin.WaitFor("Driver Has been Saved.");
+                    Assert.Contains("(Mamadou Ba)", admin.Do("answer OK"));
+                }
+                void Shown()
+                {
+                    for (int i = 0; i < 30 && !driver.Screen.Contains("== NotificationRequestDelivery =="); i++)
+                        driver.Do(driver.Screen.Contains("answer: Allow") ? "answer Allow" : "wait 1");
+                    Assert.Contains("Pin: Customer (14.6937,-17.4441)", driver.WaitFor("Delivery Request"));
+                    Assert.Contains("== TilePage ==", driver.Do("tap " + N(driver.Screen, "OK")));
+                    Assert.Contains("== TilePage ==", driver.Do("wait 2"));
+                }
+                GiveToDriver();
+                driver.Do("notification " + N(driver.WaitFor("An order was given to you"), "An order was given to you"));
+                Shown();
+                GiveToDriver();
+                Shown();
+            }
+        }
+
+        // Orders offered to a septic truck: asleep, from the shade, declined; awake, on its page, accepted
+        [Fact]
+        public void OrderOfferReachesTheDriverAsleepAndAwake()
+        {
+            using (var truck = AppSession.Activated(backend, "driver", "775000951"))
+            using (var customer = AppSession.Activated(backend, "customer", "775000911"))
+            {
+                truck.WaitFor("Septic");
+                truck.Do("sleep");
+                SepticOrder(customer);
+                truck.Do("notification " + N(truck.WaitFor("A new order for you"), "A new order for you"));
+                void Offer(string answer)
+                {
+                    for (int i = 0; i < 30 && !truck.Screen.Contains("Button:   Accept"); i++)
+                        truck.Do(truck.Screen.Contains("answer: Allow") ? "answer Allow" : "wait 1");
+                    Assert.Contains("Pin: Customer (14.6937,-17.4441)", truck.WaitFor("Button:   Decline"));
+                    truck.Do("tap " + N(truck.Screen, "Button:   " + answer));
+                }
+                Offer("Decline");
+                Assert.Contains("== TilePage ==", truck.WaitFor("== TilePage =="));
+                Assert.DoesNotContain("Accept", truck.Do("wait 2"));
+                SepticOrder(customer);
+                Offer("Accept");
+                Assert.Contains("Septic Request", truck.WaitFor("== OrderDetailPage =="));
+            }
+        }
+
+        // Job 27: the admin calls a customer from their conversation, answered then declined; the call log lists both
+        // and opens the conversation
+        [Fact]
+        public void AdminCallLogListsCallsAndOpensTheirChat()
         {
             using (var customer = AppSession.Activated(backend, "customer", "775000903"))
             using (var admin = AppSession.Activated(backend, "driver", "770000000"))
             {
-                customer.WaitFor("Contact CS");
-                Sip("221775000903", "c1", "INVITE", 0, "call903");
-                Sip("221770000000", "221775000903", "INVITE", 200, "call903");
+                customer.Do("tap " + N(customer.WaitFor("Contact CS"), "Contact CS"));
+                customer.Do("tap " + N(customer.WaitFor("editpencil30.png"), "editpencil30.png"));
+                customer.Do("type 1 Call 903");
+                customer.Do("tap " + N(customer.Screen, "Continue"));
+                customer.Do("type " + N(customer.WaitFor("== ChatPage =="), "Entry:") + " Please call me");
+                customer.Do("tap " + N(customer.Screen, "iconsend50.png"));
+                admin.Do("notification " + N(admin.WaitFor("Call 903"), "Call 903"));
+                admin.Do("tap " + N(admin.WaitFor("Please call me |"), "Button:   Call"));
+                for (int i = 0; i < 30 && !customer.Screen.Contains("== IncomingCallPage =="); i++)
+                    customer.Do(customer.Screen.Contains("answer: Allow") ? "answer Allow" : "wait 1");
+                customer.Do("tap " + N(customer.WaitFor("Answer"), "Answer"));
+                admin.WaitFor("Answered");
                 admin.Do("wait 2");
-                Sip("221775000903", "221770000000", "BYE", 0, "call903");
+                admin.Do("tap " + N(admin.Screen, "Hangup"));
+                admin.Do("tap " + N(admin.WaitFor("== ChatPage =="), "Button:   Call"));
+                customer.Do("tap " + N(customer.WaitFor("Decline"), "Decline"));
+                admin.Do("tap " + N(admin.WaitFor("Failed"), "Hangup"));
+                admin.WaitFor("== ChatPage ==");
+                admin.Do("back");
+                admin.Do("menu");
+                admin.Do("tap " + N(admin.Screen, "Main Menu"));
                 admin.Do("tap " + N(admin.WaitFor("Calls"), "Calls"));
-                string row = admin.WaitFor("221775000903");
-                Assert.Matches(@"Dur: 0:(0[1-9]|[1-5][0-9]) \| Ref: None #0 \| From: \| 221775000903 \| App: Biz \| Answered \| To: \| 221770000000 \| App: Driver \| Type: CS", row);
+                string log = admin.WaitFor("221775000903");
+                string call = @" \| Ref: Chat #\d+ \| From: \| 221770000000 \| App: Driver \| {0} \| To: \| 221775000903 \| App: Biz \| Type: ChatUser";
+                Assert.Matches("Dur: 0:(0[1-9]|[1-5][0-9])" + string.Format(call, "Answered"), log);
+                Assert.Matches("Dur: 0:00" + string.Format(call, "Busy"), log);
+                admin.Do("tap " + N(log, "Answered"));
+                Assert.Contains("Please call me |", admin.WaitFor("== ChatPage =="));
             }
         }
     }

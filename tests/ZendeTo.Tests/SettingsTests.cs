@@ -168,7 +168,8 @@ namespace ZendeTo.Tests
                 string range = DateTime.Today.ToString("yyyy-MM-dd") + " 00:00 - " + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") + " 23:59";
                 Assert.Contains(range, admin.Screen);
                 Tap(admin, "Save");
-                Assert.Matches(@"deliveryvan80h.png \| \d+ CFA  \+ Van week -\d+ CFA", Quote(customer));
+                Quote(customer);
+                Assert.Matches(@"deliveryvan80h.png \| \d+ CFA  \+ Van week -\d+ CFA", customer.WaitFor("Van week"));
                 Tap(admin, "Row: Van week");
                 Assert.Contains("Discount Percent (%): 10", admin.WaitFor(range));
                 Tap(admin, "Button:   -");   // the range is taken off again: no promotion runs for other tests

@@ -33,7 +33,7 @@ namespace ZendeTo.Tests
             }
             using (var again = new AppSession(backend, "customer", device))
             {
-                Assert.Contains("== TilePage ==", again.Screen);
+                again.WaitFor("== TilePage ==");
             }
             Directory.Delete(device, true);
         }

@@ -159,5 +159,125 @@ namespace ZendeTo.Tests
                 Assert.True(list.Contains("(14.67°,-17.44°)"), list);
             }
         }
+
+        // A septic order from the tiles, paid by cash or Orange Money
+        static void SepticOrder(AppSession app, string payment)
+        {
+            Tile(app, "Septic");
+            Tap(app, "Current Location");
+            app.WaitFor("Small | 15000 CFA");
+            Tap(app, "Small");
+            Tap(app, payment);
+            Assert.Contains("== TilePage ==", Tap(app, "Send Request"));
+        }
+
+        static string Filter(AppSession app, string command)
+        {
+            Tap(app, "Filter");
+            app.Do(command);
+            return Tap(app, "Filter");
+        }
+
+        // Job 11: My Orders, its filter, Pay with Orange Money (left unpaid), the status history, cancel (No, then Yes)
+        [Fact]
+        public void CustomerFiltersPaysAndCancelsAnOrder()
+        {
+            using (var app = Customer("771100011"))
+            {
+                SepticOrder(app, "Cash");
+                SepticOrder(app, "orangemoney");
+                Tile(app, "My Orders");
+                Assert.Contains("| Processing |", app.WaitFor("| Waiting For Payment |"));
+                string list = Filter(app, "pick 4 Waiting For Payment");
+                Assert.DoesNotContain("| Processing |", list);
+                string id = Regex.Match(list, @"# (\d+) \| Septic Request \| Waiting For Payment").Groups[1].Value;
+
+                Tap(app, "Waiting For Payment");
+                Tap(app, "Action");
+                Assert.Contains("OrangeMoneyRedirect.php?orderId=" + id, app.Do("answer Pay"));
+                app.Do("wait 6");
+                Assert.Contains("== OrangeMoneyPage ==", app.Screen);
+                Tap(app, "Back");
+                Tap(app, "Action");
+                string history = app.Do("answer Status");
+                Assert.Matches(@"Waiting For Payment\n\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\nCreated", history);
+                Tap(app, "Back");
+
+                Tap(app, "Action");
+                app.Do("answer Cancel Order");
+                Assert.Contains("Waiting For Payment", app.Do("answer No"));
+                Tap(app, "Action");
+                app.Do("answer Cancel Order");
+                Assert.Contains("Order has been cancelled", app.Do("answer Yes"));
+                app.Do("answer OK");
+                Assert.Contains("# " + id + " | Septic Request | Cancelled", Filter(app, "pick 4 Cancelled"));
+            }
+        }
+
+        // Sharing: the other phone gets the push and sees the order as shared
+        [Fact]
+        public void CustomerSharesAnOrderWithAnotherPhone()
+        {
+            using (var owner = Customer("771100013"))
+            using (var friend = Customer("771100014"))
+            {
+                SepticOrder(owner, "Cash");
+                MyOrder(owner, "Septic Request");
+                Tap(owner, "Action");
+                owner.Do("answer Share");
+                foreach (char d in "771100014")
+                    Tap(owner, "Button: " + d);
+                Tap(owner, "Next");
+                Tap(owner, "Delivery");
+                Assert.Contains("Request has been submitted", Tap(owner, "Next"));
+
+                friend.WaitFor("An order has been shared with you.");
+                Assert.Contains("Shared: Septic Request", friend.Do("answer View"));
+            }
+        }
+
+        // Job 22: the admin's orders in tile 201, filtered by phone and status, the price breakdown, a note in the status history, a cancel
+        [Fact]
+        public void AdminFiltersAnnotatesAndCancelsOrders()
+        {
+            using (var app = Customer("771100021"))
+            {
+                SepticOrder(app, "Cash");
+                SepticOrder(app, "orangemoney");
+            }
+            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            {
+                Tap(admin, "Manage Orders");
+                admin.WaitFor("(221771100021)");
+                string list = Filter(admin, "type 1 771100021");
+                Assert.Equal(2, Regex.Matches(list, @"# \d+ \(").Count);
+                Assert.Equal(2, Regex.Matches(list, @"# \d+ \(221771100021\)").Count);
+
+                string detail = Tap(admin, "| Processing |");
+                Assert.Contains("Base price: 15000 CFA", detail);
+                Assert.Contains("Total: 15000 CFA", detail);
+                Tap(admin, "Action");
+                admin.Do("answer Add any notes");
+                admin.Do("type 1 Gate code 1234");
+                Tap(admin, "Save");
+                Tap(admin, "Action");
+                if (!admin.Do("answer Status").Contains("Gate code 1234"))
+                {
+                    Tap(admin, "Back");      // the note's text comes when the detail appears again
+                    Tap(admin, "Action");
+                    admin.Do("answer Status");
+                }
+                Assert.Contains("QuaroTro:Gate code 1234", admin.Screen);
+                Tap(admin, "Back");
+                Tap(admin, "Back");
+
+                list = Filter(admin, "pick 7 Waiting For Payment");
+                Assert.Single(Regex.Matches(list, @"# \d+ \("));
+                Tap(admin, "(221771100021)");
+                Tap(admin, "Action");
+                admin.Do("answer Cancel Order");
+                Assert.Contains("Order has been cancelled", admin.Do("answer Yes"));
+            }
+        }
     }
 }

@@ -45,7 +45,9 @@ namespace ZendeTo
                 TextColor = Color.White,
                 Command = new Command(() =>
                 {
-                    BaseApp.ShowModalPage(new OrderListFilterPage(listType), true).DoNotAwait();
+                    OrderListFilterPage filterPage = new OrderListFilterPage(listType);
+                    filterPage.Disappearing += (s, e) => { if (ListFilter.Changed) updateOrders(0); };
+                    BaseApp.ShowModalPage(filterPage, true).DoNotAwait();
                 })
             });
             // Admins have a refresh Button

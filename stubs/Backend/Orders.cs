@@ -156,7 +156,7 @@ namespace Backend
             long me = c.Account.Id;
             if (c.Has("admin") && c.Account.Admin > 0)
                 return "admin";
-            if (c.Has("driver") && o.DriverId == me)
+            if (c.Has("driver") && (o.DriverId == me || o.OfferTo == me))
                 return "driver";
             if (o.CustomerId == me || o.Shares.Contains(me))
                 return "customer";
@@ -231,6 +231,8 @@ namespace Backend
             int[] sizes = type == 2 ? new[] { 1, 2, 3, 99 } : type == 5 ? new[] { 1, 2 } : new[] { 1 };
             JObject r = Reply(200);
             r["prices"] = new JArray(sizes.Select(s => new JObject { ["param1"] = s, ["price"] = store.OrderPrice(type, s, km), ["sub"] = new JArray() }));
+            foreach (JObject p in r["prices"])
+                ApplyPromos(store, type, p);
             r["distance"] = Math.Round(km, 3);
             return r;
         }
@@ -275,6 +277,7 @@ namespace Backend
             o.Status = o.Pmt == 5 ? 13 : 1;                  // Orange Money: waiting for its payment
             o.History.Add(new OrderStatusEntry { Status = o.Status, Time = o.Created });
             store.Orders.Add(o);
+            store.OfferOrder(o);
             store.Log("order " + o.Id + " type " + o.Type + " price " + o.Price + " from " + c.Phone);
             JObject r = Reply(200);
             r["OrderId"] = o.Id;

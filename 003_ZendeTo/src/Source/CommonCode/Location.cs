@@ -191,7 +191,7 @@ namespace ZendeTo
                 Logger.Log(LogLevel.Info, "Getting current position");
                 position = await LocationTracking.GetCurrentPosition();
                 Console.WriteLine("Lat=" + position.Latitude + ", Lng=" + position.Longitude);
-                validPosition = true;
+                validPosition = LocationTracking.ValidPosition;
             }
             else if (action == Translation.GetText(Trx.Location_ChooseFromMap))
             {
@@ -308,7 +308,7 @@ namespace ZendeTo
 				case LocationType.Position:
                     if (checkPosition)
                         return OtherExtensions.Distance(this.position,loc.position) < 0.000001;
-                    return loc == this;
+                    return loc == this || OtherExtensions.Distance(this.position,loc.position) < 0.000001;
 
 				default :
 					return false;

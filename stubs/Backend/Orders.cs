@@ -49,6 +49,7 @@ namespace Backend
         public List<OrderNote> Notes = new List<OrderNote>();
         public List<OrderItem> Items = new List<OrderItem>();
         public List<long> Shares = new List<long>();            // accounts the order is shared with
+        public DateTime Tracked;                                // the customer's last look at the driver's position
     }
 
     public partial class Store
@@ -68,6 +69,11 @@ namespace Backend
             o.Status = status;
             o.History.Add(new OrderStatusEntry { Status = status, Time = DateTime.UtcNow, Note = note });
             PushOrderStatus(o, o.CustomerId, 7);
+            if (o.Tracked != default(DateTime) && status != 5 && status != 8)
+            {
+                o.Tracked = default(DateTime);
+                Notify(o.DriverId, "", "", new JObject { ["msgType"] = "StopPostingLocation" }, 2);
+            }
         }
 
         public void PushOrderStatus(Order o, long userId, int app)
@@ -438,6 +444,28 @@ namespace Backend
                 return Reply(404);
             JObject r = Reply(200);
             r["PaidAmount"] = o.PaidAmount;
+            return r;
+        }
+
+        // &tracked=Driver&OrderId= -> Lat, Lng, next: the last position the order's driver posted, while he drives to the
+        // pickup or to the customer (408 after); the driver's app is asked by push to post its position while it is tracked
+        public static JObject GetUserLocation(Call c)
+        {
+            Order o = SeenOrder(c, "OrderId");
+            Account d = o == null ? null : c.Store.AccountById(o.DriverId);
+            if (d == null || c.Str("tracked") != "Driver")
+                return Reply(404);
+            if (o.Status != 5 && o.Status != 8)
+                return Reply(408);
+            if (o.Tracked < DateTime.UtcNow.AddSeconds(-60))
+                c.Store.Notify(d.Id, "", "", new JObject { ["msgType"] = "StartPostingLocation" }, DriverApp);
+            o.Tracked = DateTime.UtcNow;
+            if (d.LocTime == default(DateTime))
+                return Reply(404);
+            JObject r = Reply(200);
+            r["Lat"] = d.LocLat;
+            r["Lng"] = d.LocLng;
+            r["next"] = 5;
             return r;
         }
     }

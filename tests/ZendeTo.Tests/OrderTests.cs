@@ -1,3 +1,4 @@
+using System;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -9,11 +10,29 @@ namespace ZendeTo.Tests
         readonly BackendFixture backend;
         public OrderTests(BackendFixture backend) { this.backend = backend; }
 
-        AppSession Customer(string phone)
+        // An app with a phone activated, at its tiles
+        AppSession Start(string kind, string phone)
         {
-            AppSession app = AppSession.Activated(backend, "customer", phone);
+            var app = new AppSession(backend, kind);
+            app.WaitFor("What is your phone number?");
+            app.Do("type 2 " + phone);
+            app.Do("tap 3");
+            app.WaitFor("Enter the activation code");
+            app.Do("type 1 " + backend.ActivationCode("221" + phone));
+            app.Do("tap 2");
             app.WaitFor("== TilePage ==");
             return app;
+        }
+
+        AppSession Customer(string phone) => Start("customer", phone);
+
+        // Lets time pass until the screen is as expected
+        static string Until(AppSession app, Func<string, bool> ok)
+        {
+            for (int i = 0; i < 30 && !ok(app.Screen); i++)
+                app.Do("wait 1");
+            Assert.True(ok(app.Screen), app.Screen);
+            return app.Screen;
         }
 
         // Taps the first element whose line holds the text, else the element the text is in
@@ -23,7 +42,8 @@ namespace ZendeTo.Tests
             if (!m.Success)
                 m = Regex.Match(app.Screen, @"\[(\d+)\][^\[]*" + Regex.Escape(text));
             Assert.True(m.Success, "no '" + text + "' on\n" + app.Screen);
-            return app.Do("tap " + m.Groups[1].Value);
+            app.Do("tap " + m.Groups[1].Value);
+            return Until(app, screen => !screen.Contains("== ProcessingPage =="));
         }
 
         // Opens a tile of the tile page, allowing the location the first time
@@ -76,8 +96,8 @@ namespace ZendeTo.Tests
                 Tap(app, "Cash");
                 Tap(app, "Pickup Location");
                 Assert.Contains("Total: 1075 CFA", app.Screen);
-                string detail = Tap(app, "Send Request");
-                Assert.Contains("== OrderDetailPage ==", detail);
+                Tap(app, "Send Request");
+                string detail = app.WaitFor("== OrderDetailPage ==");
                 string id = Regex.Match(detail, @"# (\d+)").Groups[1].Value;
                 Assert.Contains("Processing", detail);
                 Assert.Contains("1075 CFA", detail);
@@ -93,7 +113,8 @@ namespace ZendeTo.Tests
                 Tap(app, "deliveryscooter80h.png");
                 Tap(app, "Cash");
                 Tap(app, "Delivery Location");
-                detail = Tap(app, "Send Request");
+                Tap(app, "Send Request");
+                detail = app.WaitFor("# " + id);
                 Assert.Contains("# " + id, detail);
                 Assert.Contains("550 CFA", detail);
                 Assert.Contains("deliveryscooter50h.png", detail);
@@ -114,7 +135,8 @@ namespace ZendeTo.Tests
                 Tap(app, "Next");
                 Tap(app, "Cash");
                 Assert.Contains("Blue Peugeot 406, flat tyre", app.Screen);
-                Assert.Contains("== TilePage ==", Tap(app, "Send Request"));
+                Tap(app, "Send Request");
+                app.WaitFor("== TilePage ==");
                 string detail = MyOrder(app, "Tow");
                 Assert.Contains("Blue Peugeot 406, flat tyre", detail);
             }
@@ -132,7 +154,8 @@ namespace ZendeTo.Tests
                 Assert.Contains("Small | 15000 CFA", sizes);
                 Tap(app, "Large");
                 Tap(app, "Cash");
-                Assert.Contains("== TilePage ==", Tap(app, "Send Request"));
+                Tap(app, "Send Request");
+                app.WaitFor("== TilePage ==");
                 Assert.Contains("Septic Request", MyOrder(app, "Septic Request"));
             }
         }
@@ -153,7 +176,8 @@ namespace ZendeTo.Tests
                 app.Do("maptap 1 14.6721 -17.4377");
                 Tap(app, "Select");
                 Assert.Contains("Deliver To: Choose From Map (14.67°,-17.44°)", app.Screen);
-                Assert.Contains("== TilePage ==", Tap(app, "Confirm"));
+                Tap(app, "Confirm");
+                app.WaitFor("== TilePage ==");
                 Tile(app, "My Orders");
                 string list = app.WaitFor("Pharmacy");
                 Assert.True(list.Contains("(14.67°,-17.44°)"), list);
@@ -168,7 +192,8 @@ namespace ZendeTo.Tests
             app.WaitFor("Small | 15000 CFA");
             Tap(app, "Small");
             Tap(app, payment);
-            Assert.Contains("== TilePage ==", Tap(app, "Send Request"));
+            Tap(app, "Send Request");
+            app.WaitFor("== TilePage ==");
         }
 
         static string Filter(AppSession app, string command)
@@ -188,13 +213,14 @@ namespace ZendeTo.Tests
                 SepticOrder(app, "orangemoney");
                 Tile(app, "My Orders");
                 Assert.Contains("| Processing |", app.WaitFor("| Waiting For Payment |"));
-                string list = Filter(app, "pick 4 Waiting For Payment");
-                Assert.DoesNotContain("| Processing |", list);
+                Filter(app, "pick 4 Waiting For Payment");
+                string list = Until(app, screen => !screen.Contains("| Processing |"));
                 string id = Regex.Match(list, @"# (\d+) \| Septic Request \| Waiting For Payment").Groups[1].Value;
 
                 Tap(app, "Waiting For Payment");
                 Tap(app, "Action");
-                Assert.Contains("OrangeMoneyRedirect.php?orderId=" + id, app.Do("answer Pay"));
+                app.Do("answer Pay");
+                app.WaitFor("OrangeMoneyRedirect.php?orderId=" + id);
                 app.Do("wait 6");
                 Assert.Contains("== OrangeMoneyPage ==", app.Screen);
                 Tap(app, "Back");
@@ -208,9 +234,11 @@ namespace ZendeTo.Tests
                 Assert.Contains("Waiting For Payment", app.Do("answer No"));
                 Tap(app, "Action");
                 app.Do("answer Cancel Order");
-                Assert.Contains("Order has been cancelled", app.Do("answer Yes"));
+                app.Do("answer Yes");
+                app.WaitFor("Order has been cancelled");
                 app.Do("answer OK");
-                Assert.Contains("# " + id + " | Septic Request | Cancelled", Filter(app, "pick 4 Cancelled"));
+                Filter(app, "pick 4 Cancelled");
+                app.WaitFor("# " + id + " | Septic Request | Cancelled");
             }
         }
 
@@ -229,7 +257,8 @@ namespace ZendeTo.Tests
                     Tap(owner, "Button: " + d);
                 Tap(owner, "Next");
                 Tap(owner, "Delivery");
-                Assert.Contains("Request has been submitted", Tap(owner, "Next"));
+                Tap(owner, "Next");
+                owner.WaitFor("Request has been submitted");
 
                 friend.WaitFor("An order has been shared with you.");
                 Assert.Contains("Shared: Septic Request", friend.Do("answer View"));
@@ -245,12 +274,12 @@ namespace ZendeTo.Tests
                 SepticOrder(app, "Cash");
                 SepticOrder(app, "orangemoney");
             }
-            using (var admin = AppSession.Activated(backend, "driver", "770000000"))
+            using (var admin = Start("driver", "770000000"))
             {
                 Tap(admin, "Manage Orders");
                 admin.WaitFor("(221771100021)");
-                string list = Filter(admin, "type 1 771100021");
-                Assert.Equal(2, Regex.Matches(list, @"# \d+ \(").Count);
+                Filter(admin, "type 1 771100021");
+                string list = Until(admin, screen => Regex.Matches(screen, @"# \d+ \(").Count == 2);
                 Assert.Equal(2, Regex.Matches(list, @"# \d+ \(221771100021\)").Count);
 
                 string detail = Tap(admin, "| Processing |");
@@ -271,12 +300,13 @@ namespace ZendeTo.Tests
                 Tap(admin, "Back");
                 Tap(admin, "Back");
 
-                list = Filter(admin, "pick 7 Waiting For Payment");
-                Assert.Single(Regex.Matches(list, @"# \d+ \("));
+                Filter(admin, "pick 7 Waiting For Payment");
+                Until(admin, screen => Regex.Matches(screen, @"# \d+ \(").Count == 1);
                 Tap(admin, "(221771100021)");
                 Tap(admin, "Action");
                 admin.Do("answer Cancel Order");
-                Assert.Contains("Order has been cancelled", admin.Do("answer Yes"));
+                admin.Do("answer Yes");
+                admin.WaitFor("Order has been cancelled");
             }
         }
     }

@@ -265,7 +265,7 @@ namespace ZendeTo.Tests
             }
         }
 
-        // Job 22: the admin's orders in tile 201, filtered by phone and status, the price breakdown, a note in the status history, a cancel
+        // Job 22: the admin's orders in tile 201, filtered by phone and status, the price breakdown, a new driver, a note in the status history, a cancel
         [Fact]
         public void AdminFiltersAnnotatesAndCancelsOrders()
         {
@@ -285,6 +285,12 @@ namespace ZendeTo.Tests
                 string detail = Tap(admin, "| Processing |");
                 Assert.Contains("Base price: 15000 CFA", detail);
                 Assert.Contains("Total: 15000 CFA", detail);
+                Tap(admin, "Action");
+                admin.Do("answer Change Driver");
+                admin.Do("pick 2 Ousmane Gueye (Scooter)");
+                Tap(admin, "Save");
+                admin.WaitFor("Driver Has been Saved.");
+                Assert.Contains("Processing(Ousmane Gueye)", admin.Do("answer OK"));
                 Tap(admin, "Action");
                 admin.Do("answer Add any notes");
                 admin.Do("type 1 Gate code 1234");
@@ -307,6 +313,39 @@ namespace ZendeTo.Tests
                 admin.Do("answer Cancel Order");
                 admin.Do("answer Yes");
                 admin.WaitFor("Order has been cancelled");
+            }
+        }
+
+        // Job 11: the driver who accepted the order is on his way; the customer tracks him on the map
+        [Fact]
+        public void CustomerTracksTheDriverOnTheWay()
+        {
+            using (var driver = Start("driver", "771100900"))
+            using (var app = Customer("771100031"))
+            {
+                driver.Do("gps 14.7003 -17.4512");
+                Tile(app, "Pharmacy");
+                app.Do("answer Take Photo From Camera");
+                Allow(app);
+                app.Do("answer Current Location");
+                Allow(app);
+                Tap(app, "Confirm");
+                app.WaitFor("== TilePage ==");
+                Until(driver, screen => screen.Contains("answer: Allow") || screen.Contains("OfferPage"));
+                Allow(driver);
+                Tap(driver, "Accept");
+                driver.WaitFor("Driving To Pickup");
+
+                MyOrder(app, "Pharmacy Order");
+                Tap(app, "Action");
+                app.Do("answer Track Driver Location");
+                Assert.Contains("== TrackOrderDriverLocPage ==", app.Screen);
+                for (int i = 0; i < 60 && !app.Screen.Contains("marker Driver at 14.7003,-17.4512"); i++)
+                {
+                    driver.Do("wait 1");
+                    app.Do("wait 1");
+                }
+                Assert.Contains("marker Driver at 14.7003,-17.4512", app.Screen);
             }
         }
     }

@@ -348,5 +348,38 @@ namespace ZendeTo.Tests
                 Assert.Contains("marker Driver at 14.7003,-17.4512", app.Screen);
             }
         }
+
+        // Job 11: the truck empties the tank; the customer confirms the delivered order from My Orders and rates it
+        [Fact]
+        public void CustomerConfirmsADeliveredOrderAndRatesIt()
+        {
+            using (var truck = Start("driver", "771100901"))
+            using (var app = Customer("771100041"))
+            {
+                SepticOrder(app, "Cash");
+                Until(truck, screen => screen.Contains("answer: Allow") || screen.Contains("OfferPage"));
+                Allow(truck);
+                Tap(truck, "Accept");
+                Tap(truck, "Action");
+                truck.Do("answer Location Map");
+                Tap(truck, "Delivered");
+                Tap(truck, "From Camera");
+                Allow(truck);
+                Tap(truck, "Next");
+                Tap(truck, "Confirm");
+                Tap(truck, "Close");
+
+                app.WaitFor("Please confirm if you have received your order");
+                Tap(app, "Confirm");
+                Assert.Contains("How was the service?", app.Screen);
+                app.Do("tap 5");
+                Tap(app, "Accept");
+                app.WaitFor("== TilePage ==");
+                MyOrder(app, "Septic Request | Delivered");
+                Tap(app, "Action");
+                string history = app.Do("answer Status");
+                Assert.Matches(@"Delivered\n.*\nDriver Delivered\n", history);
+            }
+        }
     }
 }

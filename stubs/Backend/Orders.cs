@@ -290,11 +290,11 @@ namespace Backend
             return r;
         }
 
-        // &id=&price= + the fields changed; only the customer, before the order is picked up
+        // &id=&price= + the fields changed; the customer or an admin, before the order is picked up
         public static JObject SubmitOrderModify(Call c)
         {
             Order o = c.Store.OrderById(c.Long("id"));
-            if (o == null || o.CustomerId != c.Account.Id)
+            if (o == null || (o.CustomerId != c.Account.Id && c.Account.Admin <= 0))
                 return Reply(404);
             if (o.Status == 10 || o.Status == 4 || o.Status == 5 || o.Status == 6 || o.Status == 7)
                 return Reply(403);

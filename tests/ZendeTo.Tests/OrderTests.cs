@@ -196,6 +196,23 @@ namespace ZendeTo.Tests
             app.WaitFor("== TilePage ==");
         }
 
+        // The driver takes the offer of the order at the customer's position, passing on other tests' orders
+        static void AcceptOfferAt(AppSession driver, string position)
+        {
+            string pin = "Pin: Customer (" + position + ")";
+            for (int i = 0; i < 90 && !driver.Screen.Contains(pin); i++)
+            {
+                if (driver.Screen.Contains("answer: Allow"))
+                    driver.Do("answer Allow");
+                else if (driver.Screen.Contains("OfferPage =="))
+                    Tap(driver, "Decline");
+                else
+                    driver.Do("wait 1");
+            }
+            Assert.Contains(pin, driver.Screen);
+            Tap(driver, "Accept");
+        }
+
         static string Filter(AppSession app, string command)
         {
             Tap(app, "Filter");
@@ -324,6 +341,7 @@ namespace ZendeTo.Tests
             using (var app = Customer("771100031"))
             {
                 driver.Do("gps 14.7003 -17.4512");
+                app.Do("gps 14.7211 -17.4701");
                 Tile(app, "Pharmacy");
                 app.Do("answer Take Photo From Camera");
                 Allow(app);
@@ -331,16 +349,14 @@ namespace ZendeTo.Tests
                 Allow(app);
                 Tap(app, "Confirm");
                 app.WaitFor("== TilePage ==");
-                Until(driver, screen => screen.Contains("answer: Allow") || screen.Contains("OfferPage"));
-                Allow(driver);
-                Tap(driver, "Accept");
+                AcceptOfferAt(driver, "14.7211,-17.4701");
                 driver.WaitFor("Driving To Pickup");
 
                 MyOrder(app, "Pharmacy Order");
                 Tap(app, "Action");
                 app.Do("answer Track Driver Location");
                 Assert.Contains("== TrackOrderDriverLocPage ==", app.Screen);
-                for (int i = 0; i < 60 && !app.Screen.Contains("marker Driver at 14.7003,-17.4512"); i++)
+                for (int i = 0; i < 90 && !app.Screen.Contains("marker Driver at 14.7003,-17.4512"); i++)
                 {
                     driver.Do("wait 1");
                     app.Do("wait 1");
@@ -356,10 +372,9 @@ namespace ZendeTo.Tests
             using (var truck = Start("driver", "771100901"))
             using (var app = Customer("771100041"))
             {
+                app.Do("gps 14.7212 -17.4702");
                 SepticOrder(app, "Cash");
-                Until(truck, screen => screen.Contains("answer: Allow") || screen.Contains("OfferPage"));
-                Allow(truck);
-                Tap(truck, "Accept");
+                AcceptOfferAt(truck, "14.7212,-17.4702");
                 Tap(truck, "Action");
                 truck.Do("answer Location Map");
                 Tap(truck, "Delivered");

@@ -259,7 +259,7 @@ namespace Backend
             o.Price = c.Double("price");
             if (o.Type == 1)
                 o.Price = o.Items.Sum(i => i.Qty * (c.Store.Items.FirstOrDefault(x => x.Id == i.Id)?.Price ?? 0));
-            else if (o.Price <= 0)
+            else if (o.Price <= 0 || o.Type != 2)            // only a delivery's price is the app's choice (the size's price)
                 o.Price = c.Store.OrderPrice(o.Type, o.Size, o.Distance);
         }
 

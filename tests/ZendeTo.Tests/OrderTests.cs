@@ -242,7 +242,8 @@ namespace ZendeTo.Tests
                 Assert.Contains("== OrangeMoneyPage ==", app.Screen);
                 Tap(app, "Back");
                 Tap(app, "Action");
-                string history = app.Do("answer Status");
+                app.Do("answer Status");
+                string history = app.WaitFor("Created");
                 Assert.Matches(@"Waiting For Payment\n\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\nCreated", history);
                 Tap(app, "Back");
 
@@ -313,11 +314,13 @@ namespace ZendeTo.Tests
                 admin.Do("type 1 Gate code 1234");
                 Tap(admin, "Save");
                 Tap(admin, "Action");
-                if (!admin.Do("answer Status").Contains("Gate code 1234"))
+                admin.Do("answer Status");
+                if (!admin.WaitFor("Created").Contains("Gate code 1234"))
                 {
                     Tap(admin, "Back");      // the note's text comes when the detail appears again
                     Tap(admin, "Action");
                     admin.Do("answer Status");
+                    admin.WaitFor("Created");
                 }
                 Assert.Contains("QuaroTro:Gate code 1234", admin.Screen);
                 Tap(admin, "Back");
@@ -392,7 +395,8 @@ namespace ZendeTo.Tests
                 app.WaitFor("== TilePage ==");
                 MyOrder(app, "Septic Request | Delivered");
                 Tap(app, "Action");
-                string history = app.Do("answer Status");
+                app.Do("answer Status");
+                string history = app.WaitFor("Created");
                 Assert.Matches(@"Delivered\n.*\nDriver Delivered\n", history);
             }
         }

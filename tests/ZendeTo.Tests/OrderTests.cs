@@ -1,3 +1,4 @@
+using System;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -9,11 +10,29 @@ namespace ZendeTo.Tests
         readonly BackendFixture backend;
         public OrderTests(BackendFixture backend) { this.backend = backend; }
 
-        AppSession Customer(string phone)
+        // An app with a phone activated, at its tiles
+        AppSession Start(string kind, string phone)
         {
-            AppSession app = AppSession.Activated(backend, "customer", phone);
+            var app = new AppSession(backend, kind);
+            app.WaitFor("What is your phone number?");
+            app.Do("type 2 " + phone);
+            app.Do("tap 3");
+            app.WaitFor("Enter the activation code");
+            app.Do("type 1 " + backend.ActivationCode("221" + phone));
+            app.Do("tap 2");
             app.WaitFor("== TilePage ==");
             return app;
+        }
+
+        AppSession Customer(string phone) => Start("customer", phone);
+
+        // Lets time pass until the screen is as expected
+        static string Until(AppSession app, Func<string, bool> ok)
+        {
+            for (int i = 0; i < 30 && !ok(app.Screen); i++)
+                app.Do("wait 1");
+            Assert.True(ok(app.Screen), app.Screen);
+            return app.Screen;
         }
 
         // Taps the first element whose line holds the text, else the element the text is in
@@ -23,7 +42,8 @@ namespace ZendeTo.Tests
             if (!m.Success)
                 m = Regex.Match(app.Screen, @"\[(\d+)\][^\[]*" + Regex.Escape(text));
             Assert.True(m.Success, "no '" + text + "' on\n" + app.Screen);
-            return app.Do("tap " + m.Groups[1].Value);
+            app.Do("tap " + m.Groups[1].Value);
+            return Until(app, screen => !screen.Contains("== ProcessingPage =="));
         }
 
         // Opens a tile of the tile page, allowing the location the first time
@@ -76,8 +96,8 @@ namespace ZendeTo.Tests
                 Tap(app, "Cash");
                 Tap(app, "Pickup Location");
                 Assert.Contains("Total: 1075 CFA", app.Screen);
-                string detail = Tap(app, "Send Request");
-                Assert.Contains("== OrderDetailPage ==", detail);
+                Tap(app, "Send Request");
+                string detail = app.WaitFor("== OrderDetailPage ==");
                 string id = Regex.Match(detail, @"# (\d+)").Groups[1].Value;
                 Assert.Contains("Processing", detail);
                 Assert.Contains("1075 CFA", detail);
@@ -93,7 +113,8 @@ namespace ZendeTo.Tests
                 Tap(app, "deliveryscooter80h.png");
                 Tap(app, "Cash");
                 Tap(app, "Delivery Location");
-                detail = Tap(app, "Send Request");
+                Tap(app, "Send Request");
+                detail = app.WaitFor("# " + id);
                 Assert.Contains("# " + id, detail);
                 Assert.Contains("550 CFA", detail);
                 Assert.Contains("deliveryscooter50h.png", detail);
@@ -114,7 +135,8 @@ namespace ZendeTo.Tests
                 Tap(app, "Next");
                 Tap(app, "Cash");
                 Assert.Contains("Blue Peugeot 406, flat tyre", app.Screen);
-                Assert.Contains("== TilePage ==", Tap(app, "Send Request"));
+                Tap(app, "Send Request");
+                app.WaitFor("== TilePage ==");
                 string detail = MyOrder(app, "Tow");
                 Assert.Contains("Blue Peugeot 406, flat tyre", detail);
             }
@@ -132,7 +154,8 @@ namespace ZendeTo.Tests
                 Assert.Contains("Small | 15000 CFA", sizes);
                 Tap(app, "Large");
                 Tap(app, "Cash");
-                Assert.Contains("== TilePage ==", Tap(app, "Send Request"));
+                Tap(app, "Send Request");
+                app.WaitFor("== TilePage ==");
                 Assert.Contains("Septic Request", MyOrder(app, "Septic Request"));
             }
         }
@@ -153,10 +176,228 @@ namespace ZendeTo.Tests
                 app.Do("maptap 1 14.6721 -17.4377");
                 Tap(app, "Select");
                 Assert.Contains("Deliver To: Choose From Map (14.67°,-17.44°)", app.Screen);
-                Assert.Contains("== TilePage ==", Tap(app, "Confirm"));
+                Tap(app, "Confirm");
+                app.WaitFor("== TilePage ==");
                 Tile(app, "My Orders");
                 string list = app.WaitFor("Pharmacy");
                 Assert.True(list.Contains("(14.67°,-17.44°)"), list);
+            }
+        }
+
+        // A septic order from the tiles, paid by cash or Orange Money
+        static void SepticOrder(AppSession app, string payment)
+        {
+            Tile(app, "Septic");
+            Tap(app, "Current Location");
+            app.WaitFor("Small | 15000 CFA");
+            Tap(app, "Small");
+            Tap(app, payment);
+            Tap(app, "Send Request");
+            app.WaitFor("== TilePage ==");
+        }
+
+        // The driver takes the offer of the order at the customer's position, passing on other tests' orders
+        static void AcceptOfferAt(AppSession driver, string position)
+        {
+            string pin = "Pin: Customer (" + position + ")";
+            for (int i = 0; i < 90 && !driver.Screen.Contains(pin); i++)
+            {
+                if (driver.Screen.Contains("answer: Allow"))
+                    driver.Do("answer Allow");
+                else if (driver.Screen.Contains("OfferPage =="))
+                    Tap(driver, "Decline");
+                else
+                    driver.Do("wait 1");
+            }
+            Assert.Contains(pin, driver.Screen);
+            Tap(driver, "Accept");
+        }
+
+        static string Filter(AppSession app, string command)
+        {
+            Tap(app, "Filter");
+            app.Do(command);
+            return Tap(app, "Filter");
+        }
+
+        // Job 11: My Orders, its filter, Pay with Orange Money (left unpaid), the status history, cancel (No, then Yes)
+        [Fact]
+        public void CustomerFiltersPaysAndCancelsAnOrder()
+        {
+            using (var app = Customer("771100011"))
+            {
+                SepticOrder(app, "Cash");
+                SepticOrder(app, "orangemoney");
+                Tile(app, "My Orders");
+                Assert.Contains("| Processing |", app.WaitFor("| Waiting For Payment |"));
+                Filter(app, "pick 4 Waiting For Payment");
+                string list = Until(app, screen => !screen.Contains("| Processing |"));
+                string id = Regex.Match(list, @"# (\d+) \| Septic Request \| Waiting For Payment").Groups[1].Value;
+
+                Tap(app, "Waiting For Payment");
+                Tap(app, "Action");
+                app.Do("answer Pay");
+                app.WaitFor("OrangeMoneyRedirect.php?orderId=" + id);
+                app.Do("wait 6");
+                Assert.Contains("== OrangeMoneyPage ==", app.Screen);
+                Tap(app, "Back");
+                Tap(app, "Action");
+                app.Do("answer Status");
+                string history = app.WaitFor("Created");
+                Assert.Matches(@"Waiting For Payment\n\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\nCreated", history);
+                Tap(app, "Back");
+
+                Tap(app, "Action");
+                app.Do("answer Cancel Order");
+                Assert.Contains("Waiting For Payment", app.Do("answer No"));
+                Tap(app, "Action");
+                app.Do("answer Cancel Order");
+                app.Do("answer Yes");
+                app.WaitFor("Order has been cancelled");
+                app.Do("answer OK");
+                Filter(app, "pick 4 Cancelled");
+                app.WaitFor("# " + id + " | Septic Request | Cancelled");
+            }
+        }
+
+        // Sharing: the other phone gets the push and sees the order as shared
+        [Fact]
+        public void CustomerSharesAnOrderWithAnotherPhone()
+        {
+            using (var owner = Customer("771100013"))
+            using (var friend = Customer("771100014"))
+            {
+                SepticOrder(owner, "Cash");
+                MyOrder(owner, "Septic Request");
+                Tap(owner, "Action");
+                owner.Do("answer Share");
+                foreach (char d in "771100014")
+                    Tap(owner, "Button: " + d);
+                Tap(owner, "Next");
+                Tap(owner, "Delivery");
+                Tap(owner, "Next");
+                owner.WaitFor("Request has been submitted");
+
+                friend.WaitFor("An order has been shared with you.");
+                Assert.Contains("Shared: Septic Request", friend.Do("answer View"));
+            }
+        }
+
+        // Job 22: the admin's orders in tile 201, filtered by phone and status, the price breakdown, a new driver, a note in the status history, a cancel
+        [Fact]
+        public void AdminFiltersAnnotatesAndCancelsOrders()
+        {
+            using (var app = Customer("771100021"))
+            {
+                SepticOrder(app, "Cash");
+                SepticOrder(app, "orangemoney");
+            }
+            using (var admin = Start("driver", "770000000"))
+            {
+                Tap(admin, "Manage Orders");
+                admin.WaitFor("(221771100021)");
+                Filter(admin, "type 1 771100021");
+                string list = Until(admin, screen => Regex.Matches(screen, @"# \d+ \(").Count == 2);
+                Assert.Equal(2, Regex.Matches(list, @"# \d+ \(221771100021\)").Count);
+
+                string detail = Tap(admin, "| Processing |");
+                Assert.Contains("Base price: 15000 CFA", detail);
+                Assert.Contains("Total: 15000 CFA", detail);
+                Tap(admin, "Action");
+                admin.Do("answer Change Driver");
+                admin.Do("pick 2 Ousmane Gueye (Scooter)");
+                Tap(admin, "Save");
+                admin.WaitFor("Driver Has been Saved.");
+                Assert.Contains("Processing(Ousmane Gueye)", admin.Do("answer OK"));
+                Tap(admin, "Action");
+                admin.Do("answer Add any notes");
+                admin.Do("type 1 Gate code 1234");
+                Tap(admin, "Save");
+                Tap(admin, "Action");
+                admin.Do("answer Status");
+                if (!admin.WaitFor("Created").Contains("Gate code 1234"))
+                {
+                    Tap(admin, "Back");      // the note's text comes when the detail appears again
+                    Tap(admin, "Action");
+                    admin.Do("answer Status");
+                    admin.WaitFor("Created");
+                }
+                Assert.Contains("QuaroTro:Gate code 1234", admin.Screen);
+                Tap(admin, "Back");
+                Tap(admin, "Back");
+
+                Filter(admin, "pick 7 Waiting For Payment");
+                Until(admin, screen => Regex.Matches(screen, @"# \d+ \(").Count == 1);
+                Tap(admin, "(221771100021)");
+                Tap(admin, "Action");
+                admin.Do("answer Cancel Order");
+                admin.Do("answer Yes");
+                admin.WaitFor("Order has been cancelled");
+            }
+        }
+
+        // Job 11: the driver who accepted the order is on his way; the customer tracks him on the map
+        [Fact]
+        public void CustomerTracksTheDriverOnTheWay()
+        {
+            using (var driver = Start("driver", "771100900"))
+            using (var app = Customer("771100031"))
+            {
+                driver.Do("gps 14.7003 -17.4512");
+                app.Do("gps 14.7211 -17.4701");
+                Tile(app, "Pharmacy");
+                app.Do("answer Take Photo From Camera");
+                Allow(app);
+                app.Do("answer Current Location");
+                Allow(app);
+                Tap(app, "Confirm");
+                app.WaitFor("== TilePage ==");
+                AcceptOfferAt(driver, "14.7211,-17.4701");
+                driver.WaitFor("Driving To Pickup");
+
+                MyOrder(app, "Pharmacy Order");
+                Tap(app, "Action");
+                app.Do("answer Track Driver Location");
+                Assert.Contains("== TrackOrderDriverLocPage ==", app.Screen);
+                for (int i = 0; i < 90 && !app.Screen.Contains("marker Driver at 14.7003,-17.4512"); i++)
+                {
+                    driver.Do("wait 1");
+                    app.Do("wait 1");
+                }
+                Assert.Contains("marker Driver at 14.7003,-17.4512", app.Screen);
+            }
+        }
+
+        // Job 11: the truck empties the tank; the customer confirms the delivered order from My Orders and rates it
+        [Fact]
+        public void CustomerConfirmsADeliveredOrderAndRatesIt()
+        {
+            using (var truck = Start("driver", "771100901"))
+            using (var app = Customer("771100041"))
+            {
+                app.Do("gps 14.7212 -17.4702");
+                SepticOrder(app, "Cash");
+                AcceptOfferAt(truck, "14.7212,-17.4702");
+                Tap(truck, "Action");
+                truck.Do("answer Location Map");
+                Tap(truck, "Delivered");
+                Tap(truck, "From Camera");
+                Allow(truck);
+                Tap(truck, "Next");
+                Tap(truck, "Confirm");
+                Tap(truck, "Close");
+
+                app.WaitFor("Please confirm if you have received your order");
+                Tap(app, "Confirm");
+                Assert.Contains("How was the service?", app.Screen);
+                app.Do("tap 5");
+                Tap(app, "Accept");
+                app.WaitFor("== TilePage ==");
+                MyOrder(app, "Septic Request | Delivered");
+                Tap(app, "Action");
+                app.Do("answer Status");
+                string history = app.WaitFor("Created");
+                Assert.Matches(@"Delivered\n.*\nDriver Delivered\n", history);
             }
         }
     }

@@ -26,8 +26,8 @@ namespace ZendeTo.Tests
                 app.Do("answer OK");
 
                 app.Do("type 1 " + code);
-                string tiles = app.Do("tap 2");
-                Assert.Contains("== TilePage ==", tiles);
+                app.Do("tap 2");
+                string tiles = app.WaitFor("== TilePage ==");
                 Assert.Contains("Delivery", tiles);
                 Assert.Contains("Settings", tiles);
             }

@@ -40,21 +40,13 @@ namespace Backend
             return Reply(c.Account.Locations.RemoveAll(x => x.Id == c.Long("locid")) > 0 ? 200 : 400);
         }
 
-        // Metres between two positions.
-        static double Metres(double lat1, double lng1, double lat2, double lng2)
-        {
-            double r = Math.PI / 180, dLat = (lat2 - lat1) * r, dLng = (lng2 - lng1) * r;
-            double a = Math.Pow(Math.Sin(dLat / 2), 2) + Math.Cos(lat1 * r) * Math.Cos(lat2 * r) * Math.Pow(Math.Sin(dLng / 2), 2);
-            return 2 * 6371000 * Math.Asin(Math.Sqrt(a));
-        }
-
         // The seed's places whose name holds txt (case and accents aside), nearest to lat, lng first.
         static Place[] FindPlaces(Call c)
         {
             string txt = c.Str("txt").Trim();
             CompareInfo ci = CultureInfo.InvariantCulture.CompareInfo;
             return c.Store.Places.Where(p => txt.Length > 0 && ci.IndexOf(p.Name, txt, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace) >= 0)
-                .OrderBy(p => Metres(c.Double("lat"), c.Double("lng"), p.Lat, p.Lng)).ToArray();
+                .OrderBy(p => Store.Km(c.Double("lat"), c.Double("lng"), p.Lat, p.Lng)).ToArray();
         }
 
         static JObject PlacesReply(params Place[] places)
@@ -78,7 +70,7 @@ namespace Backend
             r["places"] = new JArray(FindPlaces(c).Take(5).Select(p => new JObject
             {
                 ["id"] = p.Id.ToString(), ["line1"] = p.Name, ["line2"] = p.Address,
-                ["distance"] = Math.Round(Metres(c.Double("originLat"), c.Double("originLng"), p.Lat, p.Lng))
+                ["distance"] = Math.Round(Store.Km(c.Double("originLat"), c.Double("originLng"), p.Lat, p.Lng) * 1000)
             }));
             return r;
         }

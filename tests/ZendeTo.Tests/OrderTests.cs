@@ -13,13 +13,7 @@ namespace ZendeTo.Tests
         // An app with a phone activated, at its tiles
         AppSession Start(string kind, string phone)
         {
-            var app = new AppSession(backend, kind);
-            app.WaitFor("What is your phone number?");
-            app.Do("type 2 " + phone);
-            app.Do("tap 3");
-            app.WaitFor("Enter the activation code");
-            app.Do("type 1 " + backend.ActivationCode("221" + phone));
-            app.Do("tap 2");
+            var app = AppSession.Activated(backend, kind, phone);
             app.WaitFor("== TilePage ==");
             return app;
         }

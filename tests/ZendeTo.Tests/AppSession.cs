@@ -95,6 +95,16 @@ namespace ZendeTo.Tests
             return Screen;
         }
 
+        /// <summary>The number of the first input whose line shows the text, else of the input the text stands under.</summary>
+        public string Number(string text)
+        {
+            Match m = Regex.Match(Screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text));
+            if (!m.Success)
+                m = Regex.Match(Screen, @"\[(\d+)\][^\[]*" + Regex.Escape(text));
+            Assert.True(m.Success, "no '" + text + "' on\n" + Screen);
+            return m.Groups[1].Value;
+        }
+
         /// <summary>A new, empty device folder.</summary>
         public static string NewDeviceDir() => Path.Combine(Path.GetTempPath(), "zendeto-" + Guid.NewGuid().ToString("N"));
 

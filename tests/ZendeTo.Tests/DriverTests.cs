@@ -9,15 +9,6 @@ namespace ZendeTo.Tests
         readonly BackendFixture backend;
         public DriverTests(BackendFixture backend) { this.backend = backend; }
 
-        // The number of the first input line on the screen that shows the text
-        static string Num(string screen, string text)
-        {
-            var m = Regex.Match(screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text));
-            if (!m.Success) m = Regex.Match(screen, @"\[(\d+)\][^\[]*" + Regex.Escape(text));
-            Assert.True(m.Success, text + " not on the screen:\n" + screen);
-            return m.Groups[1].Value;
-        }
-
         AppSession Admin() => AppSession.Activated(backend, "driver", "770000000");
 
         // A new phone in the driver app walks the signup (service, size when asked, both photos, names) and sends it
@@ -25,8 +16,8 @@ namespace ZendeTo.Tests
         {
             var app = AppSession.Activated(backend, "driver", phone, device);
             app.WaitFor("== DriverSignupServicePage ==");
-            app.Do("tap " + Num(app.Screen, service));
-            if (size != null) app.Do("tap " + Num(app.Screen, size));
+            app.Do("tap " + app.Number(service));
+            if (size != null) app.Do("tap " + app.Number(size));
             app.Do("tap 1");
             app.Do("answer Allow");
             app.Do("answer Allow");
@@ -50,14 +41,14 @@ namespace ZendeTo.Tests
             using (var driver = Apply("772000011", "Septic Tank", "Large"))
             using (var admin = Admin())
             {
-                admin.Do("tap " + Num(admin.Screen, "Alerts"));
+                admin.Do("tap " + admin.Number("Alerts"));
                 admin.WaitFor("772000011");
-                admin.Do("tap " + Num(admin.Screen, "772000011"));
+                admin.Do("tap " + admin.Number("772000011"));
                 admin.Do("answer Respond");
                 admin.WaitFor("== UserEditPage ==");
                 Assert.Contains("SwitchCell Septic: on", admin.Screen);
                 Assert.Contains("Photo of Driver | Image: (picture)", admin.Screen);
-                admin.Do("tap " + Num(admin.Screen, "Button: Accept"));
+                admin.Do("tap " + admin.Number("Button: Accept"));
 
                 string tiles = driver.WaitFor("== TilePage ==", 90);
                 Assert.Contains("Septic", tiles);
@@ -77,7 +68,7 @@ namespace ZendeTo.Tests
                 admin.Do("notification " + Regex.Match(admin.Screen, @"(\d+)\. [^\n]*772000012").Groups[1].Value);
                 admin.WaitFor("== UserEditPage ==");
                 Assert.Contains("SwitchCell Tow: on", admin.Screen);
-                admin.Do("tap " + Num(admin.Screen, "Button: Decline"));
+                admin.Do("tap " + admin.Number("Button: Decline"));
                 Assert.DoesNotContain("== UserEditPage ==", admin.Screen);
                 driver.WaitFor("Declined", 90);
             }
@@ -92,17 +83,17 @@ namespace ZendeTo.Tests
                 user.WaitFor("== DriverSignupServicePage ==");
             using (var admin = Admin())
             {
-                admin.Do("tap " + Num(admin.Screen, "Users"));
+                admin.Do("tap " + admin.Number("Users"));
                 admin.Do("type 2 77200001");
                 admin.Do("tap 3");
-                admin.Do("tap " + Num(admin.Screen, "221772000013"));
+                admin.Do("tap " + admin.Number("221772000013"));
                 admin.WaitFor("== UserEditPage ==");
                 admin.Do("type 1 Fatou");
-                admin.Do("toggle " + Num(admin.Screen, "SwitchCell Tow"));
-                Assert.Contains("User Saved", admin.Do("tap " + Num(admin.Screen, "Button: Save")));
+                admin.Do("toggle " + admin.Number("SwitchCell Tow"));
+                Assert.Contains("User Saved", admin.Do("tap " + admin.Number("Button: Save")));
                 admin.Do("answer OK");
                 admin.Do("tap 3");
-                admin.Do("tap " + Num(admin.Screen, "221772000013"));
+                admin.Do("tap " + admin.Number("221772000013"));
                 Assert.Matches("Saved by .*Fatou", admin.WaitFor("Saved by"));
             }
             using (var again = new AppSession(backend, "driver", device))
@@ -113,7 +104,7 @@ namespace ZendeTo.Tests
             }
             System.IO.Directory.Delete(device, true);
         }
-        static string Tap(AppSession app, string text) => app.Do("tap " + Num(app.Screen, text));
+        static string Tap(AppSession app, string text) => app.Do("tap " + app.Number(text));
 
         // The customer's delivery from here to Marche HLM, paid cash at the given place; returns the order detail
         static string RequestDelivery(AppSession app, string payAt)

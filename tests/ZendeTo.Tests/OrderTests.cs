@@ -32,11 +32,7 @@ namespace ZendeTo.Tests
         // Taps the first element whose line holds the text, else the element the text is in
         static string Tap(AppSession app, string text)
         {
-            Match m = Regex.Match(app.Screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text));
-            if (!m.Success)
-                m = Regex.Match(app.Screen, @"\[(\d+)\][^\[]*" + Regex.Escape(text));
-            Assert.True(m.Success, "no '" + text + "' on\n" + app.Screen);
-            app.Do("tap " + m.Groups[1].Value);
+            app.Do("tap " + app.Number(text));
             return Until(app, screen => !screen.Contains("== ProcessingPage =="));
         }
 

@@ -47,6 +47,7 @@ namespace ZendeTo.Tests
     {
         readonly Process process;
         readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+        readonly ConcurrentQueue<string> errors = new ConcurrentQueue<string>();     // the last lines of the app's log
         public readonly string DeviceDir;
         readonly bool ownDevice;
         public string Screen { get; private set; }
@@ -67,13 +68,20 @@ namespace ZendeTo.Tests
             start.Environment["ZENDETO_DEVICE_DIR"] = DeviceDir;
             process = Process.Start(start);
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
-            process.ErrorDataReceived += (s, e) => { };
+            process.ErrorDataReceived += (s, e) =>
+            {
+                if (e.Data == null) return;
+                errors.Enqueue(e.Data);
+                while (errors.Count > 40) errors.TryDequeue(out _);
+            };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             Screen = ReadScreen();
+            Settle();
         }
 
-        /// <summary>Starts an app and activates a Senegal phone (its nine digits) with the code the backend printed.</summary>
+        /// <summary>Starts an app and activates a Senegal phone (its nine digits) with the code the backend printed;
+        /// returns at the page that follows.</summary>
         public static AppSession Activated(BackendFixture backend, string app, string phone, string deviceDir = null)
         {
             var session = new AppSession(backend, app, deviceDir);
@@ -83,6 +91,7 @@ namespace ZendeTo.Tests
             session.WaitFor("Enter the activation code");
             session.Do("type 1 " + backend.ActivationCode("221" + phone));
             session.Do("tap 2");
+            session.Until(screen => !screen.Contains("== ActivationPage =="));    // the page that follows the validation
             return session;
         }
 
@@ -91,16 +100,33 @@ namespace ZendeTo.Tests
         {
             for (int i = 0; i < seconds && !Screen.Contains(text); i++)
                 Do("wait 1");
-            Assert.Contains(text, Screen);
+            Assert.True(Screen.Contains(text), "no '" + text + "' on\n" + Screen);
             return Screen;
         }
 
-        /// <summary>The number of the first input whose line shows the text, else of the input the text stands under.</summary>
+        /// <summary>Lets time pass, a second at a time, until the screen is as expected.</summary>
+        public string Until(Func<string, bool> ok, int seconds = 30)
+        {
+            for (int i = 0; i < seconds && !ok(Screen); i++)
+                Do("wait 1");
+            Assert.True(ok(Screen), Screen);
+            return Screen;
+        }
+
+        /// <summary>The number of the first input whose line shows the text, else of the input the text stands under;
+        /// waits for it to come.</summary>
         public string Number(string text)
         {
-            Match m = Regex.Match(Screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text));
-            if (!m.Success)
-                m = Regex.Match(Screen, @"\[(\d+)\][^\[]*" + Regex.Escape(text));
+            Match m = null;
+            for (int i = 0; i < 30; i++)
+            {
+                m = Regex.Match(Screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text));
+                if (!m.Success)
+                    m = Regex.Match(Screen, @"\[(\d+)\][^\[]*" + Regex.Escape(text));
+                if (m.Success)
+                    break;
+                Do("wait 1");
+            }
             Assert.True(m.Success, "no '" + text + "' on\n" + Screen);
             return m.Groups[1].Value;
         }
@@ -108,12 +134,26 @@ namespace ZendeTo.Tests
         /// <summary>A new, empty device folder.</summary>
         public static string NewDeviceDir() => Path.Combine(Path.GetTempPath(), "zendeto-" + Guid.NewGuid().ToString("N"));
 
-        /// <summary>Types a command on the screen and returns the screen printed after it.</summary>
+        /// <summary>Types a command on the screen and returns the screen that follows it.</summary>
         public string Do(string command)
+        {
+            Send(command);
+            return Settle();
+        }
+
+        void Send(string command)
         {
             process.StandardInput.WriteLine(command);
             process.StandardInput.Flush();
-            return Screen = ReadScreen();
+            Screen = ReadScreen();
+        }
+
+        // While the app waits on the backend (the Processing page, the Launch page of a start) time passes, a second at a time
+        string Settle()
+        {
+            for (int i = 0; i < 60 && (Screen.Contains("== ProcessingPage ==") || Screen.Contains("== LaunchPage ==")); i++)
+                Send("wait 1");
+            return Screen;
         }
 
         string ReadScreen()
@@ -124,7 +164,8 @@ namespace ZendeTo.Tests
                 if (line.Length == 0) return screen.ToString();
                 screen.AppendLine(line);
             }
-            throw new TimeoutException("no screen; so far:\n" + screen);
+            throw new TimeoutException("no screen" + (process.HasExited ? " (the app exited)" : "") + "; so far:\n" + screen
+                + "\nthe app's log:\n" + string.Join("\n", errors));
         }
 
         public void Dispose()

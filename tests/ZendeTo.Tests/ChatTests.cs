@@ -234,7 +234,8 @@ namespace ZendeTo.Tests
                     admin.Do("pick " + N(admin.WaitFor("== AdminManageOrderPage =="), "Picker") + " Mamadou Ba (Scooter)");
                     admin.Do("tap " + N(admin.Screen, "Save"));
                     admin.WaitFor("Driver Has been Saved.");
-                    Assert.Contains("(Mamadou Ba)", admin.Do("answer OK"));
+                    admin.Do("answer OK");
+                    admin.WaitFor("(Mamadou Ba)");
                 }
                 void Shown()
                 {

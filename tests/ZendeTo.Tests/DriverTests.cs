@@ -47,7 +47,7 @@ namespace ZendeTo.Tests
                 admin.Do("answer Respond");
                 admin.WaitFor("== UserEditPage ==");
                 Assert.Contains("SwitchCell Septic: on", admin.Screen);
-                Assert.Contains("Photo of Driver | Image: (picture)", admin.Screen);
+                admin.WaitFor("Photo of Driver | Image: (picture)");
                 admin.Do("tap " + admin.Number("Button: Accept"));
 
                 string tiles = driver.WaitFor("== TilePage ==", 90);
@@ -90,7 +90,8 @@ namespace ZendeTo.Tests
                 admin.WaitFor("== UserEditPage ==");
                 admin.Do("type 1 Fatou");
                 admin.Do("toggle " + admin.Number("SwitchCell Tow"));
-                Assert.Contains("User Saved", admin.Do("tap " + admin.Number("Button: Save")));
+                admin.Do("tap " + admin.Number("Button: Save"));
+                admin.WaitFor("User Saved");
                 admin.Do("answer OK");
                 admin.Do("tap 3");
                 admin.Do("tap " + admin.Number("221772000013"));
@@ -122,7 +123,8 @@ namespace ZendeTo.Tests
             Tap(app, "deliveryscooter80h.png");
             Tap(app, "Cash");
             Tap(app, payAt);
-            return Tap(app, "Send Request");
+            Tap(app, "Send Request");
+            return app.WaitFor("== OrderDetailPage ==");
         }
 
         // Waits for an offer on the driver's screen, allowing the location on the way
@@ -169,7 +171,8 @@ namespace ZendeTo.Tests
                 driver.WaitFor("== TilePage ==");
                 string id = Regex.Match(RequestDelivery(customer, "Delivery Location"), @"# (\d+)").Groups[1].Value;
                 Offer(driver);
-                Assert.Contains("# " + id, Tap(driver, "Accept"));
+                Tap(driver, "Accept");
+                driver.WaitFor("# " + id);
                 customer.WaitFor("Accepted");
                 customer.Do("answer OK");
 
@@ -188,7 +191,8 @@ namespace ZendeTo.Tests
                 Photo(driver);
                 Assert.Contains("Did you collect the payment?", driver.Screen);
                 Tap(driver, "Yes");
-                Assert.Contains("How was the service?", Tap(driver, "Confirm"));
+                Tap(driver, "Confirm");
+                driver.WaitFor("How was the service?");
                 Tap(driver, "Close");
 
                 customer.WaitFor("Please confirm if you have received your order");
@@ -247,7 +251,8 @@ namespace ZendeTo.Tests
                 Tap(customer, "Cash");
                 Tap(customer, "Send Request");
                 Offer(driver);
-                string id = Regex.Match(Tap(driver, "Accept"), @"# (\d+)").Groups[1].Value;
+                Tap(driver, "Accept");
+                string id = Regex.Match(driver.WaitFor("== OrderDetailPage =="), @"# (\d+)").Groups[1].Value;
                 driver.Do("back");
                 Tap(driver, "Tow Car");
                 Tap(driver, "# " + id);

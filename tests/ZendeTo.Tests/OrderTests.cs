@@ -20,21 +20,8 @@ namespace ZendeTo.Tests
 
         AppSession Customer(string phone) => Start("customer", phone);
 
-        // Lets time pass until the screen is as expected
-        static string Until(AppSession app, Func<string, bool> ok)
-        {
-            for (int i = 0; i < 30 && !ok(app.Screen); i++)
-                app.Do("wait 1");
-            Assert.True(ok(app.Screen), app.Screen);
-            return app.Screen;
-        }
-
         // Taps the first element whose line holds the text, else the element the text is in
-        static string Tap(AppSession app, string text)
-        {
-            app.Do("tap " + app.Number(text));
-            return Until(app, screen => !screen.Contains("== ProcessingPage =="));
-        }
+        static string Tap(AppSession app, string text) => app.Do("tap " + app.Number(text));
 
         // Opens a tile of the tile page, allowing the location the first time
         static string Tile(AppSession app, string tile)
@@ -64,7 +51,8 @@ namespace ZendeTo.Tests
             return Tap(app, row);
         }
 
-        // Job 2: a delivery refused outside the area, then sent with a photo; two sizes, two prices; the detail; Modify changes the same order
+        // Job 2: a delivery refused outside the area, then sent with a photo; two sizes, two prices; the detail; Modify changes the same order;
+        // a second delivery is a new order, its pickup named
         [Fact]
         public void CustomerRequestsADeliveryAndModifiesIt()
         {
@@ -73,7 +61,7 @@ namespace ZendeTo.Tests
                 Tile(app, "Delivery");
                 Tap(app, "Current Location");
                 PickOnMap(app, "14.79", "-16.93");
-                Assert.Contains("not covered by our service", app.Screen);
+                app.WaitFor("not covered by our service");
                 app.Do("answer OK");
                 PickOnMap(app, "14.7097", "-17.4488");
                 Tap(app, "From Camera");
@@ -108,6 +96,23 @@ namespace ZendeTo.Tests
                 Assert.Contains("# " + id, detail);
                 Assert.Contains("550 CFA", detail);
                 Assert.Contains("deliveryscooter50h.png", detail);
+
+                Tap(app, "squaredmenu50.png");      // a second delivery in the same run is a new request
+                Tile(app, "Delivery");
+                Tap(app, "Current Location");
+                PickOnMap(app, "14.7097", "-17.4488");
+                Tap(app, "Skip");
+                app.Do("type 2 A second box");
+                Tap(app, "Next");
+                app.WaitFor("What is the package size");
+                Tap(app, "deliveryscooter80h.png");
+                Tap(app, "Cash");
+                Tap(app, "Pickup Location");
+                Tap(app, "Send Request");
+                Assert.DoesNotContain("# " + id, app.WaitFor("== OrderDetailPage =="));
+                Tap(app, "squaredmenu50.png");
+                Tile(app, "My Orders");
+                Assert.DoesNotContain("From:  (", app.WaitFor("A second box"));     // the pickups keep their names
             }
         }
 
@@ -132,7 +137,7 @@ namespace ZendeTo.Tests
             }
         }
 
-        // Job 5: septic truck sizes with their prices, the order in My Orders
+        // Job 5: septic truck sizes with their prices, the order with its size in My Orders; modified, it is listed once
         [Fact]
         public void CustomerRequestsSepticEmptying()
         {
@@ -146,7 +151,17 @@ namespace ZendeTo.Tests
                 Tap(app, "Cash");
                 Tap(app, "Send Request");
                 app.WaitFor("== TilePage ==");
-                Assert.Contains("Septic Request", MyOrder(app, "Septic Request"));
+                Assert.Contains("Size: Large", MyOrder(app, "Size: Large"));      // in the list and the detail
+
+                Tap(app, "Action");
+                app.Do("answer Modify Order");
+                Tap(app, "Next");
+                Tap(app, "Small");
+                Tap(app, "Cash");
+                Tap(app, "Send Request");
+                app.WaitFor("== TilePage ==");
+                Tile(app, "My Orders");
+                Assert.Single(Regex.Matches(app.WaitFor("Size: Small"), "Septic Request"));
             }
         }
 
@@ -186,11 +201,10 @@ namespace ZendeTo.Tests
             app.WaitFor("== TilePage ==");
         }
 
-        // The driver takes the offer of the order at the customer's position, passing on other tests' orders
-        static void AcceptOfferAt(AppSession driver, string position)
+        // Lets time pass until the driver's screen shows the text, passing on the orders of other tests offered to him
+        static string Passing(AppSession driver, string text)
         {
-            string pin = "Pin: Customer (" + position + ")";
-            for (int i = 0; i < 90 && !driver.Screen.Contains(pin); i++)
+            for (int i = 0; i < 90 && !driver.Screen.Contains(text); i++)
             {
                 if (driver.Screen.Contains("answer: Allow"))
                     driver.Do("answer Allow");
@@ -199,7 +213,13 @@ namespace ZendeTo.Tests
                 else
                     driver.Do("wait 1");
             }
-            Assert.Contains(pin, driver.Screen);
+            return driver.WaitFor(text);
+        }
+
+        // The driver takes the offer of the order at the customer's position
+        static void AcceptOfferAt(AppSession driver, string position)
+        {
+            Passing(driver, "Pin: Customer (" + position + ")");
             Tap(driver, "Accept");
         }
 
@@ -221,7 +241,7 @@ namespace ZendeTo.Tests
                 Tile(app, "My Orders");
                 Assert.Contains("| Processing |", app.WaitFor("| Waiting For Payment |"));
                 Filter(app, "pick 4 Waiting For Payment");
-                string list = Until(app, screen => !screen.Contains("| Processing |"));
+                string list = app.Until(screen => !screen.Contains("| Processing |"));
                 string id = Regex.Match(list, @"# (\d+) \| Septic Request \| Waiting For Payment").Groups[1].Value;
 
                 Tap(app, "Waiting For Payment");
@@ -269,7 +289,8 @@ namespace ZendeTo.Tests
                 owner.WaitFor("Request has been submitted");
 
                 friend.WaitFor("An order has been shared with you.");
-                Assert.Contains("Shared: Septic Request", friend.Do("answer View"));
+                friend.Do("answer View");
+                friend.WaitFor("Shared: Septic Request");
             }
         }
 
@@ -287,7 +308,7 @@ namespace ZendeTo.Tests
                 Tap(admin, "Manage Orders");
                 admin.WaitFor("(221771100021)");
                 Filter(admin, "type 1 771100021");
-                string list = Until(admin, screen => Regex.Matches(screen, @"# \d+ \(").Count == 2);
+                string list = admin.Until(screen => Regex.Matches(screen, @"# \d+ \(").Count == 2);
                 Assert.Equal(2, Regex.Matches(list, @"# \d+ \(221771100021\)").Count);
 
                 string detail = Tap(admin, "| Processing |");
@@ -298,7 +319,8 @@ namespace ZendeTo.Tests
                 admin.Do("pick 2 Ousmane Gueye (Scooter)");
                 Tap(admin, "Save");
                 admin.WaitFor("Driver Has been Saved.");
-                Assert.Contains("Processing(Ousmane Gueye)", admin.Do("answer OK"));
+                admin.Do("answer OK");
+                admin.WaitFor("Processing(Ousmane Gueye)");
                 Tap(admin, "Action");
                 admin.Do("answer Add any notes");
                 admin.Do("type 1 Gate code 1234");
@@ -317,7 +339,7 @@ namespace ZendeTo.Tests
                 Tap(admin, "Back");
 
                 Filter(admin, "pick 7 Waiting For Payment");
-                Until(admin, screen => Regex.Matches(screen, @"# \d+ \(").Count == 1);
+                admin.Until(screen => Regex.Matches(screen, @"# \d+ \(").Count == 1);
                 Tap(admin, "(221771100021)");
                 Tap(admin, "Action");
                 admin.Do("answer Cancel Order");
@@ -326,7 +348,8 @@ namespace ZendeTo.Tests
             }
         }
 
-        // Job 11: the driver who accepted the order is on his way; the customer tracks him on the map
+        // Job 11: the driver who accepted the order is on his way; the customer tracks him on the map. Job 18: the driver's
+        // menu Orders lists it, after the Deliveries tile listed none
         [Fact]
         public void CustomerTracksTheDriverOnTheWay()
         {
@@ -343,7 +366,7 @@ namespace ZendeTo.Tests
                 Tap(app, "Confirm");
                 app.WaitFor("== TilePage ==");
                 AcceptOfferAt(driver, "14.7211,-17.4701");
-                driver.WaitFor("Driving To Pickup");
+                Passing(driver, "Driving To Pickup");
 
                 MyOrder(app, "Pharmacy Order");
                 Tap(app, "Action");
@@ -355,6 +378,13 @@ namespace ZendeTo.Tests
                     app.Do("wait 1");
                 }
                 Assert.Contains("marker Driver at 14.7003,-17.4512", app.Screen);
+
+                Tap(driver, "Back");
+                Tap(driver, "Deliveries");
+                driver.WaitFor("You have no orders");
+                driver.Do("tap " + Regex.Match(driver.Do("menu"), @"\[(\d+)\] Driver\n").Groups[1].Value);
+                Tap(driver, "     Orders");
+                Passing(driver, "Pharmacy Order");
             }
         }
 
@@ -379,7 +409,7 @@ namespace ZendeTo.Tests
 
                 app.WaitFor("Please confirm if you have received your order");
                 Tap(app, "Confirm");
-                Assert.Contains("How was the service?", app.Screen);
+                app.WaitFor("How was the service?");
                 app.Do("tap 5");
                 Tap(app, "Accept");
                 app.WaitFor("== TilePage ==");

@@ -72,7 +72,8 @@ namespace ZendeTo.Tests
             Directory.Delete(device, true);
         }
 
-        // Job 13: Send My Location reaches the other phone, which saves it; the menu's Main Menu and a link without a page
+        // Job 13: Send My Location reaches the other phone, which saves it, and returns to the tiles; the menu's Main Menu
+        // and a link without a page
         [Fact]
         public void SendMyLocationReachesAFriendWhoSavesIt()
         {
@@ -88,6 +89,7 @@ namespace ZendeTo.Tests
                 app.Do("answer Allow");
                 app.WaitFor("Location Sent");
                 app.Do("answer OK");
+                app.WaitFor("== TilePage ==");     // the page is done
 
                 friend.WaitFor("Allow ZendeTo to use location?");
                 friend.Do("answer Allow");
@@ -96,7 +98,8 @@ namespace ZendeTo.Tests
                 friend.Do("type 1 Friend");
                 Tap(friend, "Save");
                 friend.WaitFor("| Places");
-                Assert.Contains("Row: Friend (77 400 00 22)", Tap(friend, "| Places"));
+                Tap(friend, "| Places");
+                friend.WaitFor("Row: Friend (77 400 00 22)");
 
                 app.Do("menu");
                 Tap(app, "Main Menu");

@@ -12,18 +12,17 @@ namespace ZendeTo.Tests
         readonly BackendFixture backend;
         public SettingsTests(BackendFixture backend) { this.backend = backend; }
 
-        // The number of the input on the screen's line that shows the text (the first such line, or the last);
-        // waits for it when asked.
-        static string N(AppSession app, string text, bool last = false, bool wait = false)
+        // The number of the input on the screen's line that shows the text (the first such line, or the last),
+        // once the text has come
+        static string N(AppSession app, string text, bool last = false)
         {
-            if (wait)
-                app.WaitFor(text);
+            app.WaitFor(text);
             var all = Regex.Matches(app.Screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text));
             Assert.True(all.Count > 0, "no input with \"" + text + "\" on the screen:\n" + app.Screen);
             return all[last ? all.Count - 1 : 0].Groups[1].Value;
         }
 
-        static string Tap(AppSession app, string text, bool last = false, bool wait = false) => app.Do("tap " + N(app, text, last, wait));
+        static string Tap(AppSession app, string text, bool last = false) => app.Do("tap " + N(app, text, last));
 
         // A customer's delivery request from the tile page to the package sizes and their prices
         static string Quote(AppSession app)
@@ -62,20 +61,22 @@ namespace ZendeTo.Tests
                 Tap(app, "Button: Save");
                 app.WaitFor("== DriverSettingsPage ==");
                 app.Do("pick " + N(app, "Picker: English") + " Francais");
-                Assert.Contains("Les paramètres ont été sauvegardés", Tap(app, "Button:    Save"));
+                Tap(app, "Button:    Save");
+                app.WaitFor("Les paramètres ont été sauvegardés");
                 Assert.Contains("== TilePage ==", app.Do("answer OK"));
                 Assert.DoesNotContain("[alert]", app.Screen);
 
                 Tap(app, "settingscolor50.png");
                 app.Do("pick " + N(app, "Picker: Francais") + " English");
-                Assert.Contains("Settings have been saved", Tap(app, "sauvegarder"));
+                Tap(app, "sauvegarder");
+                app.WaitFor("Settings have been saved");
                 Assert.Contains("== TilePage ==", app.Do("answer OK"));
                 Assert.DoesNotContain("[alert]", app.Screen);
                 Assert.Contains("| Settings", app.Screen);
             }
             using (var again = new AppSession(backend, "driver", device))
             {
-                Tap(again, "settingscolor50.png", false, true);
+                Tap(again, "settingscolor50.png");
                 again.WaitFor("Image: (picture)");   // the photo the backend serves for him
             }
             Directory.Delete(device, true);
@@ -93,7 +94,7 @@ namespace ZendeTo.Tests
                 foreach (char k in "776000030")
                     Tap(sub, "Button: " + k);
                 Tap(sub, "Next »");
-                Tap(sub, "Row: Orange", false, true);
+                Tap(sub, "Row: Orange");
                 Tap(sub, "Next »");
                 Tap(sub, "Row: Orange credit");
                 Tap(sub, "Next »");
@@ -111,7 +112,7 @@ namespace ZendeTo.Tests
                 app.WaitFor("221776000002 | Awa Ndiaye | 11500 CFA");
                 Assert.Contains("221776000003 | Cheikh Fall | 8000 CFA", app.Screen);
                 Tap(app, "Awa Ndiaye");
-                Assert.Contains(DateTime.UtcNow.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + " | 1000 | 0", app.WaitFor("Date | Credit | Cash"));
+                app.WaitFor(DateTime.UtcNow.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) + " | 1000 | 0");
                 Assert.Contains("12/01/2026 | 3000 | 2500", app.Screen);
                 Assert.Contains("12/02/2026 | 5000 | 0", app.Screen);
             }
@@ -129,20 +130,23 @@ namespace ZendeTo.Tests
             {
                 admin.WaitFor("== TilePage ==");
                 Tap(admin, "settingscolor50.png | Settings", true);
-                string factor = Regex.Match(admin.WaitFor("Air Distance Factor: "), @"Air Distance Factor: (\S+)").Groups[1].Value;
-                Assert.Contains("Max Toll (Van): 4000", admin.Screen);
+                admin.WaitFor("Max Toll (Van): 4000");
+                string factor = Regex.Match(admin.Screen, @"Air Distance Factor: (\S+)").Groups[1].Value;
                 admin.Do("type " + N(admin, "Air Distance Factor") + " 2,6");
-                Assert.Contains("== TilePage ==", Tap(admin, "Button:    Save"));
+                Tap(admin, "Button:    Save");
+                admin.WaitFor("== TilePage ==");
                 Tap(admin, "settingscolor50.png | Settings", true);
-                Assert.Contains("Air Distance Factor: 2.6", admin.WaitFor("Air Distance Factor: "));
+                admin.WaitFor("Air Distance Factor: 2.6");
                 using (var customer = AppSession.Activated(backend, "customer", "776000024"))
                     Assert.True(Price(Quote(customer), "deliverytuctuc80h.png") > before);
 
                 admin.Do("type " + N(admin, "Air Distance Factor") + " x");
-                Assert.Contains("Unable to complete request", Tap(admin, "Button:    Save"));
+                Tap(admin, "Button:    Save");
+                admin.WaitFor("Unable to complete request");
                 admin.Do("answer OK");
                 admin.Do("type " + N(admin, "Air Distance Factor") + " " + factor);
-                Assert.Contains("== TilePage ==", Tap(admin, "Button:    Save"));
+                Tap(admin, "Button:    Save");
+                admin.WaitFor("== TilePage ==");
             }
         }
 
@@ -184,7 +188,8 @@ namespace ZendeTo.Tests
                 admin.Do("type " + N(admin, "EntryCell Title") + " Van week");
                 admin.Do("type " + N(admin, "EntryCell URL") + " https://zendeto.example/promo/van");
                 admin.Do("type " + N(admin, "EntryCell Phone") + " 776000020");
-                Assert.Contains("Request has been submitted", Tap(admin, "Send"));
+                Tap(admin, "Send");
+                admin.WaitFor("Request has been submitted");
                 Assert.Contains("WebView: https://zendeto.example/promo/van", customer.WaitFor("== PromoPage =="));
             }
         }
@@ -204,10 +209,12 @@ namespace ZendeTo.Tests
                 admin.Do("type " + N(admin, "EntryCell Title") + " For everyone");
                 admin.Do("type " + N(admin, "EntryCell URL") + " https://zendeto.example/promo/all");
                 admin.Do("type " + N(admin, "EntryCell Phone") + " 776000099");
-                Assert.Contains("Unable to complete request", Tap(admin, "Send"));
+                Tap(admin, "Send");
+                admin.WaitFor("Unable to complete request");
                 admin.Do("answer OK");
                 admin.Do("type " + N(admin, "EntryCell Phone") + " ");
-                Assert.Contains("Request has been submitted", Tap(admin, "Send"));
+                Tap(admin, "Send");
+                admin.WaitFor("Request has been submitted");
                 Assert.Contains("https://zendeto.example/promo/all", one.WaitFor("== PromoPage =="));
                 Assert.Contains("https://zendeto.example/promo/all", two.WaitFor("== PromoPage =="));
             }

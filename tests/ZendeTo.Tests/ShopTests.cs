@@ -1,5 +1,4 @@
 using System.IO;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace ZendeTo.Tests
@@ -11,8 +10,7 @@ namespace ZendeTo.Tests
         public ShopTests(BackendFixture backend) { this.backend = backend; }
 
         // Taps the element whose line shows the text.
-        static string Tap(AppSession app, string text)
-            => app.Do("tap " + Regex.Match(app.Screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text)).Groups[1].Value);
+        static string Tap(AppSession app, string text) => app.Do("tap " + app.Number(text));
 
         // Puts two Rice 5 kg (a tile of a sub-group's page) and one Sugar 1 kg in the cart; returns the cart's screen.
         static string FillCart(AppSession app)

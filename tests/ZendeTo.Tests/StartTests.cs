@@ -16,13 +16,15 @@ namespace ZendeTo.Tests
             string device = AppSession.NewDeviceDir();
             using (var app = new AppSession(backend, "customer", device))
             {
-                Assert.Contains("== ActivationPage ==", app.Screen);
+                app.WaitFor("== ActivationPage ==");
                 app.Do("type 2 771000001");
-                Assert.Contains("Enter the activation code", app.Do("tap 3"));
+                app.Do("tap 3");
+                app.WaitFor("Enter the activation code");
                 string code = backend.ActivationCode("221771000001");
 
                 app.Do("type 1 " + (code == "0000" ? "1111" : "0000"));
-                Assert.Contains("The code you entered is not correct.", app.Do("tap 2"));
+                app.Do("tap 2");
+                app.WaitFor("The code you entered is not correct.");
                 app.Do("answer OK");
 
                 app.Do("type 1 " + code);
@@ -44,13 +46,16 @@ namespace ZendeTo.Tests
         {
             using (var app = new AppSession(backend, "customer"))
             {
+                app.WaitFor("== ActivationPage ==");
                 app.Do("type 2 1234");
-                Assert.Contains("The phone number is not valid.", app.Do("tap 3"));
+                app.Do("tap 3");
+                app.WaitFor("The phone number is not valid.");
                 app.Do("answer OK");
 
                 app.Do("pick 1 Gambia (+220)");
                 app.Do("type 2 7712345");
-                Assert.Contains("The app is not available in your areas", app.Do("tap 3"));
+                app.Do("tap 3");
+                app.WaitFor("The app is not available in your areas");
                 app.Do("answer OK");
                 Assert.Contains("What is your phone number?", app.Screen);
             }

@@ -11,9 +11,10 @@ namespace ZendeTo.Tests
         readonly BackendFixture backend;
         public TopupTests(BackendFixture backend) { this.backend = backend; }
 
-        /// <summary>The number of the element whose line ends with the text.</summary>
+        /// <summary>The number of the element whose line ends with the text, once the text has come.</summary>
         internal static string Num(AppSession app, string text)
         {
+            app.WaitFor(text);
             string line = app.Screen.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("[") && l.EndsWith(text));
             return Regex.Match(line, @"^\[(\d+)\]").Groups[1].Value;
         }
@@ -87,14 +88,20 @@ namespace ZendeTo.Tests
             }
         }
 
-        // Job 26: the admin cashes out an amount from a customer's account, whose balance drops
+        // Job 26: the admin cashes out an amount from a customer's account, whose balance drops, after a phone
+        // that is not a QuaroTro phone is refused; a second cash-out to the same phone sees the new balance
         [Fact]
         public void AdminCashesOutFromACustomersBalance()
         {
             using (var app = AppSession.Activated(backend, "driver", "770000000"))
             {
-                app.WaitFor("| Cash Out");
                 Tap(app, "| Cash Out");
+                Keys(app, "771112233");
+                Tap(app, "Next »");
+                app.WaitFor("Phone number is not an QuaroTro phone number.");
+                app.Do("answer OK");
+                while (app.Screen.Contains("Image: clear25.png"))
+                    Tap(app, "Image: clear25.png");
                 Keys(app, "774000002");
                 Tap(app, "Next »");
                 app.WaitFor("Available Balance: 8000 CFA");
@@ -104,6 +111,11 @@ namespace ZendeTo.Tests
                 Tap(app, "Confirm");
                 app.WaitFor("Success");
                 app.Do("answer OK");
+
+                Tap(app, "| Cash Out");
+                Keys(app, "774000002");
+                Tap(app, "Next »");
+                app.WaitFor("Available Balance: 5000 CFA");
             }
             using (var customer = AppSession.Activated(backend, "customer", "774000002"))
                 customer.WaitFor("Wallet: 5000 CFA");

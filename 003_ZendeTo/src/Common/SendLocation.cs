@@ -11,8 +11,8 @@ namespace ZendeTo {
         Location SelectedLocation;
 
         public SendLocation( Location location = null, String title = "" ) {
-            TerminationMethod = PageTerminationMethod.ModalPop;
             menuType = MenuType.Back;
+            TerminationMethod = PageTerminationMethod.GotoMainPage;
             SelectedLocation = location;
             CountryPicker = new Picker {
                 HorizontalOptions = LayoutOptions.Center

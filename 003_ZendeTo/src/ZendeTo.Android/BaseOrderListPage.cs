@@ -103,10 +103,7 @@ namespace ZendeTo
             OrdersUpdated = false;
             string sf = "";
             string Request = "";
-            if (ListOrderType != OrderType.Blank )
-            {
-                ListFilter.orderType = ListOrderType;
-            }
+            OrderType orderType = ListOrderType != OrderType.Blank ? ListOrderType : ListFilter.orderType;
             if (ListFilter.OrderNumber > 0)
             {
                 sf = "&idOrder=" + ListFilter.OrderNumber;
@@ -134,9 +131,9 @@ namespace ZendeTo
                 {
                     sf += "&status=" + (int)ListFilter.Status;
                 }
-                if (ListFilter.orderType != OrderType.Blank)
+                if (orderType != OrderType.Blank)
                 {
-                    sf += "&type=" + (int)ListFilter.orderType;
+                    sf += "&type=" + (int)orderType;
                 }
                 sf += "&lastId=" + lastId;
                 Request = "GetRecentOrders";
@@ -285,7 +282,7 @@ namespace ZendeTo
                 }
                 if (seticOrder != null)
                 {
-                    rt = Translation.GetText(Trx.General_Size) + ": " + seticOrder.WellSize + " m³";
+                    rt = Translation.GetText(Trx.General_Size) + ": " + seticOrder.GetSizeLabel();
                 }
                 if (delOrder != null)
                 {

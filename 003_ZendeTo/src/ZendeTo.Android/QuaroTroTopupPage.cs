@@ -121,6 +121,7 @@ namespace ZendeTo
                         } else
                         {
                             DisplayErrorAlert(Trx.Error_PhoneNotQuaroTro).DoNotAwait();
+                            topupStep = QuaroTroTopupStep.PhoneEntry;
                         }
                     } else
                     {
@@ -819,6 +820,7 @@ namespace ZendeTo
         {
             CreditCardCharged = false;
             BaseTopupPage.EnteredPhoneNum = "";
+            ProductPhoneNumber = "";
             BaseTopupPage.AmountPadEnteredValue = "";
             if (ProductListView != null)
             {

@@ -52,7 +52,7 @@ namespace ZendeTo
             }
             if (Gso != null)
             {
-                total = $"{Translation.GetText(Trx.General_Size)}: {Gso.WellSize} m³";
+                total = $"{Translation.GetText(Trx.General_Size)}: {Gso.GetSizeLabel()}";
             }
             if (Gdo != null)
             {

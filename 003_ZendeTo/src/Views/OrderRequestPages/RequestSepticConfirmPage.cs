@@ -83,7 +83,8 @@ namespace ZendeTo
         if (respOk)
         {
           activeOrder.OrderDate = DateTime.Now;
-          GenericOrder.All.Add (activeOrder);
+          if (!GenericOrder.All.Contains (activeOrder))
+            GenericOrder.All.Add (activeOrder);
           Console.WriteLine ("Going to main page");
           SepticOrder.ResetActiveOrder ();
           GenericOrder.ModifyingOrder = false;

@@ -55,7 +55,8 @@ namespace ZendeTo
                     activeOrder.OrderDate = DateTime.Now;
 
                     // Add the order to the all orders list
-                    GenericOrder.All.Add(activeOrder);
+                    if (!GenericOrder.All.Contains(activeOrder))
+                        GenericOrder.All.Add(activeOrder);
 
                     // Go back to the main page
                      	Console.WriteLine("Going to main page");

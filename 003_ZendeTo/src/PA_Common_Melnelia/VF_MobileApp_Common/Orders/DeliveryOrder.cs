@@ -79,7 +79,7 @@ namespace ZendeTo
             UpdateDouble(ref Weight, order.getDouble("Weight", 0));            
 
             Location l = Location.GetLocation(order.getInt("FromLocId", 0));
-            if (l != FromLoc)
+            if (FromLoc == null || FromLoc.id != order.getInt("FromLocId", 0))
             {
                 FromLoc = l;
                 Updated = true;

@@ -96,20 +96,14 @@ namespace ZendeTo.Tests
         }
 
         /// <summary>Lets time pass, a second at a time, until the screen shows the text.</summary>
-        public string WaitFor(string text, int seconds = 30)
-        {
-            for (int i = 0; i < seconds && !Screen.Contains(text); i++)
-                Do("wait 1");
-            Assert.True(Screen.Contains(text), "no '" + text + "' on\n" + Screen);
-            return Screen;
-        }
+        public string WaitFor(string text, int seconds = 30) => Until(screen => screen.Contains(text), seconds, "no '" + text + "' on\n");
 
-        /// <summary>Lets time pass, a second at a time, until the screen is as expected.</summary>
-        public string Until(Func<string, bool> ok, int seconds = 30)
+        /// <summary>Lets time pass, a second at a time, until the screen is as expected; else fails, the message before the screen.</summary>
+        public string Until(Func<string, bool> ok, int seconds = 30, string failure = "")
         {
             for (int i = 0; i < seconds && !ok(Screen); i++)
                 Do("wait 1");
-            Assert.True(ok(Screen), Screen);
+            Assert.True(ok(Screen), failure + Screen);
             return Screen;
         }
 

@@ -78,8 +78,9 @@ namespace ZendeTo
 
             UpdateDouble(ref Weight, order.getDouble("Weight", 0));            
 
-            Location l = Location.GetLocation(order.getInt("FromLocId", 0));
-            if (FromLoc == null || FromLoc.id != order.getInt("FromLocId", 0))
+            int fromLocId = order.getInt("FromLocId", 0);
+            Location l = Location.GetLocation(fromLocId);
+            if (FromLoc == null || FromLoc.id != fromLocId)
             {
                 FromLoc = l;
                 Updated = true;

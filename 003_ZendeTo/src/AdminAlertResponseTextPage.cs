@@ -42,6 +42,7 @@ namespace ZendeTo {
 				
 				if (json.getInt("msg_no", 0) == 200) {
 					await DisplayAlert("Success", "Request has been submitted", "OK");
+					HelpDesc.Text = "";
 					ClosePage();
 				}
 				else {

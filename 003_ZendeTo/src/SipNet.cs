@@ -223,17 +223,20 @@ namespace ZendeTo
 
         public void unregister()
 		{
-			if (client == null)
-				return;
-			string sipuri = "sip:" + client.Username + "@" + host;
-			Register request = new Register();
-			request.Uri = "sip:" + host;
-			request.From = new ContactInfo(client.Username, sipuri);
-			request.To = new ContactInfo(client.Username, sipuri);
-			request.Expires = 0;
-			client.SendRequest(request);
-			client.Disconnect();
-			client = null;
+			lock (this)
+			{
+				if (client == null)
+					return;
+				string sipuri = "sip:" + client.Username + "@" + host;
+				Register request = new Register();
+				request.Uri = "sip:" + host;
+				request.From = new ContactInfo(client.Username, sipuri);
+				request.To = new ContactInfo(client.Username, sipuri);
+				request.Expires = 0;
+				client.SendRequest(request);
+				client.Disconnect();
+				client = null;
+			}
 			Status(global::ZendeTo.Droid.SIPService.RegisterStatusAction, registration = "Unregistered");
         }
 

@@ -165,7 +165,7 @@ namespace ZendeTo.Tests
             }
         }
 
-        // Job 6: a prescription photo and the location picked with Change, which the order keeps
+        // Job 6: a prescription photo, which can be changed, and the location picked with Change, which the order keeps
         [Fact]
         public void CustomerSendsAPharmacyRequest()
         {
@@ -176,6 +176,8 @@ namespace ZendeTo.Tests
                 Allow(app);
                 app.Do("answer Current Location");
                 Allow(app);
+                Assert.Contains("Please provide a picture of the prescription.", Tap(app, "Image: (picture)"));    // the photo can be changed
+                app.Do("answer Cancel");
                 Tap(app, "Change");
                 app.Do("answer Choose From Map");
                 app.Do("maptap 1 14.6721 -17.4377");
@@ -270,7 +272,8 @@ namespace ZendeTo.Tests
             }
         }
 
-        // Sharing: the other phone gets the push and sees the order as shared
+        // Sharing: the other phone gets the push and sees the order as shared; adding the phone to a contact, then
+        // cancelling, stays on the keypad
         [Fact]
         public void CustomerSharesAnOrderWithAnotherPhone()
         {
@@ -283,6 +286,8 @@ namespace ZendeTo.Tests
                 owner.Do("answer Share");
                 foreach (char d in "771100014")
                     Tap(owner, "Button: " + d);
+                Tap(owner, "Image: adduser25.png");
+                Assert.Contains("== ShareOrderPage ==", owner.Do("answer Cancel"));
                 Tap(owner, "Next");
                 Tap(owner, "Delivery");
                 Tap(owner, "Next");

@@ -46,7 +46,8 @@ namespace ZendeTo.Tests
             Tap(app, "Confirm");
         }
 
-        // Job 7: a customer with a balance tops up another phone and his own, then through an operator tile; each sale debits the wallet
+        // Job 7: a customer with a balance tops up another phone and his own, then through an operator tile; each sale debits the wallet.
+        // Adding the number to a contact, then cancelling, stays on the keypad
         [Fact]
         public void CustomerTopsUpPhonesFromHisBalance()
         {
@@ -54,7 +55,10 @@ namespace ZendeTo.Tests
             {
                 app.WaitFor("Wallet: 10000 CFA");
                 Tap(app, "| Topup");
-                Sell(app, "771112233", "Orange", "Orange credit", "1000");
+                Keys(app, "771112233");
+                Tap(app, "Image: adduser25.png");
+                Assert.Contains("What Is the phone number?", app.Do("answer Cancel"));
+                Sell(app, "", "Orange", "Orange credit", "1000");
                 app.WaitFor("Wallet: 9000 CFA");
                 Assert.Contains("What Is the phone number?", app.Screen);
                 Sell(app, "774000001", "Tigo", "Tigo credit", "2500");

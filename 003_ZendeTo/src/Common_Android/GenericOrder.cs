@@ -150,7 +150,7 @@ namespace ZendeTo
 
         public virtual async Task<bool> ShareWithPhoneAndWait(string phone, string additionalParams = "")
         {
-            JsonObj json = await APICall.CallAndWaitAsync("ShareOrder", "&OrderID=" + Id + "&SharePhone=" + phone + additionalParams);
+            JsonObj json = await APICall.CallAndWaitAsync("ShareOrder", "&OrderID=" + Id + "&SharePhone=" + APICall.UrlEncode(phone) + additionalParams);
             Logger.Log(LogLevel.Info, "Share Order Response Received");
             if (json == null) return false;
             int msgNo = json.getInt("msg_no", 0);
@@ -882,8 +882,8 @@ namespace ZendeTo
                         dataOrder = GetOrder(orderId, listType);
                     }
 
-                    OrderData od = dataOrder.GetOrderData(odId);
-                    od.StringData = stringData;
+                    OrderData od = dataOrder?.GetOrderData(odId);
+                    if (od != null) od.StringData = stringData;
                 }
                 return true;
             }
@@ -1019,7 +1019,7 @@ namespace ZendeTo
         public static void Sort(OrderListType listType)
         {
             Logger.Log(LogLevel.Debug, "GenericOrder.Sort Sorting Order List");
-            GetOrderList(listType).Sort((x, y) => x.Id < y.Id ? 1 : -1);
+            GetOrderList(listType).Sort((x, y) => y.Id.CompareTo(x.Id));
         }
 
         public bool PaymentReceived()

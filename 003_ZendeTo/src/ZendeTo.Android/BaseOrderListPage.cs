@@ -150,14 +150,14 @@ namespace ZendeTo
                     sf += "&driver=1";
                     break;
             }
+            Logger.Log(LogLevel.Debug, "Update Orders 1");
+            if (OrdersUpdating)
+            {
+                return;
+            }
+            OrdersUpdating = true;
             Task.Run(async () =>
             {
-                Logger.Log(LogLevel.Debug, "Update Orders 1");
-                if (OrdersUpdating)
-                {
-                    return;
-                }
-                OrdersUpdating = true;
                 Logger.Log(LogLevel.Debug, "Update Orders 2");
                 JsonObj json = await APICall.CallAndWaitAsync(Request, sf, true);
                 Device.BeginInvokeOnMainThread(() =>
@@ -207,6 +207,10 @@ namespace ZendeTo
                         Logger.Log(LogLevel.Debug, "GetOrdersResponse 4");
                         ShowOrders(loading);
                 });
+            }
+            else
+            {
+                OrdersUpdating = false;
             }
         }
 

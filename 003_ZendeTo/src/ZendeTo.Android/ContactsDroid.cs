@@ -289,8 +289,22 @@ namespace ZendeTo.Droid
                         ContactsContract.CommonDataKinds.StructuredName.ContentItemType
                 };
 
-                ContentProviderOperation.Builder cpo = ContentProviderOperation.NewUpdate(ContactsContract.Data.ContentUri);
-                cpo.WithSelection(where, wherevars);
+                ContentProviderOperation.Builder cpo;
+                using (ICursor nameRow = Xamarin.FormsBook.Platform.Android.Toolkit.Activity.ContentResolver.Query(ContactsContract.Data.ContentUri, null, where, wherevars, null))
+                {
+                    if (nameRow != null && nameRow.MoveToFirst())
+                    {
+                        cpo = ContentProviderOperation.NewUpdate(ContactsContract.Data.ContentUri);
+                        cpo.WithSelection(where, wherevars);
+                    }
+                    else
+                    {
+                        // A contact without a name row (a phone only) gets one
+                        cpo = ContentProviderOperation.NewInsert(ContactsContract.Data.ContentUri);
+                        cpo.WithValue(ContactsContract.Data.InterfaceConsts.RawContactId, contact.Id);
+                        cpo.WithValue(ContactsContract.Data.InterfaceConsts.Mimetype, ContactsContract.CommonDataKinds.StructuredName.ContentItemType);
+                    }
+                }
                 cpo.WithValue(ContactsContract.Data.InterfaceConsts.Data2, contact.FirstName);
                 cpo.WithValue(ContactsContract.Data.InterfaceConsts.Data3, contact.LastName);
                 ops.Add(cpo.Build());
@@ -376,8 +390,9 @@ namespace ZendeTo.Droid
                 ContentProviderResult[] results= activity.ContentResolver.ApplyBatch(ContactsContract.Authority, ops);  
                 return true;
             }  
-            catch   
+            catch (Exception e)
             {  
+                Logger.Log(LogLevel.Error, "SaveContact failed: " + e.Message);
                 return false;
             }
         }

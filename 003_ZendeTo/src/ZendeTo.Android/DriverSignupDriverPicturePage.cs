@@ -176,7 +176,9 @@ namespace ZendeTo
 
                 if (file == null)
                     return;
-                AccountInfo.AccountImageStream = StreamExtensions.ReadAllBytes(file.GetStreamWithImageRotatedForExternalStorage());
+                using (file)
+                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    AccountInfo.AccountImageStream = StreamExtensions.ReadAllBytes(rotated);
 
                 Stream stream = new MemoryStream(AccountInfo.AccountImageStream);
                 ChosenImage = new Image { Source = ImageSource.FromStream(() => stream), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };
@@ -205,7 +207,9 @@ namespace ZendeTo
 
                 if (file == null)
                     return;
-                AccountInfo.AccountImageStream = StreamExtensions.ReadAllBytes(file.GetStreamWithImageRotatedForExternalStorage());
+                using (file)
+                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    AccountInfo.AccountImageStream = StreamExtensions.ReadAllBytes(rotated);
 
                 Stream stream = new MemoryStream(AccountInfo.AccountImageStream);
                 ChosenImage = new Image

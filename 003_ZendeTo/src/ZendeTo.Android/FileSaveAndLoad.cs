@@ -17,7 +17,7 @@ namespace ZendeTo.Droid
         {
             var documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments); 
             
-            return new List<string>(Directory.GetFiles(documentsPath));
+            return new List<string>(Directory.GetFiles(Path.Combine(documentsPath, directory)));
         }
         
         public byte[] LoadFile(string filename)

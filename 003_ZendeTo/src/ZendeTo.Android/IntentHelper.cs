@@ -54,7 +54,7 @@ namespace ZendeTo.Droid
                     ContactsContract.Contacts.InterfaceConsts.DisplayName};
 
                 // 2. Query the Contact Uri you got from the intent 
-                ICursor cursor = Forms.Context.ContentResolver.Query( contactUri, projection, null, null, null); 
+                using (ICursor cursor = Forms.Context.ContentResolver.Query( contactUri, projection, null, null, null))
                 if (cursor.MoveToFirst())
                 {
                     // 3. Retrieve the phone number and name from the cursor 

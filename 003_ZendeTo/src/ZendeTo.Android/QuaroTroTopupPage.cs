@@ -61,6 +61,7 @@ namespace ZendeTo
 
             MainDisplayArea = new ContentView { VerticalOptions = LayoutOptions.FillAndExpand }; 
 
+            ResetEntries();
             ShowStepPage();
 
             Content = new StackLayout
@@ -122,6 +123,7 @@ namespace ZendeTo
                         {
                             DisplayErrorAlert(Trx.Error_PhoneNotQuaroTro).DoNotAwait();
                             topupStep = QuaroTroTopupStep.PhoneEntry;
+                            ShowStepPage();
                         }
                     } else
                     {

@@ -76,7 +76,7 @@ namespace ZendeTo.Droid
             {
 
                 Logger.Log(LogLevel.Info, "Draw Route Property Changed");
-                if (formsMap.DrawRoute)
+                if (formsMap.DrawRoute && NativeMap != null)
                 {
                     Task.Run(async () =>
                     {
@@ -150,6 +150,7 @@ namespace ZendeTo.Droid
                         pin.Id = marker.Id;
                         return marker;
                     })
+                    .Where(m => m != null)
             );
         }
         

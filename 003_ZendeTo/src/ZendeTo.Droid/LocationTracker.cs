@@ -203,7 +203,8 @@ namespace ZendeTo.Droid
 
                     var pos = await this.fusedLocationProviderClient.GetLastLocationAsync();
 
-                    this.LocationChanged?.Invoke(this, new GeographicLocation(pos.Latitude, pos.Longitude));
+                    if (pos != null)
+                        this.LocationChanged?.Invoke(this, new GeographicLocation(pos.Latitude, pos.Longitude));
                 }
                 catch (Exception ex)
                 {
@@ -294,7 +295,7 @@ namespace ZendeTo.Droid
                 var activity = Toolkit.Activity;
                 var app = (MainApp)global::Android.App.Application.Context;
                 int i = 0;
-                bool granted = true;
+                bool granted = grantResults.Length > 0;
                 foreach (Permission grant in grantResults)
                 {
                     if (grant != Permission.Granted)

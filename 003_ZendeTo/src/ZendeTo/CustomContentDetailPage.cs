@@ -327,6 +327,7 @@ namespace ZendeTo
         public virtual void CleanupPage()
         {
             MessagingCenter.Unsubscribe<Page>(this, "CartUpdated");
+            MessagingCenter.Unsubscribe<APICall>(this, "BalanceUpdated");
         }
 
         public virtual async Task ClosePageAsync(string gotoPage = "", object gotoParam = null, bool PopAll = false, int nPages = 1)

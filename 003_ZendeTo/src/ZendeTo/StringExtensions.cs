@@ -160,7 +160,7 @@ namespace ZendeTo
         public static bool IsUSNumber(this string phone)
         {
             if (phone == null) return false;
-            return phone.Substring(0, 1) == "1";
+            return phone.StartsWith("1");
         }
 
         public static string HistoryTime(this DateTime time)
@@ -212,7 +212,7 @@ namespace ZendeTo
                 sMatch = "";
                 return false;
             }
-            end = s.IndexOf(delim, start + 1, StringComparison.Ordinal);
+            end = s.IndexOf(delim, start + delim.Length, StringComparison.Ordinal);
             if (end < 0)
             {
                 start = -1;

@@ -1237,7 +1237,7 @@ namespace ZendeTo
 				case Trx.Location_ConfirmDelete :
 					return "Êtes-vous sûr de vouloir supprimer cet emplacement?";
 				case Trx.Menu_CashOut :
-					return "le prix";
+					return "Retrait";
 				case Trx.Order_OrderNumber :
 					return "Numéro de commande";
 				case Trx.Order_OrderNumberInvalid :

@@ -29,6 +29,12 @@ namespace ZendeTo
             StoreGroup.UpdateStoreItems(root);
         }
 
+        public override void CleanupPage()
+        {
+            base.CleanupPage();
+            MessagingCenter.Unsubscribe<BaseApp>(this, "StoreItemsUpdated");
+        }
+
         public void RefreshItems()
         {
             var layout = new StackLayout();

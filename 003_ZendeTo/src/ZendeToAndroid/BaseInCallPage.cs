@@ -104,6 +104,12 @@ namespace ZendeTo
             }
         }
 
+        public override void CleanupPage()
+        {
+            MessagingCenter.Unsubscribe<BaseActiveCall, string>(this, "CallStatus");
+            base.CleanupPage();
+        }
+
         void speakerPressed(object obj)
         {
             speaker = !speaker;

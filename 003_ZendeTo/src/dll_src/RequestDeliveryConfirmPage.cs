@@ -55,8 +55,8 @@ namespace ZendeTo
             Image image = new Image();
             if (activeDeliveryOrder.ImageStream != null)
             {
-                Stream fileStream = new MemoryStream(activeDeliveryOrder.ImageStream);
-                Func<Stream> myfunc = () => fileStream;
+                byte[] imageBytes = activeDeliveryOrder.ImageStream;
+                Func<Stream> myfunc = () => new MemoryStream(imageBytes);
                 image = new Image() { Source = ImageSource.FromStream(myfunc), HorizontalOptions = LayoutOptions.Center };
                 TapGestureRecognizer tapGesture = new TapGestureRecognizer
                 {

@@ -264,6 +264,7 @@ namespace Android.Content.Res
         public Java.IO.FileDescriptor FileDescriptor { get; }
         public long StartOffset => 0;
         public long Length => 0;
+        public void Close() { }
     }
 
     /// <summary>The APK's assets: the app's Assets files, packed into the app assembly as resources.</summary>

@@ -28,6 +28,7 @@ namespace Org.Json
         public JSONArray OptJSONArray(string name) => obj[name] is JArray a ? new JSONArray(a) : null;
         public JSONObject OptJSONObject(string name) => obj[name] is JObject o ? new JSONObject(o) : null;
         public double OptDouble(string name) => Json.ToDouble(obj[name]);
+        public Java.Lang.Object Opt(string name) => obj[name] == null ? null : obj[name].Type == JTokenType.String ? new Java.Lang.String((string)obj[name]) : new Java.Lang.Object();
         public string OptString(string name) => OptString(name, "");
         public string OptString(string name, string fallback) => obj[name] == null || obj[name].Type == JTokenType.Null ? fallback : Json.ToText(obj[name]);
         public string GetString(string name) => obj[name] == null ? throw new JSONException("No value for " + name) : Json.ToText(obj[name]);

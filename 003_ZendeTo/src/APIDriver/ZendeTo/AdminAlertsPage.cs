@@ -57,8 +57,11 @@ namespace ZendeTo
             JsonObj js = await APICall.CallAndWaitAsync("GetAlerts", "");
             if (js.getInt("msg_no", 0) == 200)
             {
-                Alerts.Clear();
-                UpdateAlerts(js.getArray("Alerts"));
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    Alerts.Clear();
+                    UpdateAlerts(js.getArray("Alerts"));
+                });
                 return true;
             }
             return false;
@@ -107,7 +110,7 @@ namespace ZendeTo
 
         public static void Sort()
         {
-            Alerts.Sort((x, y) => x.LastActivity == y.LastActivity ? (x.AlertTime < y.AlertTime ? 1 : -1) : (x.LastActivity < y.LastActivity ? 1 : -1));
+            Alerts.Sort((x, y) => x.LastActivity == y.LastActivity ? y.AlertTime.CompareTo(x.AlertTime) : y.LastActivity.CompareTo(x.LastActivity));
         }
     }
     

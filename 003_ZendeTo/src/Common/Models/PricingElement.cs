@@ -342,8 +342,11 @@ namespace ZendeTo
                         long imageId = obj.getLong("ImageId");
                         if (imageId > 0)
                         {
-                            ImageIds.Add(imageId);
-                            ImageStreamId = imageId;
+                            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                            {
+                                ImageIds.Add(imageId);
+                                ImageStreamId = imageId;
+                            });
                         }
                         return;
                     }).DoNotAwait();

@@ -215,7 +215,7 @@ namespace ZendeTo
 			Device.BeginInvokeOnMainThread(async () => {
 
 				double dis = -1;
-				double.TryParse(DiscountCell.Text, out dis);
+				if (!double.TryParse(DiscountCell.Text, out dis)) dis = -1;
 
 				if (dis < 0)
 				{
@@ -231,7 +231,7 @@ namespace ZendeTo
 					return;
 				}
 				double fee = -1;
-				double.TryParse(FeeCell.Text, out fee);
+				if (!double.TryParse(FeeCell.Text, out fee)) fee = -1;
 
 				if (fee < 0)
 				{
@@ -273,9 +273,9 @@ namespace ZendeTo
 				sparam += "&id=" + promotion.Id + "&name=" + APICall.UrlEncode(NameCell.Text);
 				sparam += "&orderType=" + (int)((OrderTypePickerItem)OrderTypePicker.SelectedItem).orderType;
 				sparam += "&param1=" + promotion.Param1;
-				sparam += "&discountPercent=" + (disp / 100);
+				sparam += "&discountPercent=" + (disp / 100).ToString(System.Globalization.CultureInfo.InvariantCulture);
 				sparam += "&discount=" + APICall.UrlEncode(DiscountCell.Text);
-				sparam += "&feePercent=" + (feep / 100);
+				sparam += "&feePercent=" + (feep / 100).ToString(System.Globalization.CultureInfo.InvariantCulture);
 				sparam += "&fee=" + APICall.UrlEncode(FeeCell.Text);
 				sparam += "&feeName=" + APICall.UrlEncode(FeeNameCell.Text);
 

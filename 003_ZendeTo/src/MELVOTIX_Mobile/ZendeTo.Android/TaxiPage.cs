@@ -25,6 +25,7 @@ namespace ZendeTo
         TaxiPin SelectedTaxi;
         TaxiOrder activeOrder;
         bool refreshTaxis = true;
+        int timesShown = 0;
 
         public TaxiPage()
         {
@@ -222,11 +223,12 @@ namespace ZendeTo
 
                 MessagingCenter.Send<Page>(this, "TaxiPositionsUpdated");
             });
+            int shown = timesShown;
             if (refreshTaxis)
             {
                 await Task.Delay(5000);
             }
-            if (refreshTaxis)
+            if (refreshTaxis && shown == timesShown)
             {
                 getTaxisAsync();
             }
@@ -284,6 +286,13 @@ namespace ZendeTo
             MessagingCenter.Subscribe<APICall, JsonObj>(this, "APIResponseGetNearTaxis", UpdateTaxisAsync);
             MessagingCenter.Subscribe<APICall, JsonObj>(this, "APIResponseSubmitOrder", SubmitOrderResponse);
             MessagingCenter.Subscribe<BaseApp>(this, "TaxiRequested", TaxiRequested);
+            if (!refreshTaxis)
+            {
+                // Shown again: the polling stopped when it disappeared
+                refreshTaxis = true;
+                timesShown++;
+                getTaxisAsync();
+            }
         }
 
         protected override void OnDisappearing()

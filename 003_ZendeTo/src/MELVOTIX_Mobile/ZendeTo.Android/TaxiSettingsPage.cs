@@ -134,7 +134,9 @@ namespace ZendeTo
                     return Translation.GetText(Trx.General_Cancel);
                 }
 
-                ImageStream = file.GetStreamWithImageRotatedForExternalStorage().ReadAllBytes();
+                using (file)
+                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    ImageStream = rotated.ReadAllBytes();
                 Stream stream = new MemoryStream(ImageStream);
                 ChosenImage = new Image
                 {
@@ -162,7 +164,9 @@ namespace ZendeTo
                     return Translation.GetText(Trx.General_Cancel);
                 }
 
-                ImageStream = file.GetStreamWithImageRotatedForExternalStorage().ReadAllBytes();
+                using (file)
+                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    ImageStream = rotated.ReadAllBytes();
                 Stream stream = new MemoryStream(ImageStream);
                 ChosenImage = new Image
                 {

@@ -881,7 +881,7 @@ namespace ZendeTo
                         bool respOK = await GOrder.RespondToOfferAndWait(1);
                         Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                             {
-                                GOrder.Status = OrderStatus.Accepted;
+                                if (respOK) GOrder.Status = OrderStatus.Accepted;
                                 await BaseApp.UnblockInterface();
                                 if (respOK)
                                 {
@@ -945,6 +945,7 @@ BaseApp.UnblockInterface();
                                 {
                                     await DisplaySuccessAlert(Trx.General_Accepted);
                                     allview.Children.Remove(StatusFrame);
+                                    StatusWaitSkipped = true;
                                 }
                             }
                         }

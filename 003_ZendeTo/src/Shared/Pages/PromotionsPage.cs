@@ -7,7 +7,7 @@ namespace ZendeTo
 {
     public class PromotionsPage : CustomContentDetailPage
     {
-        List<Promotion> Promos = new List<Promotion>();
+        System.Collections.ObjectModel.ObservableCollection<Promotion> Promos = new System.Collections.ObjectModel.ObservableCollection<Promotion>();
 
         public PromotionsPage()
         {

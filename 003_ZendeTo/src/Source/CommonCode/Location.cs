@@ -204,6 +204,7 @@ namespace ZendeTo
                 BaseApp.ShowModalPage(mapPage).DoNotAwait();
 
                 await Task.Run(() => waitHandle.WaitOne());
+                waitHandle.Dispose();
 
                 position = mapPage.Position;
                 validPosition = (position == new Position(0, 0)) ? false : true; // validate data

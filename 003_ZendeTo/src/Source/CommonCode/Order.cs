@@ -64,7 +64,7 @@ namespace ZendeTo
                 items += "&id" + i + "=" + item.item.Id + "&qty" + i + "=" + item.quantity;
                 i++;
             }
-            bool ret = await base.SubmitOrderAsync(items);
+            bool ret = await base.SubmitOrderAsync(additionalParams + items);
             return ret;
         }
 

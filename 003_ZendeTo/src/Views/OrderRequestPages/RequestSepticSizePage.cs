@@ -152,7 +152,7 @@ namespace ZendeTo
           sSize = sSize + s;        
         }
 
-        double.TryParse(sSize, out activeDeliveryOrder.WellSize);
+        double.TryParse(sSize, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out activeDeliveryOrder.WellSize);
       }
 
       WeightLabel.Text = sSize+" m³";

@@ -16,7 +16,7 @@ namespace ZendeTo
 
 		public static List<TileGroup> TileGroups = new List<TileGroup>();
 
-		public static string BackendUrl = "http://api2.backend.example/";
+		public static string BackendUrl = "https://api2.backend.example/";
 
 		public static bool initialized = false;
 		
@@ -395,6 +395,7 @@ namespace ZendeTo
 			switch (updateType) {
 			case "CustomerTaxiRequest":
 				driverOrder = await GenericOrder.GetOrFetchOrderAsync (idOrder, OrderListType.Driver);
+				if (driverOrder == null) break;
 
 				Device.BeginInvokeOnMainThread (() => {
 				TaxiMapDirectionTaxi page = new TaxiMapDirectionTaxi (driverOrder.Id, driverOrder.Loc.position);
@@ -485,6 +486,7 @@ namespace ZendeTo
                     Logger.Log(LogLevel.Info, "Showing DeliveryOrderOffer Notification");
 
 				driverOrder = await GenericOrder.GetOrFetchOrderAsync (idOrder, OrderListType.Driver);
+				if (driverOrder == null) break;
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -885,9 +887,9 @@ namespace ZendeTo
 		public static async Task BlockInterface() {
 			if (!interfaceBlocked) {
 				Logger.Log (LogLevel.Info, "Blocking Interface");
+				interfaceBlocked = true;
 				processingPage = new ProcessingPage ();
 				await BaseApp.ShowModalPage(processingPage, false);
-				interfaceBlocked = true;
 				Logger.Log (LogLevel.Info, "Interface Blocked");
 			}
 		}

@@ -145,7 +145,9 @@ namespace ZendeTo
                 if (file == null)
                     return;
 
-                activeDeliveryOrder.DeliveryImageStream = file.GetStreamWithImageRotatedForExternalStorage().ReadAllBytes();
+                using (file)
+                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    activeDeliveryOrder.DeliveryImageStream = rotated.ReadAllBytes();
 
                 Stream DeliveryImageStream = new System.IO.MemoryStream(activeDeliveryOrder.DeliveryImageStream);
                 ChosenImage = new Xamarin.Forms.Image { Source = ImageSource.FromStream(() => DeliveryImageStream), HeightRequest=200, HorizontalOptions=LayoutOptions.Center};
@@ -174,7 +176,9 @@ namespace ZendeTo
                 if (file == null)
                     return;
 
-                activeDeliveryOrder.DeliveryImageStream = file.GetStreamWithImageRotatedForExternalStorage().ReadAllBytes();
+                using (file)
+                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    activeDeliveryOrder.DeliveryImageStream = rotated.ReadAllBytes();
 
                 Stream DeliveryImageStream = new System.IO.MemoryStream(activeDeliveryOrder.DeliveryImageStream);
                 ChosenImage = new Xamarin.Forms.Image { Source = ImageSource.FromStream(() => DeliveryImageStream), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };

@@ -43,7 +43,7 @@ namespace ZendeTo
             // Images
             for (int iP = 0; iP < Images.Count; iP++)
             {
-                StackLayout imageStack = new StackLayout { HorizontalOptions = LayoutOptions.CenterAndExpand, MinimumHeightRequest = 200 };
+                StackLayout imageStack = ((RequestImage)Images[iP]).ImageStack ?? new StackLayout { HorizontalOptions = LayoutOptions.CenterAndExpand, MinimumHeightRequest = 200 };
                 StackOuter.Children.Add(imageStack);
 
                 ((RequestImage)Images[iP]).ImageStack = imageStack;
@@ -112,7 +112,7 @@ namespace ZendeTo
                 returnValue = await ChangeImageAsync(rImage);
                 result = returnValue;
                 ShowMainContent(); // Reshow
-                if (result == "Cancel")
+                if (result == "Cancel" || result == null)
                 {
                     return;
                 }
@@ -239,10 +239,12 @@ namespace ZendeTo
                     return "Cancel";
                 }
 
-                rImage.ImageStream = file.GetStreamWithImageRotatedForExternalStorage().ReadAllBytes();
-                Stream imgStream = new MemoryStream(rImage.ImageStream);
+                using (file)
+                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    rImage.ImageStream = rotated.ReadAllBytes();
+                byte[] imgBytes = rImage.ImageStream;
 
-                ChosenImage = new Image { Source = ImageSource.FromStream(() => imgStream), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };
+                ChosenImage = new Image { Source = ImageSource.FromStream(() => new MemoryStream(imgBytes)), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };
                 if (rImage.ImageStack != null)
                 {
                     rImage.ImageStack.Children.Clear();
@@ -261,9 +263,11 @@ namespace ZendeTo
                     return "Cancel";
                 }
 
-                rImage.ImageStream = file.GetStreamWithImageRotatedForExternalStorage().ReadAllBytes();
-                Stream imgStream = new MemoryStream(rImage.ImageStream);
-                ChosenImage = new Image { Source = ImageSource.FromStream(() => imgStream), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };
+                using (file)
+                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    rImage.ImageStream = rotated.ReadAllBytes();
+                byte[] imgBytes = rImage.ImageStream;
+                ChosenImage = new Image { Source = ImageSource.FromStream(() => new MemoryStream(imgBytes)), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };
                 if (rImage.ImageStack != null)
                 {
                     rImage.ImageStack.Children.Clear();

@@ -76,6 +76,8 @@ namespace ZendeTo
 				await Task.Delay (30 * 1000);
 				if (!disappearing)
 					CheckStatus ();
+				else
+					disappearing = false;
 			});
 		}
 	}

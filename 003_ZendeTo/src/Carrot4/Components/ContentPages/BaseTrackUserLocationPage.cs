@@ -109,6 +109,7 @@ namespace ZendeTo {
 			if (disappearing)
 			{
 				disappearing = false;
+				MessagingCenter.Unsubscribe<APICall, JsonObj>(this, "APIResponseGetUserLocation");
 				Logger.Log(LogLevel.Info, "********** Location Update Cancelled *********");
 				return;
 			}
@@ -150,6 +151,7 @@ namespace ZendeTo {
 					MessagingCenter.Send<Page> (this, "TaxiPositionsUpdated");
 				});
 			} else if(msgNo == 408) {
+				MessagingCenter.Unsubscribe<APICall, JsonObj>(this, "APIResponseGetUserLocation");
 				Device.BeginInvokeOnMainThread(delegate() {
 					ClosePage("", null, false, 1);
 				});
@@ -192,7 +194,6 @@ namespace ZendeTo {
 		{	
 			LocationTracking.RemoveLocationMonitor(OnLocationChanged);
 			Logger.Log(LogLevel.Info, "************ Stopping User Loc Update Request *************");
-			MessagingCenter.Unsubscribe<APICall, JsonObj>(this, "APIResponseGetUserLocation");
             base.OnDisappearing ();
 			
 			disappearing = true;
@@ -204,13 +205,12 @@ namespace ZendeTo {
             Logger.Log(LogLevel.Info, "************ Appearing BaseTrackUserLocationPage ***************");
 			base.OnAppearing();
             
-			MessagingCenter.Subscribe<APICall, JsonObj>(this, "APIResponseGetUserLocation", userLocationUpdate, null);
-			
 			if (disappearing) {
 				disappearing = false;
 				Logger.Log (LogLevel.Info, "Cancelled User Loc Update Stop");
 			} else {
 				Logger.Log (LogLevel.Info, "Starting User Loc Update Request");
+				MessagingCenter.Subscribe<APICall, JsonObj>(this, "APIResponseGetUserLocation", userLocationUpdate, null);
 				requestUserUpdate ();
 			}
 			LocationTracking.AddLocationMonitor(OnLocationChanged);

@@ -29,7 +29,8 @@ namespace ZendeTo
         public override async Task HandleConfirmClickedAsync()
         {
             var order = new TowOrder();
-            order.Loc = ((RequestLocation)Locations[0]).Loc;
+            order.FromLoc = ((RequestLocation)Locations[0]).Loc;
+            order.Loc = ((RequestLocation)Locations[1]).Loc;
             order.ImageStream = ((RequestImage)Images[0]).ImageStream;
 
             var success = await order.SubmitOrderAsync("");

@@ -156,7 +156,7 @@ namespace ZendeTo
             Conversations.Sort((x, y) => (
                    (x.LastTime != y.LastTime) ? ((x.LastTime < y.LastTime) ? 1 : -1) :
                    (x.StartTime != y.StartTime) ? ((x.StartTime < y.StartTime) ? 1 : -1) :
-                   (x.Id < y.Id) ? 1 : -1
+                   y.Id.CompareTo(x.Id)
                    ));
         }
     }

@@ -136,6 +136,7 @@ namespace ZendeTo.Droid
 
 
             _player.SetDataSource(assetDescriptor.FileDescriptor, assetDescriptor.StartOffset, assetDescriptor.Length);
+            assetDescriptor.Close();
             _player.Prepare();
 
 
@@ -149,6 +150,10 @@ namespace ZendeTo.Droid
 
         public bool Reset()
         {
+            if (_player == null)
+            {
+                return false;
+            }
             _player.Reset();
             return true;
         }

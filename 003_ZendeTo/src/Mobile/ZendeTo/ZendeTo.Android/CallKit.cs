@@ -100,6 +100,7 @@ namespace ZendeTo.Droid
                     .SetShortDescription(name);
                 PhoneAccount selfManagedAccount = selfManagedBuilder.Build();
                 GetTelecomManager().RegisterPhoneAccount(selfManagedAccount);
+                return;
             }
 
             PhoneAccount.Builder builder = new PhoneAccount.Builder(phoneAccountHandle, name)

@@ -89,6 +89,7 @@ namespace ZendeTo.Droid
         protected override void OnDestroy()
         {
             LocalBroadcastManager.GetInstance(this).UnregisterReceiver(receiver);
+            UnregisterReceiver(receiver);
             hook.OnDestroy();
             base.OnDestroy();
         }

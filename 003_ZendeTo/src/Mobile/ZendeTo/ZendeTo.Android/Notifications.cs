@@ -123,7 +123,7 @@ namespace ZendeTo.Droid
                     }
                     bundle.PutStringArray(key, stringArray);
                 }
-                else if (!double.IsNaN(value))
+                else if (!double.IsNaN(value) && !(s.Opt(key) is Java.Lang.String))
                 {
                     bundle.PutDouble(key, value);
                 }

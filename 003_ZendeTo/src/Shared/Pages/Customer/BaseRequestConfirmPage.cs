@@ -108,8 +108,8 @@ namespace ZendeTo
             Image uploadImage = new Image();
             if (activeOrder.ImageStream != null)
             {
-                Stream stream = new MemoryStream(activeOrder.ImageStream);
-                uploadImage = new Image { Source = ImageSource.FromStream(() => stream), HorizontalOptions = LayoutOptions.Center };
+                byte[] imageBytes = activeOrder.ImageStream;
+                uploadImage = new Image { Source = ImageSource.FromStream(() => new MemoryStream(imageBytes)), HorizontalOptions = LayoutOptions.Center };
 
                 TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer
                 {

@@ -254,7 +254,7 @@ namespace ZendeTo {
                         case string a when a == Translation.GetText(Trx.Contacts_AddToExistingContact):
                             BaseApp.ShowModalPage(new AddToExistingContact(EnteredPhoneNum), true).DoNotAwait();
                             break;
-                        default:
+                        case string c when c == Translation.GetText(Trx.Contacts_CreateNewContact):
                             BaseApp.ShowModalPage(new AddContactView(EnteredPhoneNum, null), true).DoNotAwait();
                             break;
                     }
@@ -330,6 +330,8 @@ namespace ZendeTo {
             } else {
                 PhoneEraseDigit.Source = "blacksquare25.png"; // Invisible
                 PhoneEraseDigitEnabled = false;
+                PhoneAddToContact.Source = "blacksquare25.png"; // Invisible
+                PhoneAddContactEnabled = false;
             }
 
             if (DialpadProcessButton != null) {

@@ -33,6 +33,11 @@ namespace ZendeTo
                 }
             });
         }
+        public override void CleanupPage()
+        {
+            base.CleanupPage();
+            MessagingCenter.Unsubscribe<APICall, JsonObj>(this, "APIResponseSetUserSetting");
+        }
         private void Save(object obj)
         {
             Language lang = (Language)LanguagePicker.SelectedItem;

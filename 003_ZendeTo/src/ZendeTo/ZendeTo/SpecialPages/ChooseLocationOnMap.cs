@@ -315,7 +315,7 @@ namespace ZendeTo
                         $"&txt={APICall.UrlEncode(txt)}&lng={map.VisibleRegion.Center.Longitude}&lat={map.VisibleRegion.Center.Latitude}" +
                         $"&radius={radius}&originLat={LocationTracking.CurrentPosition.Latitude}&originLng={LocationTracking.CurrentPosition.Longitude}&session={AutoCompleteSession}");
 
-                    if (res.getInt("msg_no", 0) == 200)
+                    if (res.getInt("msg_no", 0) == 200 && nSearch == thisSearch)
                     {
                         AutoCompleteSession = res.getString("session", "");
                         Device.BeginInvokeOnMainThread(() =>

@@ -55,6 +55,7 @@ namespace ZendeTo
         if (json.getInt("msg_no") == 200)
         {
           await DisplaySuccessAlert(Trx.General_RequestSent);
+          HelpDesc.Text = "";
           ClosePage ();
         }
         else

@@ -87,7 +87,9 @@ namespace ZendeTo
                 {
                     return;
                 }
-                activeDeliveryOrder.PickupImageStream = file.GetStreamWithImageRotatedForExternalStorage().ReadAllBytes();
+                using (file)
+                using (System.IO.Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    activeDeliveryOrder.PickupImageStream = rotated.ReadAllBytes();
                 var imgStream = new System.IO.MemoryStream(activeDeliveryOrder.PickupImageStream);
                 ChosenImage = new Image { Source = ImageSource.FromStream(() => { return imgStream; }), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };
                 if (ImageStack != null)
@@ -109,7 +111,9 @@ namespace ZendeTo
                 {
                     return;
                 }
-                activeDeliveryOrder.PickupImageStream = file.GetStreamWithImageRotatedForExternalStorage().ReadAllBytes();
+                using (file)
+                using (System.IO.Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    activeDeliveryOrder.PickupImageStream = rotated.ReadAllBytes();
                 var imgStream = new System.IO.MemoryStream(activeDeliveryOrder.PickupImageStream);
                 ChosenImage = new Image { Source = ImageSource.FromStream(() => { return imgStream; }), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };
                 if (ImageStack != null)

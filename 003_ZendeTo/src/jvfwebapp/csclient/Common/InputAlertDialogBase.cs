@@ -22,7 +22,7 @@ namespace ZendeTo
 
         protected override Task OnDisappearingAnimationBeginAsync()
         {
-            return Content.FadeTo(1, 250);
+            return Content.FadeTo(0, 250);
         }
 
         protected override bool OnBackButtonPressed()

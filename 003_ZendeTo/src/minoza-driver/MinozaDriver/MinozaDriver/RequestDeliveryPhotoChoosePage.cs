@@ -160,7 +160,9 @@ namespace ZendeTo
                 MediaFile file;
                 file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions { PhotoSize = PhotoSize.Full, CompressionQuality = 92 });
                 if (file == null) return;
-                activeDeliveryOrder.ModifyImageStream(file.GetStreamWithImageRotatedForExternalStorage().ReadAllBytes());
+                using (file)
+                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    activeDeliveryOrder.ModifyImageStream(rotated.ReadAllBytes());
                 activeDeliveryOrder.ModifyDescription("");
                 Stream stream = new MemoryStream(activeDeliveryOrder.ImageStream);
                 ChosenImage = new Image { HeightRequest = 200, Source = ImageSource.FromStream(() => stream), HorizontalOptions = LayoutOptions.Center };
@@ -188,7 +190,9 @@ namespace ZendeTo
                     CompressionQuality = 92
                 });
                 if (file == null) return;
-                activeDeliveryOrder.ModifyImageStream(file.GetStreamWithImageRotatedForExternalStorage().ReadAllBytes());
+                using (file)
+                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    activeDeliveryOrder.ModifyImageStream(rotated.ReadAllBytes());
                 activeDeliveryOrder.ModifyDescription("");
                 Stream stream = new MemoryStream(activeDeliveryOrder.ImageStream);
                 ChosenImage = new Image { HeightRequest = 200, Source = ImageSource.FromStream(() => stream), HorizontalOptions = LayoutOptions.Center };

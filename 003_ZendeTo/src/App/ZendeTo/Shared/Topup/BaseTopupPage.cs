@@ -448,7 +448,7 @@ namespace ZendeTo
                     {
                         BaseApp.ShowModalPage(new AddToExistingContact(EnteredPhoneNum)).DoNotAwait();
                     }
-                    else
+                    else if (action == Translation.GetText(Trx.Contacts_CreateNewContact))
                     {
                         BaseApp.ShowModalPage(new AddContactView(EnteredPhoneNum)).DoNotAwait();
                     }
@@ -553,6 +553,8 @@ namespace ZendeTo
             {
                 PhoneEraseDigit.Source = "blacksquare25.png";
                 PhoneEraseDigitEnabled = false;
+                PhoneAddToContact.Source = "blacksquare25.png";
+                PhoneAddContactEnabled = false;
             }
            
             if (DialpadProcessButton != null)

@@ -94,6 +94,10 @@ namespace ZendeTo
 		{
 			base.OnAppearing();
 
+			LocationTracking.AddLocationMonitor(OnLocationChanged);
+			if (state != NotifcationState.Initial)
+				return;
+
 			speakerButton = new Button
 			{
 				Text = "  " + Translation.GetText(Trx.Call_Speaker) + "  ",
@@ -114,8 +118,6 @@ namespace ZendeTo
 				FontSize = DeviceDependent.FontSize(18),
 				Command = new Command(mutePressed)
 			};
-
-			LocationTracking.AddLocationMonitor(OnLocationChanged);
 
 			DependencyService.Get<IAudioService>().PlayRing();
 		}

@@ -131,11 +131,11 @@ namespace ZendeTo
 
             if(AccountInfo.AutoImageStream != null)
             {
-                Stream imageStream = new MemoryStream(AccountInfo.AutoImageStream);
+                byte[] imageBytes = AccountInfo.AutoImageStream;
 
                 ChosenImage = new Image()
                 {
-                    Source = ImageSource.FromStream(() => imageStream),
+                    Source = ImageSource.FromStream(() => new MemoryStream(imageBytes)),
                     HeightRequest = 200,
                     HorizontalOptions = LayoutOptions.Center
                 };
@@ -187,11 +187,13 @@ namespace ZendeTo
                 if (file == null)
                     return;
 
-                AccountInfo.AutoImageStream = StreamExtensions.ReadAllBytes(file.GetStreamWithImageRotatedForExternalStorage());
-                Stream imageStream = new MemoryStream(AccountInfo.AutoImageStream);
+                using (file)
+                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    AccountInfo.AutoImageStream = StreamExtensions.ReadAllBytes(rotated);
+                byte[] imageBytes = AccountInfo.AutoImageStream;
                 ChosenImage = new Image()
                 {
-                    Source = ImageSource.FromStream(() => imageStream),
+                    Source = ImageSource.FromStream(() => new MemoryStream(imageBytes)),
                     HeightRequest = 200,
                     HorizontalOptions = LayoutOptions.Center
                 };
@@ -222,11 +224,13 @@ namespace ZendeTo
                 if (file == null)
                     return;
 
-                AccountInfo.AutoImageStream = StreamExtensions.ReadAllBytes(file.GetStreamWithImageRotatedForExternalStorage());
-                Stream imageStream = new MemoryStream(AccountInfo.AutoImageStream);
+                using (file)
+                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                    AccountInfo.AutoImageStream = StreamExtensions.ReadAllBytes(rotated);
+                byte[] imageBytes = AccountInfo.AutoImageStream;
                 ChosenImage = new Image()
                 {
-                    Source = ImageSource.FromStream(() => imageStream),
+                    Source = ImageSource.FromStream(() => new MemoryStream(imageBytes)),
                     HeightRequest = 200,
                     HorizontalOptions = LayoutOptions.Center
                 };

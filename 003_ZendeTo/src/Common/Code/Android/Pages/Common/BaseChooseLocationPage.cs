@@ -232,6 +232,7 @@ namespace ZendeTo
                     };
                     OtherExtensions.DoNotAwait(BaseApp.ShowModalPage(mapPage));
                     await Task.Run(() => waitHandle.WaitOne());
+                    waitHandle.Dispose();
                     Position pos = mapPage.Position;
                     if (!pos.Equals( new Position(0,0)))
                     {

@@ -13,6 +13,7 @@ namespace ZendeTo
 		{
 			Phone = phone;
 			CountryCode = countryCode;
+			StringType = phoneType;
 		}
 
 		public static int MaxLength(string CountryCode = "")
@@ -38,7 +39,7 @@ namespace ZendeTo
 
 		public PhoneNumber SubString(int start, int length=0)
 		{
-			return new PhoneNumber(Phone.Substring(start, length), CountryCode);
+			return new PhoneNumber(Phone.Substring(start, length == 0 ? Phone.Length - start : length), CountryCode);
 		}
 
 		public string SanitizePhone(string countryCode="")

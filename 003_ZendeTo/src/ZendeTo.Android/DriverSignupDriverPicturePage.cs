@@ -176,9 +176,7 @@ namespace ZendeTo
 
                 if (file == null)
                     return;
-                using (file)
-                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    AccountInfo.AccountImageStream = StreamExtensions.ReadAllBytes(rotated);
+                AccountInfo.AccountImageStream = file.ReadRotatedBytes();
 
                 Stream stream = new MemoryStream(AccountInfo.AccountImageStream);
                 ChosenImage = new Image { Source = ImageSource.FromStream(() => stream), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };
@@ -207,9 +205,7 @@ namespace ZendeTo
 
                 if (file == null)
                     return;
-                using (file)
-                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    AccountInfo.AccountImageStream = StreamExtensions.ReadAllBytes(rotated);
+                AccountInfo.AccountImageStream = file.ReadRotatedBytes();
 
                 Stream stream = new MemoryStream(AccountInfo.AccountImageStream);
                 ChosenImage = new Image

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using Plugin.Media.Abstractions;
 
 namespace ZendeTo
 {
@@ -28,6 +29,14 @@ namespace ZendeTo
                 instream.CopyTo(memoryStream);
                 return memoryStream.ToArray();
             }
+        }
+
+        /// <summary>A taken or picked photo's bytes, rotated for external storage; the file and its stream are released.</summary>
+        public static byte[] ReadRotatedBytes(this MediaFile file)
+        {
+            using (file)
+            using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
+                return rotated.ReadAllBytes();
         }
     }
 }

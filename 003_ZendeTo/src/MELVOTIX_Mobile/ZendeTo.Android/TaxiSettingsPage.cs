@@ -134,9 +134,7 @@ namespace ZendeTo
                     return Translation.GetText(Trx.General_Cancel);
                 }
 
-                using (file)
-                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    ImageStream = rotated.ReadAllBytes();
+                ImageStream = file.ReadRotatedBytes();
                 Stream stream = new MemoryStream(ImageStream);
                 ChosenImage = new Image
                 {
@@ -164,9 +162,7 @@ namespace ZendeTo
                     return Translation.GetText(Trx.General_Cancel);
                 }
 
-                using (file)
-                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    ImageStream = rotated.ReadAllBytes();
+                ImageStream = file.ReadRotatedBytes();
                 Stream stream = new MemoryStream(ImageStream);
                 ChosenImage = new Image
                 {

@@ -145,9 +145,7 @@ namespace ZendeTo
                 if (file == null)
                     return;
 
-                using (file)
-                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    activeDeliveryOrder.DeliveryImageStream = rotated.ReadAllBytes();
+                activeDeliveryOrder.DeliveryImageStream = file.ReadRotatedBytes();
 
                 Stream DeliveryImageStream = new System.IO.MemoryStream(activeDeliveryOrder.DeliveryImageStream);
                 ChosenImage = new Xamarin.Forms.Image { Source = ImageSource.FromStream(() => DeliveryImageStream), HeightRequest=200, HorizontalOptions=LayoutOptions.Center};
@@ -176,9 +174,7 @@ namespace ZendeTo
                 if (file == null)
                     return;
 
-                using (file)
-                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    activeDeliveryOrder.DeliveryImageStream = rotated.ReadAllBytes();
+                activeDeliveryOrder.DeliveryImageStream = file.ReadRotatedBytes();
 
                 Stream DeliveryImageStream = new System.IO.MemoryStream(activeDeliveryOrder.DeliveryImageStream);
                 ChosenImage = new Xamarin.Forms.Image { Source = ImageSource.FromStream(() => DeliveryImageStream), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };

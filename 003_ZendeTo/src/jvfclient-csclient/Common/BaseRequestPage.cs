@@ -239,9 +239,7 @@ namespace ZendeTo
                     return "Cancel";
                 }
 
-                using (file)
-                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    rImage.ImageStream = rotated.ReadAllBytes();
+                rImage.ImageStream = file.ReadRotatedBytes();
                 byte[] imgBytes = rImage.ImageStream;
 
                 ChosenImage = new Image { Source = ImageSource.FromStream(() => new MemoryStream(imgBytes)), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };
@@ -263,9 +261,7 @@ namespace ZendeTo
                     return "Cancel";
                 }
 
-                using (file)
-                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    rImage.ImageStream = rotated.ReadAllBytes();
+                rImage.ImageStream = file.ReadRotatedBytes();
                 byte[] imgBytes = rImage.ImageStream;
                 ChosenImage = new Image { Source = ImageSource.FromStream(() => new MemoryStream(imgBytes)), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };
                 if (rImage.ImageStack != null)

@@ -87,9 +87,7 @@ namespace ZendeTo
                 {
                     return;
                 }
-                using (file)
-                using (System.IO.Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    activeDeliveryOrder.PickupImageStream = rotated.ReadAllBytes();
+                activeDeliveryOrder.PickupImageStream = file.ReadRotatedBytes();
                 var imgStream = new System.IO.MemoryStream(activeDeliveryOrder.PickupImageStream);
                 ChosenImage = new Image { Source = ImageSource.FromStream(() => { return imgStream; }), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };
                 if (ImageStack != null)
@@ -111,9 +109,7 @@ namespace ZendeTo
                 {
                     return;
                 }
-                using (file)
-                using (System.IO.Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    activeDeliveryOrder.PickupImageStream = rotated.ReadAllBytes();
+                activeDeliveryOrder.PickupImageStream = file.ReadRotatedBytes();
                 var imgStream = new System.IO.MemoryStream(activeDeliveryOrder.PickupImageStream);
                 ChosenImage = new Image { Source = ImageSource.FromStream(() => { return imgStream; }), HeightRequest = 200, HorizontalOptions = LayoutOptions.Center };
                 if (ImageStack != null)

@@ -160,9 +160,7 @@ namespace ZendeTo
                 MediaFile file;
                 file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions { PhotoSize = PhotoSize.Full, CompressionQuality = 92 });
                 if (file == null) return;
-                using (file)
-                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    activeDeliveryOrder.ModifyImageStream(rotated.ReadAllBytes());
+                activeDeliveryOrder.ModifyImageStream(file.ReadRotatedBytes());
                 activeDeliveryOrder.ModifyDescription("");
                 Stream stream = new MemoryStream(activeDeliveryOrder.ImageStream);
                 ChosenImage = new Image { HeightRequest = 200, Source = ImageSource.FromStream(() => stream), HorizontalOptions = LayoutOptions.Center };
@@ -190,9 +188,7 @@ namespace ZendeTo
                     CompressionQuality = 92
                 });
                 if (file == null) return;
-                using (file)
-                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    activeDeliveryOrder.ModifyImageStream(rotated.ReadAllBytes());
+                activeDeliveryOrder.ModifyImageStream(file.ReadRotatedBytes());
                 activeDeliveryOrder.ModifyDescription("");
                 Stream stream = new MemoryStream(activeDeliveryOrder.ImageStream);
                 ChosenImage = new Image { HeightRequest = 200, Source = ImageSource.FromStream(() => stream), HorizontalOptions = LayoutOptions.Center };

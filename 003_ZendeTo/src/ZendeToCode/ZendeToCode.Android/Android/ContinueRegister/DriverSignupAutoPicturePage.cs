@@ -187,9 +187,7 @@ namespace ZendeTo
                 if (file == null)
                     return;
 
-                using (file)
-                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    AccountInfo.AutoImageStream = StreamExtensions.ReadAllBytes(rotated);
+                AccountInfo.AutoImageStream = file.ReadRotatedBytes();
                 byte[] imageBytes = AccountInfo.AutoImageStream;
                 ChosenImage = new Image()
                 {
@@ -224,9 +222,7 @@ namespace ZendeTo
                 if (file == null)
                     return;
 
-                using (file)
-                using (Stream rotated = file.GetStreamWithImageRotatedForExternalStorage())
-                    AccountInfo.AutoImageStream = StreamExtensions.ReadAllBytes(rotated);
+                AccountInfo.AutoImageStream = file.ReadRotatedBytes();
                 byte[] imageBytes = AccountInfo.AutoImageStream;
                 ChosenImage = new Image()
                 {

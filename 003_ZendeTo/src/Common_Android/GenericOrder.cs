@@ -70,7 +70,7 @@ namespace ZendeTo
 
         public int ReferenceType
         {
-            get { return 2; }
+            get { return (int)ZendeTo.ReferenceType.Order; }
         }
 
         // Temporary until Billing and amout due is added to the server

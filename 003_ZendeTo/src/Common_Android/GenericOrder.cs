@@ -505,8 +505,8 @@ namespace ZendeTo
             ArrayList orderData = order.getArray("data");
             foreach (JsonObj jord in orderData)
             {
-                long tempOrderId = jord.getInt("id", 0);
-                OrderData od = GetOrderData(tempOrderId);
+                long orderDataId = jord.getInt("id", 0);
+                OrderData od = GetOrderData(orderDataId);
                 DataType dt = (DataType)jord.getInt("type", 0);
                 DateTime time = jord.GetDateTime("time");
                 if (od != null)
@@ -520,8 +520,8 @@ namespace ZendeTo
                 }
                 else
                 {
-                    OrderDataList.Add(new OrderData(tempOrderId, dt, time));
-                    Logger.Log(LogLevel.Info, "New Order Data (" + tempOrderId + "," + dt + "," + time.DBTime() + ")");
+                    OrderDataList.Add(new OrderData(orderDataId, dt, time));
+                    Logger.Log(LogLevel.Info, "New Order Data (" + orderDataId + "," + dt + "," + time.DBTime() + ")");
                     Updated = true;
                 }
             }

@@ -434,8 +434,7 @@ namespace ZendeTo
             {
                 if (paymentMethod == null)
                 {
-                    PaymentMethod p = new PaymentMethod((PaymentType)tPmt);
-                    paymentMethod = p;
+                    paymentMethod = new PaymentMethod((PaymentType)tPmt);
                     Updated = true;
                 }
                 else if (paymentMethod.paymentType != (PaymentType)tPmt)

@@ -16,8 +16,7 @@ namespace ZendeTo
         {
             UpdateInt(ref Param1, json.getInt("param1", 0));
             UpdateDouble(ref Price, json.getDouble("price", 0.0));
-            var list = json.getArray("sub");
-            ParseSubPricing(list);
+            ParseSubPricing(json.getArray("sub"));
         }
 
         public void ParseSubPricing(ArrayList list)
@@ -753,9 +752,7 @@ namespace ZendeTo
             string deno = JsonUtil.DoubleListToJson(Denominations, "");
             deno = deno.Substring(4, deno.Length - 5);
             int code = Operator == null ? 0 : Operator.Code;
-            string ret1 = "{" + JsonUtil.JsonIntField("productCode", ProductCode) + ","
-                + JsonUtil.JsonStringField("name", Name) + ",";
-            string result = "{" + JsonUtil.JsonIntField("productCode", ProductCode) + ","
+            return "{" + JsonUtil.JsonIntField("productCode", ProductCode) + ","
                 + JsonUtil.JsonStringField("name", Name) + ","
                 + JsonUtil.JsonIntField("operatorCode", code) + ","
                 + JsonUtil.JsonIntField("type", Type) + ","
@@ -768,7 +765,6 @@ namespace ZendeTo
                 + JsonUtil.JsonStringField("logo", Logo) + ","
                 + JsonUtil.JsonStringField("UPC", UPC) + ","
                 + "\"denomination\":\"" + deno + "\"}";
-            return result;
         }
 
         public override string ToString()

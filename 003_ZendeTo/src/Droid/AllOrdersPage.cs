@@ -112,7 +112,7 @@ namespace ZendeTo
                         addressText = "From: " + d.FromLoc.getLabel();
                         priceText = "To: " + d.Loc.getLabel();
                     }
-                    StackLayout info = new StackLayout
+                    StackLayout order = new StackLayout
                     {
                         HorizontalOptions = LayoutOptions.FillAndExpand,
                         Spacing = 0,
@@ -129,8 +129,6 @@ namespace ZendeTo
                             }
                         }
                     };
-
-                    StackLayout order = info;
 
                     StackLayout picBox = new Xamarin.Forms.StackLayout{ Orientation = StackOrientation.Horizontal };
 
@@ -167,7 +165,7 @@ namespace ZendeTo
 
                     if (o != null)
                     {
-                        int num = 0;
+                        int itemIndex = 0;
                         foreach (CartItem item in o.Items)
                         {
                             if (item.item != null)
@@ -187,12 +185,12 @@ namespace ZendeTo
                                         }
                                     }
                                 });
-                                if (num < o.Items.Count - 1)
+                                if (itemIndex < o.Items.Count - 1)
                                 {
                                     order.Children.Add(new BoxView { Color = Color.White, HeightRequest = 1, HorizontalOptions = LayoutOptions.FillAndExpand });
                                 }
                             }
-                            num++;
+                            itemIndex++;
                         }
                     }
 

@@ -154,14 +154,14 @@ namespace ZendeTo
             };
             if(PreviousLocationNavigationPage.Length > 0)
             {
-                TapGestureRecognizer GOOP = new TapGestureRecognizer()
+                TapGestureRecognizer previousLocTap = new TapGestureRecognizer()
                 {
                     Command = new Command(() =>
                     {
                         ClosePage(PreviousLocationNavigationPage);
                     })
                 };
-                PreviousLocFrame.GestureRecognizers.Add(GOOP);
+                PreviousLocFrame.GestureRecognizers.Add(previousLocTap);
             }
             if (ShowPreviousLocation)
             {

@@ -16,7 +16,7 @@ namespace ZendeTo {
 
 			HelpDesc = new Editor { Text = helpText, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand};
 
-			var content = new StackLayout {
+			Content = new StackLayout {
 				Children = {
 					GetNavStack(),
 					HelpDesc,
@@ -31,7 +31,6 @@ namespace ZendeTo {
 					}
 				}
 			};
-			Content = content;
 			
 			MessagingCenter.Subscribe<APICall, JsonObj>(this, "APIResponseAlertResponseText", AlertResponseText);
 		}

@@ -49,8 +49,7 @@ namespace ZendeTo
 
         public void BackClicked(object obj)
         {
-            var key = "RequestDeliveryIemDescBackNext";
-            if (!EventDebouncer.ShouldExecute(key))
+            if (!EventDebouncer.ShouldExecute("RequestDeliveryIemDescBackNext"))
             {
                 return;
             }
@@ -60,8 +59,7 @@ namespace ZendeTo
 
         public void NextClicked(object obj)
         {
-            var key = "RequestDeliveryIemDescBackNext";
-            if (!EventDebouncer.ShouldExecute(key))
+            if (!EventDebouncer.ShouldExecute("RequestDeliveryIemDescBackNext"))
             {
                 return;
             }

@@ -64,8 +64,7 @@ namespace ZendeTo
                 items += "&id" + i + "=" + item.item.Id + "&qty" + i + "=" + item.quantity;
                 i++;
             }
-            bool ret = await base.SubmitOrderAsync(additionalParams + items);
-            return ret;
+            return await base.SubmitOrderAsync(additionalParams + items);
         }
 
         public override void UpdateOrder(JsonObj order)

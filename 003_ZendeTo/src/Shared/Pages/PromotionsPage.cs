@@ -51,7 +51,7 @@ namespace ZendeTo
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    if ((int)json.getInt("msg_no", 0) == 200)
+                    if (json.getInt("msg_no", 0) == 200)
                     {
                         Promos.Clear();
                         System.Collections.ArrayList array = json.getArray("Promos");

@@ -54,7 +54,7 @@ namespace ZendeTo
             {
                 Children =
                 {
-                    (View)GetNavStack(),
+                    GetNavStack(),
                     new StackLayout
                     {
                         Orientation = StackOrientation.Horizontal,

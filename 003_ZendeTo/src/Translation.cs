@@ -37,7 +37,7 @@ namespace ZendeTo
                 int lang = obj.getInt("il", 0);
                 Logger.Log(LogLevel.Info, "Tx Update " + (int)trx + "," + lang);
                 Dictionary<Trx, string> list = EnUpdates;
-                if (lang == 2)
+                if (lang == (int)Language.Francais)
                 {
                     list = FrUpdates;
                 }

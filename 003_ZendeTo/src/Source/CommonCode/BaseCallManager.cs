@@ -76,13 +76,13 @@ namespace ZendeTo
 		}
 
 
-		static public void IncomingSIPCall(long sessionId1, Xamarin.Forms.Maps.Position callerPosition, string uuid, long orderId, int _CallPurpose)
+		static public void IncomingSIPCall(long sessionId, Xamarin.Forms.Maps.Position callerPosition, string uuid, long orderId, int callPurpose)
 		{
 			BaseActiveCall c = new BaseActiveCall(uuid, "");
-			c.SessionId = sessionId1;
+			c.SessionId = sessionId;
 			c.CallerPosition = callerPosition;
 			c.OrderId = orderId;
-			c.CallPurpose = _CallPurpose;
+			c.CallPurpose = callPurpose;
 			Calls.Add(c);
 			Logger.Log(LogLevel.Info, "BaseCallManager(IncomingSIPCall): broadcasting incoming call");
 			MessagingCenter.Send<BaseActiveCall>(c, "IncomingCall");

@@ -63,7 +63,7 @@ namespace ZendeTo
 			var body = json.getString("body","");
 			var from = json.getString("from","");
 			var data = json.getJson("data");
-			int IdNotification = (int)data.getInt("idNotification", 0);
+			int IdNotification = data.getInt("idNotification", 0);
 
 			bool LaunchedFromNotification = json.getBoolean ("LaunchedFromNotification", false);
 			Logger.Log (LogLevel.Info, "Notification Id="+ IdNotification);
@@ -270,7 +270,7 @@ namespace ZendeTo
 		public static void RemoteNotificationReceived(JsonObj json, bool LaunchedFromNotification = false, bool QueueModals = false) {
 
 			var msgType = json.getString("msgType","");
-			long idNotification = (long)json.getLong ("idNotification",0);
+			long idNotification = json.getLong ("idNotification",0);
 
 			System.Console.WriteLine ("RemoteNotificationReceived - App Received APN: " + msgType);
 
@@ -541,7 +541,7 @@ namespace ZendeTo
 		public static void OrderUpdate(JsonObj json, bool QueueModals = false) {
 			var updateType = json.getString ("updateType", "");
 
-			var idOrder = (int)json.getInt ("idOrder", 0);
+			var idOrder = json.getInt ("idOrder", 0);
 
 			if (idOrder <= 0) {
 				Console.WriteLine ("Error: Order update with no Order Id");
@@ -628,7 +628,7 @@ namespace ZendeTo
 
 					Logger.Log (LogLevel.Info, "GetAppInitView: Loading Countries");
 					Country.UpdateCountries (json.getArray ("countries"));
-					Country.DefaultCountry = Country.GetCountry ((int)json.getInt ("defCountry", 1));
+					Country.DefaultCountry = Country.GetCountry (json.getInt ("defCountry", 1));
 					if (Country.DefaultCountry == null)
 						Country.DefaultCountry = Country.GetCountryFromCode2 (DependencyService.Get<IAppVersion> ().DeviceLocaleCountry);
 					

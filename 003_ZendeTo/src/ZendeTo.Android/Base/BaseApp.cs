@@ -355,7 +355,7 @@ namespace ZendeTo
 							var refType = json.getInt ("refType",0);
 							refId = json.getLong ("idRef",0);
 	
-							if (refType == 2) {
+							if (refType == (int)ReferenceType.Order) {
 								BaseApp.GotoPage (new BaseOrderListPage (ListRecordsType.All, AppType==AppTypes.Driver?OrderListType.Driver:OrderListType.Customer, refId,  new PerformAction {  ActionType= ActionType.OrderChat, ActionParam1=chatId}));
 							} else {
 								BaseApp.GotoPage (new ChatListPage (chatId, ConversationParty.Customer, ConversationParty.Admin));

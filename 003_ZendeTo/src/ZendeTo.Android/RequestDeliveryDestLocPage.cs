@@ -66,7 +66,7 @@ namespace ZendeTo
 
                 Task.Run(async () =>
                 {
-                    JsonObj json = await APICall.CallAndWaitAsync("IsLocationCovered", "&type=" + 2 + activeDeliveryOrder.Loc.GetUrlParams(""));
+                    JsonObj json = await APICall.CallAndWaitAsync("IsLocationCovered", "&type=" + (int)OrderType.Delivery + activeDeliveryOrder.Loc.GetUrlParams(""));
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         if (json.getInt("msg_no", 0) == 200 && !json.getBoolean("covered", true))

@@ -136,18 +136,18 @@ namespace ZendeTo
                         
                         Content = workingStack;
 
-                        var object_type = json.getJson("general");
-                        locationRefreshRatePicker.SelectedItem = object_type.getInt("LocRefreshRate", 0).ToString();
-                        DeliveryDriverOfferTimeEntry.Text = object_type.getInt("DeliveryDriverOffer", 0).ToString();
+                        var general = json.getJson("general");
+                        locationRefreshRatePicker.SelectedItem = general.getInt("LocRefreshRate", 0).ToString();
+                        DeliveryDriverOfferTimeEntry.Text = general.getInt("DeliveryDriverOffer", 0).ToString();
                         
-                        MinToll1.Text = object_type.getDouble("MinToll1", 0).ToString();
-                        MinToll2.Text = object_type.getDouble("MinToll2", 0).ToString();
-                        MinToll3.Text = object_type.getDouble("MinToll3", 0).ToString();
-                        MaxToll1.Text = object_type.getDouble("MaxToll1", 0).ToString();
-                        MaxToll2.Text = object_type.getDouble("MaxToll2", 0).ToString();
-                        MaxToll3.Text = object_type.getDouble("MaxToll3", 0).ToString();
+                        MinToll1.Text = general.getDouble("MinToll1", 0).ToString();
+                        MinToll2.Text = general.getDouble("MinToll2", 0).ToString();
+                        MinToll3.Text = general.getDouble("MinToll3", 0).ToString();
+                        MaxToll1.Text = general.getDouble("MaxToll1", 0).ToString();
+                        MaxToll2.Text = general.getDouble("MaxToll2", 0).ToString();
+                        MaxToll3.Text = general.getDouble("MaxToll3", 0).ToString();
                         
-                        AirDistanceFactorEntry.Text = object_type.getDouble("AirDistanceFactor", 0).ToString();
+                        AirDistanceFactorEntry.Text = general.getDouble("AirDistanceFactor", 0).ToString();
                     }
                     else
                     {

@@ -38,9 +38,9 @@ namespace ZendeTo.Droid
                     return;
                 }
                 
-                string[] data2 = GetContactFromUri(data.Data);
-                Logger.Log(LogLevel.Info, "Android Contact " + data2[0] + "," + data2[1]);
-                _callback(data2[0], data2[1]); 
+                string[] contact = GetContactFromUri(data.Data);
+                Logger.Log(LogLevel.Info, "Android Contact " + contact[0] + "," + contact[1]);
+                _callback(contact[0], contact[1]); 
             }
         }
         

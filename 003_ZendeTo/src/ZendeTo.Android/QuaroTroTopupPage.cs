@@ -572,7 +572,7 @@ namespace ZendeTo
                 Provider foundSelectedProvider = null;
                 Provider airtimeProvider = AccountInfo.GetProvider(airtimePhoneProvider);
 
-                List<Provider> productsForProvider = new List<Provider>();
+                List<Provider> providersForCountry = new List<Provider>();
                 foreach (Provider provider in AccountInfo.Providers)
                 {
                     if (provider == airtimeProvider)
@@ -583,7 +583,7 @@ namespace ZendeTo
                     if(provider.CountryCode == airtimePhoneCountryCode)
                     {
                         Logger.Log(LogLevel.Info, "Found a Provider for Country: " + provider);
-                        productsForProvider.Add(provider);
+                        providersForCountry.Add(provider);
 
                         if (SelectedProvider == null && provider == airtimeProvider)
                         {
@@ -597,7 +597,7 @@ namespace ZendeTo
                     }
                 }
 
-                if (productsForProvider.Count == 0)
+                if (providersForCountry.Count == 0)
                 {
                     await DisplayErrorAlert(Trx.Topup_NoProductsForCarrier);
                     topupStep = QuaroTroTopupStep.PhoneEntry;
@@ -605,11 +605,11 @@ namespace ZendeTo
                     return; 
                 }
 
-                productsForProvider.Sort((Provider x, Provider y) => { return x.Name.CompareTo(y.Name); });
+                providersForCountry.Sort((Provider x, Provider y) => { return x.Name.CompareTo(y.Name); });
 
                 ProviderListView = new VFListView(ListViewCachingStrategy.RecycleElement, false)
                 {
-                    ItemsSource = productsForProvider,
+                    ItemsSource = providersForCountry,
                     SelectionMode = ListViewSelectionMode.Single,
                     ItemTemplate = new DataTemplate(() =>
                     {

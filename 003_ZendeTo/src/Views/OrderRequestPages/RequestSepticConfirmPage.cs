@@ -48,11 +48,11 @@ namespace ZendeTo
           }
         }
       };
-      var weightTap = new TapGestureRecognizer{ 
+      var sizeTap = new TapGestureRecognizer{ 
         Command = new Command(() =>  MainLink.GotoPage("RequestSepticPictureSizePage") )
       };
 
-      sizeFrame.GestureRecognizers.Add(weightTap);
+      sizeFrame.GestureRecognizers.Add(sizeTap);
       grid.Children.Add (sizeFrame, 0, 0);
 
       var paymentFrame = GetPaymentFrame(activeOrder, "RequestSepticPaymentPage", false);

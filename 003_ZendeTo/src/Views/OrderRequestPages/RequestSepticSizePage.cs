@@ -11,7 +11,7 @@ namespace ZendeTo
     Button BackButton;
     Button NextButton;
     SepticOrder activeDeliveryOrder;
-    Label WeightLabel;
+    Label SizeLabel;
 
     string sSize;
 
@@ -42,7 +42,7 @@ namespace ZendeTo
       };
       NextButton.Command = new Command(NextClicked);
 
-      WeightLabel = new Label {
+      SizeLabel = new Label {
         Text = sSize+" m³",       
         TextColor = Color.White,          
         FontSize = DeviceDependent.FontSize(25),
@@ -95,7 +95,7 @@ namespace ZendeTo
         }
       });
 
-      sl.Children.Add (new StackLayout{ Children = {new StackLayout {VerticalOptions = LayoutOptions.CenterAndExpand, Children = {WeightLabel,NumPad}}}, VerticalOptions = LayoutOptions.FillAndExpand});
+      sl.Children.Add (new StackLayout{ Children = {new StackLayout {VerticalOptions = LayoutOptions.CenterAndExpand, Children = {SizeLabel,NumPad}}}, VerticalOptions = LayoutOptions.FillAndExpand});
       sl.Children.Add (NavigationButtons);
       Content = sl;
     }
@@ -155,7 +155,7 @@ namespace ZendeTo
         double.TryParse(sSize, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out activeDeliveryOrder.WellSize);
       }
 
-      WeightLabel.Text = sSize+" m³";
+      SizeLabel.Text = sSize+" m³";
     }
   }
 }

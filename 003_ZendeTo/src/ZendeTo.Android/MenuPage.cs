@@ -20,14 +20,14 @@ namespace ZendeTo
 			MenuItem.AddItem(callDriver, 0);
 			var callDriverSep = new BoxView { HeightRequest = 1, WidthRequest = 1, BackgroundColor = Color.White, Color = Color.White };
 			MenuItem.AddItem(callDriverSep, 0);
-			var myOrders = new MainLink("     Call Customer Service", "LinkPage");
-			MenuItem.AddItem(myOrders, 0);
-			var myOrdersSep = new BoxView { HeightRequest = 1, WidthRequest = 1, BackgroundColor = Color.White, Color = Color.White };
-			MenuItem.AddItem(myOrdersSep, 0);
+			var callCustomerService = new MainLink("     Call Customer Service", "LinkPage");
+			MenuItem.AddItem(callCustomerService, 0);
+			var callCustomerServiceSep = new BoxView { HeightRequest = 1, WidthRequest = 1, BackgroundColor = Color.White, Color = Color.White };
+			MenuItem.AddItem(callCustomerServiceSep, 0);
 			var myOrdersBtn = new MainLink("     My Orders", "MyOrdersPage");
 			MenuItem.AddItem(myOrdersBtn, 0);
-			var myOrdersSep2 = new BoxView { HeightRequest = 1, WidthRequest = 1, BackgroundColor = Color.White, Color = Color.White };
-			MenuItem.AddItem(myOrdersSep2, 0);
+			var myOrdersSep = new BoxView { HeightRequest = 1, WidthRequest = 1, BackgroundColor = Color.White, Color = Color.White };
+			MenuItem.AddItem(myOrdersSep, 0);
 			var myLocationsBtn = new MainLink("     My Locations", "LocationsPage");
 			MenuItem.AddItem(myLocationsBtn, 0);
 			var myLocationsSep = new BoxView { HeightRequest = 1, WidthRequest = 1, BackgroundColor = Color.White, Color = Color.White };
@@ -58,7 +58,7 @@ namespace ZendeTo
 							new BoxView { HeightRequest = 1, WidthRequest = 1, BackgroundColor = Color.White, Color = Color.White },
 							buyHeader,
 							new BoxView { HeightRequest = 1, WidthRequest = 1, BackgroundColor = Color.White, Color = Color.White },
-							shopBtn, shopSep, callDriver, callDriverSep, myOrders, myOrdersSep, myOrdersBtn, myOrdersSep2, myLocationsBtn, myLocationsSep,
+							shopBtn, shopSep, callDriver, callDriverSep, callCustomerService, callCustomerServiceSep, myOrdersBtn, myOrdersSep, myLocationsBtn, myLocationsSep,
 							driverHeader, new BoxView { HeightRequest = 1, WidthRequest = 1, BackgroundColor = Color.White, Color = Color.White },
 				deliverBtn, deliverSep, activeDelivery, activDeliverySep
 				}

@@ -275,8 +275,6 @@ namespace ZendeTo
 
         private void showTempImage()
         {
-            IList<View> photoStackChildren = this.ImageStack.Children;
-
             StackLayout tempImageStack = new StackLayout
             {
                 HeightRequest = 200,
@@ -284,8 +282,6 @@ namespace ZendeTo
                 VerticalOptions = LayoutOptions.Center,
                 BackgroundColor = Color.Aqua
             };
-
-            IList<View> s1Children = tempImageStack.Children;
 
             StackLayout s1 = new StackLayout
             {
@@ -307,9 +303,9 @@ namespace ZendeTo
 
             };
 
-            s1Children.Add(s1);
+            tempImageStack.Children.Add(s1);
 
-            photoStackChildren.Add(tempImageStack);
+            this.ImageStack.Children.Add(tempImageStack);
         }
 
     }

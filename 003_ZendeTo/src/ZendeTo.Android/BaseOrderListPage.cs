@@ -182,18 +182,18 @@ namespace ZendeTo
             Console.WriteLine("Updating Orders");
             loading = false;
 
-            bool type = true;
+            bool sameListType = true;
             switch (ListType)
             {
                 case OrderListType.Admin:
-                    type = json.getBoolean("admin");
+                    sameListType = json.getBoolean("admin");
                     break;
                 case OrderListType.Driver:
-                    type = json.getBoolean("driver");
+                    sameListType = json.getBoolean("driver");
                     break;
             }
 
-            if (type)
+            if (sameListType)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {

@@ -299,8 +299,7 @@ namespace ZendeTo.Droid
         }
         
         Marker GetMarker(TaxiPin pin) {
-            var marker = Markers.FirstOrDefault(m => m.Id == (string) pin.Id);
-            return marker;
+            return Markers.FirstOrDefault(m => m.Id == (string) pin.Id);
         }
 
         public Android.Views.View GetInfoWindow(Marker marker)

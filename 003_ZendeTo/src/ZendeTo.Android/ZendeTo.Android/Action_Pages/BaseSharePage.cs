@@ -90,7 +90,7 @@ namespace ZendeTo {
 
             View navigateStack;
             if (bottomNavigationStyle == BottomNavigationStyle.Single) {
-                Button RefreshButton = new Button {
+                Button ShareButton = new Button {
                     Text = Translation.GetText(Trx.General_Share),
                     BackgroundColor = Color.Green,
                     TextColor = Color.White,
@@ -99,9 +99,9 @@ namespace ZendeTo {
                     Padding = new Thickness(10),
                     Margin = new Thickness(5)
                 };
-                RefreshButton.Command = new Command(ShareClicked);
+                ShareButton.Command = new Command(ShareClicked);
 
-                navigateStack = RefreshButton;
+                navigateStack = ShareButton;
             } else {
                 navigateStack = GetBackNextStack(new Action(() => { ShareClicked(this); }), new Action(BackClicked), 50);
             }
@@ -313,9 +313,9 @@ namespace ZendeTo {
             PhoneDisplayLabel.Text = strFormattedPhone == "" ? " " : strFormattedPhone;
 
             // Validate number here so extra labels can be displayed and other features like the Add To Contact feature
-            string phone1 = StringExtensions.SanitizePhone(EnteredPhoneNum, PhoneNumber.DefaultCountryCode);
-            Logger.Log(LogLevel.Info, $"Sanitized phone number={phone1}");
-            bool validPhone = StringExtensions.ValidPhoneNumber(phone1);
+            string sanitizedPhone = StringExtensions.SanitizePhone(EnteredPhoneNum, PhoneNumber.DefaultCountryCode);
+            Logger.Log(LogLevel.Info, $"Sanitized phone number={sanitizedPhone}");
+            bool validPhone = StringExtensions.ValidPhoneNumber(sanitizedPhone);
             if (EnteredPhoneNum.Length > 0) {
                 PhoneEraseDigit.Source = "clear25.png";
                 PhoneEraseDigitEnabled = true;

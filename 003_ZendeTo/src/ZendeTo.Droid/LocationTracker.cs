@@ -163,13 +163,13 @@ namespace ZendeTo.Droid
                 Logger.Log(LogLevel.Info, "LocationTracker(GetLocationPermissionAsync): Need to show permission request rationale.");
                 if (await BaseApp.MasterDetailPage.DisplayAlert("Permission", "Location access is required for deliveries.", "OK", "Cancel"))
                 {
-                    activity.RequestPermissions(PermissionsLocation, 1);
+                    activity.RequestPermissions(PermissionsLocation, (int)RequestIDs.RequestLocationPermission);
                 }
                 return;
             }
 
             Logger.Log(LogLevel.Info, "LocationTracker(GetLocationPermissionAsync): Requesting permissions.");
-            activity.RequestPermissions(PermissionsLocation, 1);
+            activity.RequestPermissions(PermissionsLocation, (int)RequestIDs.RequestLocationPermission);
         }
 
 
@@ -237,7 +237,7 @@ namespace ZendeTo.Droid
                 {
                     BaseApp.MasterDetailPage.DisplayAlert("Permission", "Location access is required for deliveries.", "OK");
                 }
-                activity.RequestPermissions(PermissionsLocation, 1);
+                activity.RequestPermissions(PermissionsLocation, (int)RequestIDs.RequestLocationPermission);
             }
         }
 
@@ -275,7 +275,7 @@ namespace ZendeTo.Droid
                         BaseApp.MasterDetailPage.DisplayAlert("Permission", "Location access is required for deliveries.", "OK");
                     }
                     Logger.Log(LogLevel.Info, "LocationTracker(RequestPermission): Requesting location permissions.");
-                    activity.RequestPermissions(PermissionsLocation, 1);
+                    activity.RequestPermissions(PermissionsLocation, (int)RequestIDs.RequestLocationPermission);
                 }
             }
             else
@@ -289,7 +289,7 @@ namespace ZendeTo.Droid
         public void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
         {
             Logger.Log(LogLevel.Info, "LocationTracker(OnRequestPermissionsResult): Checking to see if permission result received is for location request.");
-            if (requestCode == 1)
+            if (requestCode == (int)RequestIDs.RequestLocationPermission)
             {
                 Logger.Log(LogLevel.Info, "LocationTracker(OnRequestPermissionsResult): Received location permission request result.");
                 var activity = Toolkit.Activity;

@@ -51,8 +51,8 @@ namespace ZendeTo.Droid
         
         void googleMap_MapClick(object sender, GoogleMap.MapClickEventArgs e)
         {
-            var renderer = Element as SearchLocationMap;
-            renderer?.OnTap(new Position(e.Point.Latitude, e.Point.Longitude));
+            var map = Element as SearchLocationMap;
+            map?.OnTap(new Position(e.Point.Latitude, e.Point.Longitude));
         }
         
         

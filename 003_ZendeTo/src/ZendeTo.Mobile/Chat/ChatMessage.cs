@@ -16,8 +16,7 @@ namespace ZendeTo
             {
                 if(FileType != DataFileType.Text && remoteData)
                 {
-                    string ret = BaseApp.BackendUrl + "dataFromDB.php?id=" + id + "&item=chat";
-                    return ret;
+                    return BaseApp.BackendUrl + "dataFromDB.php?id=" + id + "&item=chat";
                 }
                 return _DataFileName;
             }
@@ -65,7 +64,7 @@ namespace ZendeTo
                         { "item", "Chat" },
                         { "itemId", id + "" }
                     };
-                    var res2 = await APICall.UploadFileAsync(d, DataFileName);
+                    await APICall.UploadFileAsync(d, DataFileName);
                 }
                 return idChat;
             }

@@ -11,14 +11,14 @@ namespace ZendeTo
             Cart = new ToolbarItem
             {
                 Icon = "icons8sellstockfilled50.png",
-                Command = new Command(pageTo),
+                Command = new Command(ShowCart),
             };
             BackgroundColor = Color.Black;
             ToolbarItems.Add(Cart);
             IsGestureEnabled = false;
         }
 
-        public void pageTo()
+        public void ShowCart()
         {
             BaseApp.MasterDetailPage.Detail = new BaseNavigationPage(new ShoppingCartPage());
             BaseApp.MasterDetailPage.IsPresented = false;

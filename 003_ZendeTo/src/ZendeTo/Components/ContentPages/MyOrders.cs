@@ -41,8 +41,8 @@ namespace ZendeTo
 				StackLayout orderslayout = new StackLayout {
 					HorizontalOptions = LayoutOptions.FillAndExpand
 				};
-				foreach (GenericOrder order1 in GenericOrder.All) {
-					Order order = order1 as Order;
+				foreach (GenericOrder genericOrder in GenericOrder.All) {
+					Order order = genericOrder as Order;
 					if (order == null) { continue;}
 					Color col = Color.Orange;
 					if (order.Status == OrderStatus.Delivered)

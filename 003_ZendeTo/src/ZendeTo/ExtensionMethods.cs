@@ -71,7 +71,7 @@ namespace ZendeTo
         public static List<CategoryDisplayPageItem> Groups = new List<CategoryDisplayPageItem>();
         public static List<CategoryDisplayPageItem> UngroupedItems = new List<CategoryDisplayPageItem>();
         
-        public static void AddItems(System.Collections.ArrayList Groups1, System.Collections.ArrayList Items)
+        public static void AddItems(System.Collections.ArrayList NewGroups, System.Collections.ArrayList Items)
         {
             try
             {
@@ -79,7 +79,7 @@ namespace ZendeTo
                 if (Groups.Count == 0) Groups.Add(new CategoryDisplayPageItem("Root", 0, "", 0, (int)Item_Type.group));
                 CategoryDisplayPageItem currentGroup;
 
-                foreach (JsonObj jo in Groups1)
+                foreach (JsonObj jo in NewGroups)
                 {
                     int id = jo.getInt("id", 0);
                     CategoryDisplayPageItem g = GetGroup(id);
@@ -109,14 +109,14 @@ namespace ZendeTo
                     double price = jo.getDouble("price", 0);
                     int type = jo.getInt("type", (int)Item_Type.item);
                     
-                    List<int> imageSet1 = jo.getIntArray("images");
+                    List<int> images = jo.getIntArray("images");
                     
                     System.Console.WriteLine("Got Images");
                     StoreItem i = GetItem(id, null);
                     System.Console.WriteLine("Got Item");
                     if (i == null)
                     {
-                        StoreItem newitem = new StoreItem(catnam, jo.getInt("mainImage", 0), "", id, price, imageSet1, type);
+                        StoreItem newitem = new StoreItem(catnam, jo.getInt("mainImage", 0), "", id, price, images, type);
                         System.Console.WriteLine("Created Item");
                         currentGroup.Items.Add(newitem);
                         System.Console.WriteLine("Added Item to group");
@@ -128,7 +128,7 @@ namespace ZendeTo
                     else
                     {
                         System.Console.WriteLine("Updating existing Item " + id + ", Price=" + price); 
-                        i.UpdateItem(catnam, jo.getInt("mainImage", 0), "", price, imageSet1, type);
+                        i.UpdateItem(catnam, jo.getInt("mainImage", 0), "", price, images, type);
                         if (!currentGroup.Items.Contains(i))
                         {
                             //We just moved this item to a different group

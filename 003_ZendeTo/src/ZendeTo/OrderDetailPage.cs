@@ -81,14 +81,12 @@ namespace ZendeTo
                 })
             });
 
-            var all = new StackLayout() { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.Bisque, Padding = new Thickness(5, 0, 5, 0) };
+            var tStack = new StackLayout() { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.Bisque, Padding = new Thickness(5, 0, 5, 0) };
 
-            all.Children.Add(new Label { Text = $"# {GOrder.Id}", HorizontalOptions = LayoutOptions.StartAndExpand, TextColor = Color.DarkBlue });
-            var tStack = all;
+            tStack.Children.Add(new Label { Text = $"# {GOrder.Id}", HorizontalOptions = LayoutOptions.StartAndExpand, TextColor = Color.DarkBlue });
             var tStack2 = new StackLayout() { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.Bisque, Padding = new Thickness(5, 0, 5, 0) };
             tStack2.Children.Add(new Label { Text = (GOrder.Shared?Translation.GetText(Trx.General_Shared) + ": ":"") + GOrder.TypeLabel(), HorizontalOptions = LayoutOptions.StartAndExpand, TextColor = Color.DarkBlue });
             tStack2.Children.Add(InlineOrderStatusLabel);
-            var tStack3 = tStack2;
             var tStack4 = new StackLayout() { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.Bisque, Padding = new Thickness(5, 0, 5, 0) };
             tStack4.Children.Add(new Label { Text = GOrder.OrderDate.ToLongDateString(), HorizontalOptions = LayoutOptions.StartAndExpand, FontSize = 13 });
             tStack4.Children.Add(new Label { Text = total, HorizontalOptions = LayoutOptions.End });
@@ -169,12 +167,11 @@ namespace ZendeTo
 
             gr.Children.Add(f, si, 0);
 
-            var orderTopLayout = new StackLayout {HorizontalOptions = LayoutOptions.FillAndExpand, Spacing = 0, Margin = 0};
-            orderTopLayout.Children.Add(all);
-            orderTopLayout.Children.Add(tStack3);
-            orderTopLayout.Children.Add(tStack4);
-            orderTopLayout.Children.Add(gr);
-            var v = orderTopLayout;
+            var v = new StackLayout {HorizontalOptions = LayoutOptions.FillAndExpand, Spacing = 0, Margin = 0};
+            v.Children.Add(tStack);
+            v.Children.Add(tStack2);
+            v.Children.Add(tStack4);
+            v.Children.Add(gr);
 
             if (Gdo != null)
             {
@@ -240,8 +237,7 @@ namespace ZendeTo
 
             }
 
-            var imagesx = new StackLayout {Orientation = StackOrientation.Vertical, HorizontalOptions = LayoutOptions.Center};
-            var imagesv = imagesx;
+            var imagesv = new StackLayout {Orientation = StackOrientation.Vertical, HorizontalOptions = LayoutOptions.Center};
             ImageOrder IGOrder = GOrder as ImageOrder;
             if (IGOrder != null)
             {

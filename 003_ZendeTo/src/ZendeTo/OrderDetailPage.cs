@@ -500,8 +500,8 @@ namespace ZendeTo
                                         {
                                             archivedParty = c.Party == ConversationParty.Customer ? c.RemoteParty : c.Party;
                                         }
-                                        var reference = $"{((ConversationParty)archivedParty == ConversationParty.Customer ? "o" : "d")}{GOrder.Id}";
-                                        var label = Translation.GetText((ConversationParty)archivedParty == ConversationParty.Customer ? Trx.General_CallCustomer : Trx.General_CallDriver);
+                                        var reference = $"{(archivedParty == ConversationParty.Customer ? "o" : "d")}{GOrder.Id}";
+                                        var label = Translation.GetText(archivedParty == ConversationParty.Customer ? Trx.General_CallCustomer : Trx.General_CallDriver);
                                         await BaseApp.ShowModalPage(new ChatPage(c, ListType == OrderListType.Admin, SourcePageType.OrderDetail, new CallAction() { Label = label, Reference = reference }));
                                     }
                                     else

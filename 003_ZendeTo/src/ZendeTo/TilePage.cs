@@ -92,11 +92,9 @@ namespace ZendeTo
                 }
             }
 
-            StackLayout stackLayout = new StackLayout();
-            stackLayout.Margin = new Thickness(10, 0, 10, 0);
-            stackLayout.Children.Add(GetNavStack());
-
-            var mainStack = stackLayout;
+            StackLayout mainStack = new StackLayout();
+            mainStack.Margin = new Thickness(10, 0, 10, 0);
+            mainStack.Children.Add(GetNavStack());
 
             if (ShowSwitch)
             {
@@ -116,7 +114,7 @@ namespace ZendeTo
         private void addTile(Grid mainGrid, Tile tile, int iRow, int iCol)
         {
             var titleStack = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.Center };
-            titleStack.Children.Add(new Image { Source = (string)tile.IconName, HorizontalOptions = LayoutOptions.FillAndExpand });
+            titleStack.Children.Add(new Image { Source = tile.IconName, HorizontalOptions = LayoutOptions.FillAndExpand });
             titleStack.Children.Add(new Label { Text = Translation.GetText(tile.Name), TextColor = Color.White, FontSize = 12, HorizontalOptions = LayoutOptions.FillAndExpand, HorizontalTextAlignment = TextAlignment.Center });
 
             var frame = new Frame

@@ -187,9 +187,9 @@ namespace ZendeTo
             Console.WriteLine("Online Toggled");
             APICall.Call("SetOnlineStatus", "&activity=" + SwitchActivity + "&function=" + SwitchFunction + "&status=" + (OnlineSwitch.IsToggled ? "1" : "0"));
         }
-        void SystemSetOnlineStatus(bool online1)
+        void SystemSetOnlineStatus(bool online)
         {
-            if (online1)
+            if (online)
             {
                 Logger.Log(LogLevel.Info, "Setting Online label to online");
                 OnlineLabel.Text = Translation.GetText(Trx.General_Online);
@@ -202,7 +202,7 @@ namespace ZendeTo
             Logger.Log(LogLevel.Info, "Remove Event");
             OnlineSwitch.Toggled -= OnOnlineToggled;
             Logger.Log(LogLevel.Info, "Set Value");
-            OnlineSwitch.IsToggled = online1;
+            OnlineSwitch.IsToggled = online;
             Logger.Log(LogLevel.Info, "Add Event");
             OnlineSwitch.Toggled += OnOnlineToggled;
         }

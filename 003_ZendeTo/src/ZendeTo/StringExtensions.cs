@@ -61,7 +61,7 @@ namespace ZendeTo
         {
             int min = (int)Math.Floor(duration / 60.0);
             int sec = duration - (min * 60);
-            string ss = "" + (100 + (int)sec);
+            string ss = "" + (100 + sec);
             return min + ":" + ss.Substring(1, 2);
         }
 
@@ -229,8 +229,7 @@ namespace ZendeTo
         public static string ConvertToStrikethrough(this string stringToChange)
         {
             string result = "";
-            string s = stringToChange;
-            foreach (var c in s)
+            foreach (var c in stringToChange)
             {
                 result += string.Format("{0}{1}", c, "\u0335");
             }

@@ -25,7 +25,7 @@ namespace ZendeTo
 
             string caption = Translation.GetText(Trx.Delivery_PictureOfPackage);
             string imageFile = "icons8camera30.png";
-            double pad = DeviceDependent.proportionalWidth(10), pad2 = DeviceDependent.proportionalWidth(15);
+            double horPad = DeviceDependent.proportionalWidth(10), verPad = DeviceDependent.proportionalWidth(15);
             CameraBtn = new Button
             {
                 Text = Translation.GetText(Trx.General_FromCamera),
@@ -33,8 +33,8 @@ namespace ZendeTo
                 BackgroundColor = Color.Magenta,
                 TextColor = Color.White,
                 FontSize = DeviceDependent.FontSize(20),
-                Padding = new Thickness(5, pad2, 5, pad2),
-                Margin = new Thickness(pad, 5, pad, 5),
+                Padding = new Thickness(5, verPad, 5, verPad),
+                Margin = new Thickness(horPad, 5, horPad, 5),
                 Command = new Command(CameraClicked)
             };
             LibraryBtn = new Button
@@ -43,8 +43,8 @@ namespace ZendeTo
                 BackgroundColor = Color.Green,
                 TextColor = Color.White,
                 FontSize = DeviceDependent.FontSize(20),
-                Padding = new Thickness(5, pad2, 5, pad2),
-                Margin = new Thickness(pad, 5, pad, 5),
+                Padding = new Thickness(5, verPad, 5, verPad),
+                Margin = new Thickness(horPad, 5, horPad, 5),
                 Command = new Command(LibraryClicked)
             };
             SkipBtn = new Button
@@ -53,8 +53,8 @@ namespace ZendeTo
                 BackgroundColor = Color.OrangeRed,
                 TextColor = Color.White,
                 FontSize = DeviceDependent.FontSize(20),
-                Padding = new Thickness(5, pad2, 5, pad2),
-                Margin = new Thickness(pad, 5, pad, 5),
+                Padding = new Thickness(5, verPad, 5, verPad),
+                Margin = new Thickness(horPad, 5, horPad, 5),
                 Command = new Command(SkipClicked)
             };
             var buttons = new StackLayout()

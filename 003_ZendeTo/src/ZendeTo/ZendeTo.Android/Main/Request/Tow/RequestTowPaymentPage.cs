@@ -19,7 +19,7 @@ namespace ZendeTo
 			if (!EventDebouncer.ShouldExecute("BasePaymentSelectBackNext")) { return; }
 			if (GetCurrentValue() == 0)
 			{
-				OtherExtensions.DoNotAwait(DisplayErrorAlert(Trx.Payment_SelectPaymentMethod));
+				DisplayErrorAlert(Trx.Payment_SelectPaymentMethod).DoNotAwait();
 				return;
 			}
 		}
@@ -92,7 +92,7 @@ namespace ZendeTo
 			if (!EventDebouncer.ShouldExecute("RequestTowPaymentBackNext")) { return; }
 			if (activeTowOrder.paymentMethod == null)
 			{
-				OtherExtensions.DoNotAwait(DisplayErrorAlert(Trx.Payment_SelectPaymentMethod));
+				DisplayErrorAlert(Trx.Payment_SelectPaymentMethod).DoNotAwait();
 				return;
 			}
 			ClosePage("RequestTowConfirmPage");
@@ -131,7 +131,7 @@ namespace ZendeTo
 			if (!EventDebouncer.ShouldExecute("RequestSepticPaymentBackNext")) { return; }
 			if (activeOrder.paymentMethod == null)
 			{
-				OtherExtensions.DoNotAwait(DisplayErrorAlert(Trx.Payment_SelectPaymentMethod));
+				DisplayErrorAlert(Trx.Payment_SelectPaymentMethod).DoNotAwait();
 				return;
 			}
 			ClosePage("RequestSepticConfirmPage");

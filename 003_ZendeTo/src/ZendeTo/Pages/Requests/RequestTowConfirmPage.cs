@@ -34,7 +34,7 @@ namespace ZendeTo
                 buttonFrames.Children.Add(descFrame);
             }
 
-            ShowContent(buttonFrames); return;
+            ShowContent(buttonFrames);
         }
         public override void BackClicked(object obj)
         {

@@ -14,7 +14,7 @@ namespace ZendeTo
             languages.Add(Language.English);
             languages.Add(Language.Francais);
             LanguagePicker = new Picker() { ItemsSource = languages, SelectedItem = Translation.SelectedLanguage };
-            MessagingCenter.Subscribe<APICall, JsonObj>(this, "APIResponseSetUserSetting", new Action<APICall, JsonObj>(SaveResponse));
+            MessagingCenter.Subscribe<APICall, JsonObj>(this, "APIResponseSetUserSetting", SaveResponse);
         }
         private void SaveResponse(APICall arg1, JsonObj json)
         {

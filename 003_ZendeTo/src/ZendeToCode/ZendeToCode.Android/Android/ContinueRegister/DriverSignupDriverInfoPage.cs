@@ -161,8 +161,7 @@ namespace ZendeTo
                                 Device.BeginInvokeOnMainThread(async () =>
                                 {
                                     await BaseApp.UnblockInterface();
-                                    var Task = DisplayErrorAlert(Trx.Error_UnableToCompleteRequest);
-                                    Task.DoNotAwait();
+                                    DisplayErrorAlert(Trx.Error_UnableToCompleteRequest).DoNotAwait();
                                 });
                                 return;
                             }
@@ -197,8 +196,7 @@ namespace ZendeTo
                                 Device.BeginInvokeOnMainThread(async () =>
                                 {
                                     await BaseApp.UnblockInterface();
-                                    var Task = DisplayErrorAlert(Trx.Error_UnableToCompleteRequest);
-                                    Task.DoNotAwait();
+                                    DisplayErrorAlert(Trx.Error_UnableToCompleteRequest).DoNotAwait();
                                 });
                             }
 
@@ -219,8 +217,7 @@ namespace ZendeTo
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             await BaseApp.UnblockInterface();
-                            var Task = DisplayErrorAlert(Trx.Error_UnableToCompleteRequest);
-                            Task.DoNotAwait();
+                            DisplayErrorAlert(Trx.Error_UnableToCompleteRequest).DoNotAwait();
                         });
                         
                     }

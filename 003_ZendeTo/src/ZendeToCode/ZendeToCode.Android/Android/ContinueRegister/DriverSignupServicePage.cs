@@ -44,8 +44,7 @@ namespace ZendeTo
             int current_value = GetCurrentValue();
             if (current_value == 0)
             {
-                var Task = DisplayErrorAlert(Trx.Signup_WhatService);
-                Task.DoNotAwait();
+                DisplayErrorAlert(Trx.Signup_WhatService).DoNotAwait();
                 return;
             }
             else if (current_value == 1)

@@ -78,7 +78,7 @@ namespace ZendeTo
                 MaximumDate = DateTime.Today,
                 Format = "D"
             };
-            DOBPicker.Date = (DateTime)AccountInfo.DOB;
+            DOBPicker.Date = AccountInfo.DOB;
 
 
             StackLayout mainstack = new StackLayout()

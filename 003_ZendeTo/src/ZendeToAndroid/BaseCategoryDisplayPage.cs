@@ -130,7 +130,7 @@ namespace ZendeTo
                     var childStack = (StackLayout)child;
                     foreach (var item in childStack.Children)
                     {
-                        if (item as RemoteImageWithLoading is RemoteImageWithLoading image)
+                        if (item is RemoteImageWithLoading image)
                         {
                             image.StartImageDownload();
                         }

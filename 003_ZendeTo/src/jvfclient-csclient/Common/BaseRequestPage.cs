@@ -107,10 +107,8 @@ namespace ZendeTo
             // Images
             for (int iI = 0; iI < Images.Count; iI++)
             {
-                String returnValue;
                 RequestImage rImage = (RequestImage)Images[iI];
-                returnValue = await ChangeImageAsync(rImage);
-                result = returnValue;
+                result = await ChangeImageAsync(rImage);
                 ShowMainContent(); // Reshow
                 if (result == "Cancel" || result == null)
                 {
@@ -126,9 +124,7 @@ namespace ZendeTo
             // Entries
             for (int iE = 0; iE < Entries.Count; iE++)
             {
-                string returnValue = await TextInputCancellableView.OpenInputAlertDialog(((RequestEntry)Entries[iE]).Question, ok: Trx.General_Save, cancel: Trx.General_Cancel);
-
-                string txt = returnValue;
+                string txt = await TextInputCancellableView.OpenInputAlertDialog(((RequestEntry)Entries[iE]).Question, ok: Trx.General_Save, cancel: Trx.General_Cancel);
                 if (string.IsNullOrEmpty(txt))
                 {
                     return;
@@ -162,8 +158,7 @@ namespace ZendeTo
             {
                 // Adding a blank image as a temp
                 RequestImage tImage = rImage;
-                IList<View> cI = rImage.ImageStack.Children;
-                cI.Add(new StackLayout
+                rImage.ImageStack.Children.Add(new StackLayout
                 {
                     HeightRequest = 200,
                     WidthRequest = 200,

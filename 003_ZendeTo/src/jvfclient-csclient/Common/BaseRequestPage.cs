@@ -139,14 +139,14 @@ namespace ZendeTo
             // Locations
             for (int iL = 0; iL < Locations.Count; iL++)
             {
-                Location result1 = await ChangeLoc(iL);
-                if (result1 == null)
+                Location location = await ChangeLoc(iL);
+                if (location == null)
                 {
                     return;
                 }
                 else
                 {
-                    ((RequestLocation)Locations[iL]).Loc = result1;
+                    ((RequestLocation)Locations[iL]).Loc = location;
                 }
             }
 

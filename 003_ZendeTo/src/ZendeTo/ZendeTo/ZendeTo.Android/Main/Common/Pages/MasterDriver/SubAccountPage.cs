@@ -59,18 +59,18 @@ namespace ZendeTo
 						var grid = new Syncfusion.SfDataGrid.XForms.SfDataGrid() { HorizontalOptions = LayoutOptions.FillAndExpand, AllowSorting = true, ColumnSizer = ColumnSizer.Star };
 						grid.ItemsSource = items;
         grid.AutoGenerateColumns = false;
-        var m = new Syncfusion.SfDataGrid.XForms.GridTextColumn();
-        m.MappingName = "sDate";
-        m.HeaderText = "Date";
-        var n = new Syncfusion.SfDataGrid.XForms.GridTextColumn();
-        n.MappingName = "Credit";
-        n.HeaderText = "Credit";
-        var o = new Syncfusion.SfDataGrid.XForms.GridTextColumn();
-        o.MappingName = "Cash";
-        o.HeaderText = "Cash";
-        grid.Columns.Add(m);
-        grid.Columns.Add(n);
-        grid.Columns.Add(o);
+        var dateColumn = new Syncfusion.SfDataGrid.XForms.GridTextColumn();
+        dateColumn.MappingName = "sDate";
+        dateColumn.HeaderText = "Date";
+        var creditColumn = new Syncfusion.SfDataGrid.XForms.GridTextColumn();
+        creditColumn.MappingName = "Credit";
+        creditColumn.HeaderText = "Credit";
+        var cashColumn = new Syncfusion.SfDataGrid.XForms.GridTextColumn();
+        cashColumn.MappingName = "Cash";
+        cashColumn.HeaderText = "Cash";
+        grid.Columns.Add(dateColumn);
+        grid.Columns.Add(creditColumn);
+        grid.Columns.Add(cashColumn);
 						
 						Content = new StackLayout()
 						{

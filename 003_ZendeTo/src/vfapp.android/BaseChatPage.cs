@@ -51,8 +51,8 @@ namespace ZendeTo
             outgoingMessageTemplate = new DataTemplate(() =>
             {
                 // Message text
-                var senderName = new Label();
-                senderName.SetBinding(Label.TextProperty, "data");
+                var messageText = new Label();
+                messageText.SetBinding(Label.TextProperty, "data");
 
                 // Time
                 var sentTime = new Label
@@ -73,7 +73,7 @@ namespace ZendeTo
                         {
                             Margin = new Thickness(0, 0, width *0.1  ,0) ,
                             Padding = new Thickness(5),
-                            Content = senderName,
+                            Content = messageText,
                             BackgroundColor = Color.Cyan ,
                             HorizontalOptions = LayoutOptions.FillAndExpand
                         },
@@ -88,8 +88,8 @@ namespace ZendeTo
             incomingMessageTemplate = new DataTemplate(() =>
             {
                 // Message text
-                var senderName = new Label();
-                senderName.SetBinding(Label.TextProperty, "data");
+                var messageText = new Label();
+                messageText.SetBinding(Label.TextProperty, "data");
 
                 // Time
                 var sentTimeLabel = new Label
@@ -118,7 +118,7 @@ namespace ZendeTo
                             Margin = new Thickness(width *0.1 ,0,0,0) ,
                             Padding = new Thickness(5),
                              BackgroundColor = Color.LightGreen ,
-                            Content = senderName,
+                            Content = messageText,
                             HorizontalOptions = LayoutOptions.FillAndExpand
                         },
                         sentTimeLabel

@@ -27,14 +27,14 @@ namespace ZendeTo
             string pageImage = "icons8camera30.png";
 
             double hMargin = DeviceDependent.proportionalWidth(10);
-            double vMargin = DeviceDependent.proportionalWidth(15);
+            double vPad = DeviceDependent.proportionalWidth(15);
 
             CameraBtn = new Button
             {
                 IsVisible = false,
                 BackgroundColor = Color.Magenta,
                 Text = Translation.GetText(Trx.General_FromCamera),
-                Padding = new Thickness(5, vMargin, 5, vMargin),
+                Padding = new Thickness(5, vPad, 5, vPad),
                 Margin = new Thickness(hMargin, 5, hMargin, 5),
                 TextColor = Color.White,
                 FontSize = DeviceDependent.FontSize(20),
@@ -45,7 +45,7 @@ namespace ZendeTo
             {
                 BackgroundColor = Color.Green,
                 Text = Translation.GetText(Trx.General_FromLibrary),
-                Padding = new Thickness(5,vMargin,5, vMargin),
+                Padding = new Thickness(5,vPad,5, vPad),
                 Margin = new Thickness(hMargin,5,hMargin,5),
                 TextColor = Color.White,
                 FontSize = DeviceDependent.FontSize(20),

@@ -99,7 +99,7 @@ namespace ZendeTo
             ButGrid.Children.Add(BackButton, 0, 0);
             ButGrid.Children.Add(NextButton, 1, 0);
 
-            StackLayout sl2 = new StackLayout()
+            StackLayout mainstack = new StackLayout()
             {
                 Children = {
                     GetNavStack(),
@@ -125,7 +125,7 @@ namespace ZendeTo
                 }
             };
 
-            this.Content = sl2;
+            this.Content = mainstack;
 
             initMedia();
 

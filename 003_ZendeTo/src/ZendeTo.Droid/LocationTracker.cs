@@ -175,7 +175,7 @@ namespace ZendeTo.Droid
 
         private async Task TryGetLocationAsync()
         {
-            if ((int)global::Android.OS.Build.VERSION.SdkInt < 23)
+            if (global::Android.OS.Build.VERSION.SdkInt < global::Android.OS.BuildVersionCodes.M)
             {
                 Logger.Log(LogLevel.Info, "LocationTracker(TryGetLocationAsync): Android API < 23, so directly requesting location.");
                 await GetLocationAsync();
@@ -244,7 +244,7 @@ namespace ZendeTo.Droid
 
         public bool PermissionGranted()
         {
-            if ((int)global::Android.OS.Build.VERSION.SdkInt >= 23)
+            if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.M)
             {
                 var activity = Toolkit.Activity;
                 return (activity.CheckSelfPermission(Manifest.Permission.AccessFineLocation) == Permission.Granted);
@@ -256,7 +256,7 @@ namespace ZendeTo.Droid
 
         public void RequestPermission(Action<bool> resp)
         {
-            if ((int)global::Android.OS.Build.VERSION.SdkInt >= 23)
+            if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.M)
             {
                 Logger.Log(LogLevel.Info, "LocationTracker(RequestPermission): Android API >= 23, checking location permission");
                 var activity = Toolkit.Activity;

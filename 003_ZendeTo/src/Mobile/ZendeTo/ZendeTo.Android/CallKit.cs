@@ -81,7 +81,7 @@ namespace ZendeTo.Droid
 
         public void registerPhoneAccount(string id, Android.Net.Uri address, string name)
         {
-            if ((int)Build.VERSION.SdkInt < 23)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.M)
             {
                 return;
             }
@@ -89,7 +89,7 @@ namespace ZendeTo.Droid
             string customScheme = "custom";
             phoneAccountHandle = new PhoneAccountHandle(COMPONENT_NAME, id);
 
-            if ((int)Build.VERSION.SdkInt >= 28)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.P)
             {
                 PhoneAccount.Builder selfManagedBuilder = new PhoneAccount.Builder(phoneAccountHandle, name)
                     .AddSupportedUriScheme("tel")
@@ -130,7 +130,7 @@ namespace ZendeTo.Droid
 
         bool IsPhoneAccountConnected()
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 Context context = Application.Context;
                 TelecomManager telecomManager = (TelecomManager)context.GetSystemService(Context.TelecomService);

@@ -113,7 +113,7 @@ namespace ZendeTo.Droid
         void RequestSpecialPermission()
         {
             // Special permissions for write settings
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 if (Android.Provider.Settings.System.CanWrite(mainActivity))
                 {

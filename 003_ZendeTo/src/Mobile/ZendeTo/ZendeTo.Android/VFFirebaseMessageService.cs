@@ -81,7 +81,7 @@ namespace ZendeTo.Droid
             Logger.Log(LogLevel.Info, "Sending Broadcast ");
 
             //Ordered Broadcast sends to all applications they can receive it starting with the application with the Highest Priority
-            if ((int)Android.OS.Build.VERSION.SdkInt < 26)
+            if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.O)
             {
                 //Send the broadcast to the main activity for further processing.  The main activity will send a local notification if
                 //the user is not actively using the app

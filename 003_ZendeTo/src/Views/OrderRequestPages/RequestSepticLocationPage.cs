@@ -7,25 +7,25 @@ namespace ZendeTo
   public class RequestSepticLocationPage : BaseChooseLocationPage
   {
 
-    SepticOrder activeDeliveryOrder;
+    SepticOrder activeOrder;
 
     public RequestSepticLocationPage() : base(Translation.GetText(Trx.Order_SelectSepticLoc)+":",
                                              Color.Blue,
                                              "icons8locationgreen30.png",
                                              null)
     {
-      activeDeliveryOrder = GenericOrder.ModifyingOrder ? SepticOrder.ActiveModifyOrderEntry : SepticOrder.ActiveOrderEntry;  
+      activeOrder = GenericOrder.ModifyingOrder ? SepticOrder.ActiveModifyOrderEntry : SepticOrder.ActiveOrderEntry;  
     }
 
     protected override void OnAppearing()
     {
       base.OnAppearing();
-      SelectLocation (activeDeliveryOrder.Loc);
+      SelectLocation (activeOrder.Loc);
     }
 
     public override void BackClicked(object obj)
     {
-      activeDeliveryOrder.Loc = (Location)LocListView.SelectedItem;
+      activeOrder.Loc = (Location)LocListView.SelectedItem;
       BaseApp.GotoMainPage ();
     }
 
@@ -36,7 +36,7 @@ namespace ZendeTo
         return;
       }
 
-      activeDeliveryOrder.Loc = (Location)LocListView.SelectedItem;
+      activeOrder.Loc = (Location)LocListView.SelectedItem;
       Logger.Log (LogLevel.Info, "Next Clicked");
       MainLink.GotoPage ("RequestSepticPictureSizePage");
     }

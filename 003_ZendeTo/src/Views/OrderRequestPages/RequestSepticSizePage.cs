@@ -10,15 +10,15 @@ namespace ZendeTo
 
     Button BackButton;
     Button NextButton;
-    SepticOrder activeDeliveryOrder;
+    SepticOrder activeOrder;
     Label SizeLabel;
 
     string sSize;
 
     public RequestSepticSizePage() : base(true)
     {
-      activeDeliveryOrder = GenericOrder.ModifyingOrder ? SepticOrder.ActiveModifyOrderEntry : SepticOrder.ActiveOrderEntry;
-      sSize = activeDeliveryOrder.WellSize.ToString();
+      activeOrder = GenericOrder.ModifyingOrder ? SepticOrder.ActiveModifyOrderEntry : SepticOrder.ActiveOrderEntry;
+      sSize = activeOrder.WellSize.ToString();
 
       string titleText = "Enter Tank Size";
       string titleIcon = "icons8size30.png";     
@@ -135,7 +135,7 @@ namespace ZendeTo
       if (s == "C")
       {
         sSize = "0";
-        activeDeliveryOrder.WellSize = 0;        
+        activeOrder.WellSize = 0;        
       }
       else
       {
@@ -152,7 +152,7 @@ namespace ZendeTo
           sSize = sSize + s;        
         }
 
-        double.TryParse(sSize, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out activeDeliveryOrder.WellSize);
+        double.TryParse(sSize, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out activeOrder.WellSize);
       }
 
       SizeLabel.Text = sSize+" m³";

@@ -9,7 +9,7 @@ namespace ZendeTo
 
     Button BackButton;
     Button NextButton;
-    TowOrder activeDeliveryOrder;
+    TowOrder activeTowOrder;
     Editor DescEditor;
 
     public RequestTowItemDescPage() : base(true)
@@ -17,10 +17,10 @@ namespace ZendeTo
       string titleText = Translation.GetText (Trx.Tow_DescribeAuto);
       string titleIcon = "icons8text30.png";
 
-      activeDeliveryOrder = GenericOrder.ModifyingOrder ? TowOrder.ActiveModifyOrderEntry : TowOrder.ActiveOrderEntry;
+      activeTowOrder = GenericOrder.ModifyingOrder ? TowOrder.ActiveModifyOrderEntry : TowOrder.ActiveOrderEntry;
 
       DescEditor = new Editor {
-        Text = activeDeliveryOrder.Description,
+        Text = activeTowOrder.Description,
         VerticalOptions = LayoutOptions.FillAndExpand,
       };
 
@@ -81,14 +81,14 @@ namespace ZendeTo
 
     public void BackClicked(object obj)
     {
-      activeDeliveryOrder.Description = DescEditor.Text;
+      activeTowOrder.Description = DescEditor.Text;
       MainLink.GotoPage ("RequestTowPhotoChoosePage");
     }
 
     public void NextClicked(object obj)
     {      
-      activeDeliveryOrder.Description = DescEditor.Text;
-      if (activeDeliveryOrder.ValidDescription ()) {      
+      activeTowOrder.Description = DescEditor.Text;
+      if (activeTowOrder.ValidDescription ()) {      
         MainLink.GotoPage ("RequestTowPaymentPage");
       }
       else

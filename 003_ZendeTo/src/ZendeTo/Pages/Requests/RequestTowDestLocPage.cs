@@ -4,21 +4,21 @@ namespace ZendeTo
 {
     public class RequestTowDestLocPage : BaseChooseLocationPage
     {
-        TowOrder activeDeliveryOrder;
+        TowOrder activeTowOrder;
         public RequestTowDestLocPage() : base($"{Translation.GetText(Trx.Tow_SelectDest)}:", Color.Green, "icons8locationgreen30.png")
         {
-            activeDeliveryOrder = GenericOrder.ModifyingOrder ? TowOrder.ActiveModifyOrderEntry : TowOrder.ActiveOrderEntry;
+            activeTowOrder = GenericOrder.ModifyingOrder ? TowOrder.ActiveModifyOrderEntry : TowOrder.ActiveOrderEntry;
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            SelectLocation(activeDeliveryOrder.Loc);
+            SelectLocation(activeTowOrder.Loc);
 
         }
         public override void BackClicked(object obj)
         {
-            activeDeliveryOrder.Loc = (Location)LocListView.SelectedItem;
+            activeTowOrder.Loc = (Location)LocListView.SelectedItem;
             MainLink.GotoPage("RequestTowPickupLocPage");
         }
         public override void NextClicked(object obj)
@@ -27,7 +27,7 @@ namespace ZendeTo
             {
                 DisplayErrorAlert(Trx.Tow_SelectDest).DoNotAwait(); return;
             }
-            activeDeliveryOrder.Loc = (Location)LocListView.SelectedItem;
+            activeTowOrder.Loc = (Location)LocListView.SelectedItem;
             MainLink.GotoPage("RequestTowPhotoChoosePage");
         }
 

@@ -9,7 +9,7 @@ namespace ZendeTo
     {
         Button BackButton;
         Button NextButton;
-        TowOrder activeDeliveryOrder;
+        TowOrder activeTowOrder;
         Button CameraBtn;
         Button LibraryBtn;
         Button SkipBtn;
@@ -17,7 +17,7 @@ namespace ZendeTo
         StackLayout ImageStack;
         public RequestTowPhotoChoosePage() : base(true)
         {
-            activeDeliveryOrder = GenericOrder.ModifyingOrder ? TowOrder.ActiveModifyOrderEntry : TowOrder.ActiveOrderEntry;
+            activeTowOrder = GenericOrder.ModifyingOrder ? TowOrder.ActiveModifyOrderEntry : TowOrder.ActiveOrderEntry;
 
             var title = Translation.GetText(Trx.Tow_ProvidePicture);
             var image = "icons8camera30.png";
@@ -124,9 +124,9 @@ namespace ZendeTo
                 }
             };
             initMedia();
-            if (activeDeliveryOrder.ImageStream != null)
+            if (activeTowOrder.ImageStream != null)
             {
-                Stream stream = new MemoryStream(activeDeliveryOrder.ImageStream);
+                Stream stream = new MemoryStream(activeTowOrder.ImageStream);
                 ChosenImage = new Image
                 {
                     Source = ImageSource.FromStream(() => stream),
@@ -142,7 +142,7 @@ namespace ZendeTo
         }
         private void SkipClicked(object obj)
         {
-            activeDeliveryOrder.ImageStream = null;
+            activeTowOrder.ImageStream = null;
             MainLink.GotoPage("RequestTowItemDescPage");
             Logger.Log(LogLevel.Info, "Skip Clicked");
 
@@ -158,9 +158,9 @@ namespace ZendeTo
                 });
                 if (file == null)
                     return;
-                activeDeliveryOrder.ImageStream = StreamExtensions.ReadAllBytes(file.GetStreamWithImageRotatedForExternalStorage());
-                activeDeliveryOrder.Description = "";
-                Stream stream = new MemoryStream(activeDeliveryOrder.ImageStream);
+                activeTowOrder.ImageStream = StreamExtensions.ReadAllBytes(file.GetStreamWithImageRotatedForExternalStorage());
+                activeTowOrder.Description = "";
+                Stream stream = new MemoryStream(activeTowOrder.ImageStream);
 
                 ChosenImage = new Image
                 {
@@ -189,9 +189,9 @@ namespace ZendeTo
                 });
                 if (file == null)
                     return;
-                activeDeliveryOrder.ImageStream = StreamExtensions.ReadAllBytes(file.GetStreamWithImageRotatedForExternalStorage());
-                activeDeliveryOrder.Description = "";
-                Stream stream = new MemoryStream(activeDeliveryOrder.ImageStream);
+                activeTowOrder.ImageStream = StreamExtensions.ReadAllBytes(file.GetStreamWithImageRotatedForExternalStorage());
+                activeTowOrder.Description = "";
+                Stream stream = new MemoryStream(activeTowOrder.ImageStream);
 
                 ChosenImage = new Image
                 {
@@ -234,9 +234,9 @@ namespace ZendeTo
 
         public void NextClicked(object obj)
         {
-            if (activeDeliveryOrder.ImageStream == null)
+            if (activeTowOrder.ImageStream == null)
             {
-                if (activeDeliveryOrder.ValidDescription())
+                if (activeTowOrder.ValidDescription())
                     MainLink.GotoPage("RequestTowItemDescPage");
                 else
                     DisplayErrorAlert(Trx.Tow_ProvidePictureOrSkip).DoNotAwait();

@@ -142,7 +142,7 @@ namespace ZendeTo
 		public void HighlightSelection()
 		{
 			Logger.Log(LogLevel.Info, "Selected Size is " + activeOrder.rideType);
-			Button button = GetSizeButton();
+			Button button = GetRideTypeButton();
 			if (button != null)
 			{
 				button.BackgroundColor = Color.White;
@@ -152,14 +152,14 @@ namespace ZendeTo
 		public void UnHighlightSelection()
 		{
 			Logger.Log(LogLevel.Info, "UnSelected Size is " + activeOrder.rideType);
-			Button button = GetSizeButton();
+			Button button = GetRideTypeButton();
 			if (button != null)
 			{
 				button.BackgroundColor = ButtonColor(activeOrder.rideType);
 			}
 		}
 
-		public Button GetSizeButton()
+		public Button GetRideTypeButton()
 		{
 			switch (activeOrder.rideType)
 			{

@@ -158,7 +158,7 @@ namespace ZendeTo
                 });
                 if (file == null)
                     return;
-                activeTowOrder.ImageStream = StreamExtensions.ReadAllBytes(file.GetStreamWithImageRotatedForExternalStorage());
+                activeTowOrder.ImageStream = file.ReadRotatedBytes();
                 activeTowOrder.Description = "";
                 Stream stream = new MemoryStream(activeTowOrder.ImageStream);
 
@@ -189,7 +189,7 @@ namespace ZendeTo
                 });
                 if (file == null)
                     return;
-                activeTowOrder.ImageStream = StreamExtensions.ReadAllBytes(file.GetStreamWithImageRotatedForExternalStorage());
+                activeTowOrder.ImageStream = file.ReadRotatedBytes();
                 activeTowOrder.Description = "";
                 Stream stream = new MemoryStream(activeTowOrder.ImageStream);
 

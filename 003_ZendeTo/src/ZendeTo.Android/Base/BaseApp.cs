@@ -553,7 +553,7 @@ namespace ZendeTo
 
 				Task.Run (async () => {
 					JsonObj result = await APICall.CallAndWaitAsync ("GetOrder", "&returnAction=" + updateType + "&idOrder=" + idOrder+driver);
-					GetOrderResponse (null, result);
+					Device.BeginInvokeOnMainThread (() => GetOrderResponse (null, result));
 				});
 			} else {
 				handleOrderUpdateAsync (updateType, idOrder, json, QueueModals);
